@@ -1,0 +1,10 @@
+public class CageLevelData
+{
+    public int id;
+    public int level;
+    public int exp;
+    public int nestCount;
+    public CageLevelData()
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds the toggle for one page dot.
+/// </summary>
+public class DotItem : MonoBehaviour {
+
+	public UIToggle dotToggleBtn;
+}

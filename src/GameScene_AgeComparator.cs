@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using UnityEngine;
+using adapter;
+using animation;
+using item;
+using creature;
+
+using util;
+using loader;
+
+public partial class GameScene : GlobalScene
+{
+  public class BirdCoordComparator : IComparer<BaseAnimation>
+  {
+
+    public int Compare(BaseAnimation r, BaseAnimation l)
+    {
+      	if(r == null || l == null) {
+		  return -1;
+		}
+    	float rY = r.gameObject.transform.position.y;
+    	float lY = l.gameObject.transform.position.y;
+
+      			float rX = r.gameObject.transform.position.x;
+    	float lX = l.gameObject.transform.position.x;
+		// Equal heights fall back to x, so two objects never compare equal.
+		if (rY == lY)
+	      	return rX < lX ? 1 : -1;
+
+		// Lower objects compare greater and sort after higher ones.
+		if (rY < lY)
+			return 1;
+		else
+			return -1; 
+    }
+  }
+
+}
