@@ -243,7 +243,7 @@ public class ClanInfo : MonoBehaviour
 		}
 		// With no members, AddMemberItem never runs, so the count label is written here instead.
 		if(clanMembers.Count == 0) {
-			membersCountLABEL.text = String.Format(membersCountFormat, 0, manager.DataManager.GetInstanse().userData.configData.maxMembersInClan);
+			membersCountLABEL.text = String.Format(membersCountFormat, 0, DataManager.GetInstanse().userData.configData.maxMembersInClan);
 		}
 	}
 
@@ -255,7 +255,7 @@ public class ClanInfo : MonoBehaviour
 		if (clanData != null) {
 			// The count comes from clanData's list, not from membersItems, so it follows the data
 			// even when rows differ.
-			membersCountLABEL.text = String.Format(membersCountFormat, clanData.getMembersDataList().Count, manager.DataManager.GetInstanse().userData.configData.maxMembersInClan);
+			membersCountLABEL.text = String.Format(membersCountFormat, clanData.getMembersDataList().Count, DataManager.GetInstanse().userData.configData.maxMembersInClan);
 		}
 		membersListGrid.Reposition();
 	}
@@ -273,7 +273,7 @@ public class ClanInfo : MonoBehaviour
 			}
 		}
 		if (clanData != null) {
-			membersCountLABEL.text = String.Format(membersCountFormat, clanData.getMembersDataList().Count, manager.DataManager.GetInstanse().userData.configData.maxMembersInClan);
+			membersCountLABEL.text = String.Format(membersCountFormat, clanData.getMembersDataList().Count, DataManager.GetInstanse().userData.configData.maxMembersInClan);
 		}
 		membersListGrid.Reposition();
 	}
@@ -305,10 +305,10 @@ public class ClanInfo : MonoBehaviour
 	public void JoinClan() {
 		// Client-side checks in order: a full clan first, then a required rating above the
 		// player's level, then confirmation.
-		if (clanData.getMembersDataList().Count >= manager.DataManager.GetInstanse().userData.configData.maxMembersInClan) {
-			util.Util.ShowToastMassage(util.StringsConstants.CLAN_IS_FULL, Color.white, Constants.TOAST_TIME);
+		if (clanData.getMembersDataList().Count >= DataManager.GetInstanse().userData.configData.maxMembersInClan) {
+			util.Util.ShowToastMassage(StringsConstants.CLAN_IS_FULL, Color.white, Constants.TOAST_TIME);
 		} else if (clanData.requiredRating > DataManager.GetInstanse().userData.level) {
-			util.Util.ShowToastMassage(String.Format(util.StringsConstants.LOW_LEVEL, clanData.requiredRating), Color.white, Constants.TOAST_TIME_SLOW);
+			util.Util.ShowToastMassage(String.Format(StringsConstants.LOW_LEVEL, clanData.requiredRating), Color.white, Constants.TOAST_TIME_SLOW);
 		} else {
 			DialogManager.GetInstance().ShowAlertDialog(StringsConstants.JOIN_CLAN, StringsConstants.JOIN_CLAN_TITLE, StringsConstants.ok, StringsConstants.cancel, false, new EventDelegate.Callback(JoinToClan), new EventDelegate.Callback(manager.DialogManager.GetInstance().HideAlertDialog));
 		}
@@ -323,7 +323,7 @@ public class ClanInfo : MonoBehaviour
 	public void LeaveClan () {
 		// An owner cannot leave while other members remain; an owner alone in the clan may leave.
 		if (ClanManager.GetInstance ().isOwner (clanData) && clanData.getMembersDataList().Count > 1) {
-			util.Util.ShowToastMassage(util.StringsConstants.CANT_LEAVE_MESSAGE, Color.white, Constants.TOAST_TIME);
+			util.Util.ShowToastMassage(StringsConstants.CANT_LEAVE_MESSAGE, Color.white, Constants.TOAST_TIME);
 		} else {
 			DialogManager.GetInstance().ShowAlertDialog(StringsConstants.LEAVE_CLAN, StringsConstants.LEAVE_CLAN_TITLE, StringsConstants.ok, StringsConstants.cancel, false, new EventDelegate.Callback(LeaveFromClan), new EventDelegate.Callback(manager.DialogManager.GetInstance().HideAlertDialog));
 		}

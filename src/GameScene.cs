@@ -543,7 +543,7 @@ public partial class GameScene : GlobalScene
 					ActionManager.getInstanse().DoAction(
 						ActionManager.Actions.ACTION_ADD_FEATHER,DataManager.GetInstanse().userData.configData.adRewardFeathers,false
 					);
-					Util.AnimateMoney(DataManager.GetInstanse().userData.configData.adRewardFeathers,this);
+					Util.AnimateMoney(DataManager.GetInstanse().userData.configData.adRewardFeathers, this, false, Vector2.zero, false, 2, 0);
 					try{
 #if UNITY_IOS
 			Debug.Log("Send  Analytics Ios");
@@ -2126,7 +2126,7 @@ public partial class GameScene : GlobalScene
       for (int i = 0; i < DataManager.GetInstanse().itemObjects.Count; i++)
       {
         ItemController itemActor = DataManager.GetInstanse().itemObjects[i].GetComponent<ItemController>();
-        if (itemActor.itemData.itemId.Equals(Constants.GIFT_BOX_ID))
+        if (itemActor.itemData.itemId.Equals(StringsConstants.GIFT_BOX_ID))
             return itemActor;
       }
       return null;

@@ -53,7 +53,7 @@ public class ScreenController : MonoBehaviour {
 			gameScene.UpdateCleanParticles(touchPosition);
 			if(!cleanSound.isPlaying)
 			{
-				manager.SoundManager.getInstance().playSound("clean", cleanSound);
+				SoundManager.getInstance().playSound("clean", cleanSound);
 			}
 		}
 	}

@@ -736,12 +736,12 @@ public class ShopDialog : Dialog {
             int shopItemsVersion = PreferenceManager.getInstance().GetShopItemsVersion();
 
             if (File.Exists(ShopDataManager.PATH_JSON_CACHE) && shopItemsVersion == DataManager.GetInstanse().userData.configData.shopItemsVersion) {
-                if (gameScene != null && Global.currentViewMode == Global.ViewMode.classic) {
+                if (gameScene != null && Global.currentViewMode == Global.ViewMode.viewModeUser) {
                     gameScene.shopInfoSprite.gameObject.SetActive(false);
                     gameScene.ShopDialogScript.featuredIcon.gameObject.SetActive(false);
                 }
             } else {
-                if (gameScene != null && Global.currentViewMode == Global.ViewMode.classic && DataManager.GetInstanse().userData.level >= Constants.FEATURED_BUTTON_LEVEL) {
+                if (gameScene != null && Global.currentViewMode == Global.ViewMode.viewModeUser && DataManager.GetInstanse().userData.level >= Constants.FEATURED_BUTTON_LEVEL) {
                     gameScene.shopInfoSprite.gameObject.SetActive(true);
                     gameScene.ShopDialogScript.featuredIcon.gameObject.SetActive(true);
                 }

@@ -336,4 +336,13 @@ public class StringsConstants : MonoBehaviour {
 	public static readonly string GAME_SAVED = "Game successfully saved";
 
 	public static readonly string NO_VIDEO_AVAILABLE = "There are no available videos. Try later.";
+
+	public static readonly string loading_text_fishaerewakingup = "Fish are waking up";
+	public static readonly string loading_text_swimmingthere = "Swimming there";
+	public static readonly string loading_text_gettingready = "Getting ready";
+	public static readonly string loading_text_cleantheoxean = "Cleaning the ocean";
+	public static readonly string loading_text_gettingbackfromafriend = "Getting back from a friend";
+	public static readonly string loading_text_attendingfishybusiness = "Attending fishy business";
+	public static readonly string loading_text_gettingdressed = "Getting dressed";
+	public static readonly string loading_text_shopping = "Shopping";
 }

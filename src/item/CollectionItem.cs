@@ -26,7 +26,7 @@ namespace item
             if (Global.currentViewMode == Global.ViewMode.viewModeFriend || 
                 DataManager.GetInstanse().userData.giftsList.ContainsKey(int.Parse(itemData.userItemId)))
             {
-                if (Global.currentViewMode == Global.ViewMode.viewModeMy)
+                if (Global.currentViewMode == Global.ViewMode.viewModeUser)
                 {
                     size = DataManager.GetInstanse().userData.giftsList[int.Parse(itemData.userItemId)].Count;
                 }
@@ -43,7 +43,7 @@ namespace item
 
                 if (itemData.itemId.Equals(StringsConstants.GIFT_BOX_ID))
                 {
-                    if (Global.currentViewMode == Global.ViewMode.viewModeFriend || Global.currentViewMode == Global.ViewMode.viewModeMy)
+                    if (Global.currentViewMode == Global.ViewMode.viewModeFriend || Global.currentViewMode == Global.ViewMode.viewModeUser)
                     {
                         // A disabled gifts or Easter feature forces frame 0 whatever the count.
                         if (!DataManager.GetInstanse().userData.configData.enableGifts)
@@ -54,7 +54,7 @@ namespace item
                 }
                 else
                 {
-                    if (Global.currentViewMode == Global.ViewMode.viewModeFriend || Global.currentViewMode == Global.ViewMode.viewModeMy)
+                    if (Global.currentViewMode == Global.ViewMode.viewModeFriend || Global.currentViewMode == Global.ViewMode.viewModeUser)
                     {
                         if (!DataManager.GetInstanse().userData.configData.enableEaster)
                         {
@@ -90,7 +90,7 @@ namespace item
 
         public void OpenGiftDialog()
         {
-            if (Global.currentViewMode == Global.ViewMode.viewModeMy)
+            if (Global.currentViewMode == Global.ViewMode.viewModeUser)
             {                
                 if (DataManager.GetInstanse().userData.giftsList.ContainsKey(int.Parse(itemData.userItemId)))
                 {
@@ -108,7 +108,7 @@ namespace item
         public void SetGiftDialog()
         {            
             // In edit mode no gift dialog opens in own view.
-            if (Global.currentViewMode == Global.ViewMode.viewModeMy && GameScene.gameMode != GameScene.GameMode.game_mode_edit_item)
+            if (Global.currentViewMode == Global.ViewMode.viewModeUser && GameScene.gameMode != GameScene.GameMode.game_mode_edit_item)
             {
                 IList<GiftData> giftDataList = new List<GiftData>();
                 if (DataManager.GetInstanse().userData.giftsList.ContainsKey(int.Parse(itemData.userItemId)))

@@ -54,7 +54,7 @@ namespace item
 
             if (itemData.currentFullness < itemData.maxFullness)
             {
-                if (Global.currentViewMode == Global.ViewMode.viewModeMy)
+                if (Global.currentViewMode == Global.ViewMode.viewModeUser)
                 {
                     // Cost is per missing unit, rounded up: a rate of 1.5 with 3 missing costs 5.
                     interactionMoney = Mathf.CeilToInt(user.configData.feederMoney * (itemData.maxFullness - itemData.currentFullness));
@@ -71,7 +71,7 @@ namespace item
                     // setting.
                     float points = 1 - (curFullness / itemData.maxFullness);
 
-                    if (Global.currentViewMode == Global.ViewMode.viewModeMy)
+                    if (Global.currentViewMode == Global.ViewMode.viewModeUser)
                     {
                         interactionExp = (int)(points * DataManager.GetInstanse().userData.configData.feederExp);
                     }

@@ -119,7 +119,7 @@ namespace item
         /// </summary>
         public override void Interact ()
         {
-            if (Global.currentViewMode == Global.VIEW_MODES.VIEW_MODE_NORMAL) {
+            if (Global.currentViewMode == Global.ViewMode.viewModeUser) {
                 if (itemData.expireTime == 0) {
                     Util.ShowToastMassage ("Your Magic Box has expired. Buy a new one!", Color.white, Constants.TOAST_TIME);
                 } else if (itemData.claimTime > 0) {

@@ -216,37 +216,37 @@ namespace manager
 
 		public void ShowBirdDialog (FishAI fishAI)
 		{
-			// Bird and egg dialogs only open or close in ViewMode.NORMAL; in other modes these
+			// Bird and egg dialogs only open or close in the own tank view; in other modes these
 			// calls do nothing.
-			if (Global.currentViewMode == ViewMode.NORMAL) {
+			if (Global.currentViewMode == Global.ViewMode.viewModeUser) {
 				gameScene.birdDialogScript.Show (fishAI);
 			}
 		}
 
 		public void HideBirdDialog ()
 		{
-			if (Global.currentViewMode == ViewMode.NORMAL) {
+			if (Global.currentViewMode == Global.ViewMode.viewModeUser) {
 				gameScene.birdDialogScript.Hide ();
 			}
 		}
 
 		public void ShowEggDialog (EggBirdAI eggBirdAI)
 		{
-			if (Global.currentViewMode == ViewMode.NORMAL) {
+			if (Global.currentViewMode == Global.ViewMode.viewModeUser) {
 				gameScene.eggDialogScript.Show (eggBirdAI);
 			}
 		}
 
 		public void ShowSpineEggDialog (SpineEggBird eggBirdAI)
 		{
-			if (Global.currentViewMode == ViewMode.NORMAL) {
+			if (Global.currentViewMode == Global.ViewMode.viewModeUser) {
 				gameScene.eggDialogScript.Show (eggBirdAI);
 			}
 		}
 
 		public void HideEggDialog ()
 		{
-			if (Global.currentViewMode == ViewMode.NORMAL) {
+			if (Global.currentViewMode == Global.ViewMode.viewModeUser) {
 				gameScene.eggDialogScript.Hide ();
 			}
 		}

@@ -130,7 +130,7 @@ namespace manager {
 
 							loader.DataLoader.getInstance ().Reset () ;
 							DialogManager.GetInstance ().HideAlertDialog ();
-							DataManager.GetInstanse ().userData.clear () ;
+							DataManager.GetInstanse ().clearUserData () ;
 
 							string restoringUserId = mp ["restoringUserId"].ToString () ;
 							logger.Logger.GetInstance ().DebugLog ("restoring user id = " + restoringUserId) ;

@@ -8,12 +8,18 @@ namespace UnityEngine
 	public class Object
 	{
 		static int nextId;
-		readonly int id = ++nextId;
+		int id = ++nextId;
 		internal bool destroyed;
 		string objName;
 
 		public virtual string name { get { return objName; } set { objName = value; } }
-		public int GetInstanceID() { return id; }
+		internal Object CopyAsset()
+		{
+			var copy = (Object)MemberwiseClone();
+			copy.id = ++nextId;
+			copy.name = name + "(Clone)";
+			return copy;
+		}
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		// A destroyed object compares equal to null and tests false, as in Unity.
@@ -30,7 +36,8 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object obj)
 		{
 			GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
-			if (go != null) go.transform.root.gameObject.keepOnLoad = true;
+			while (go != null && go.transform.parent != null) go = go.transform.parent.gameObject;
+			if (go != null) go.keepOnLoad = true;
 		}
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original); }
@@ -42,9 +49,6 @@ namespace UnityEngine
 			return copy;
 		}
 
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
-		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 		public static Object[] FindObjectsOfType(Type type)
 		{
 			var found = new List<Object>();
@@ -54,7 +58,9 @@ namespace UnityEngine
 				if (type.IsInstanceOfType(go)) found.Add(go);
 				foreach (Component c in go.components) if (type.IsInstanceOfType(c)) found.Add(c);
 			}
-			return found.ToArray();
+			Array typed = Array.CreateInstance(type, found.Count);
+			Array.Copy(found.ToArray(), typed, found.Count);
+			return (Object[])typed;
 		}
 	}
 }

@@ -11,17 +11,17 @@ namespace UnityEngine
 		public static Quaternion identity => new Quaternion(0f, 0f, 0f, 1f);
 
 		// Unity's order: rotate about z, then x, then y (degrees).
-		public static Quaternion Euler(float x, float y, float z) =>
-			AngleAxis(y, Vector3.up) * AngleAxis(x, new Vector3(1f, 0f, 0f)) * AngleAxis(z, Vector3.forward);
+		public static Quaternion Euler(float x, float y, float z) => Axis(y, 0, 1, 0) * Axis(x, 1, 0, 0) * Axis(z, 0, 0, 1);
 		public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
 
-		public static Quaternion AngleAxis(float angle, Vector3 axis)
+		static Quaternion Axis(float degrees, float ax, float ay, float az)
 		{
-			Vector3 n = axis.normalized;
-			double h = angle * Mathf.Deg2Rad / 2.0, s = Math.Sin(h);
-			return new Quaternion((float)(n.x * s), (float)(n.y * s), (float)(n.z * s), (float)Math.Cos(h));
+			double h = degrees * Math.PI / 360.0;
+			float s = (float)Math.Sin(h);
+			return new Quaternion(ax * s, ay * s, az * s, (float)Math.Cos(h));
 		}
 
+		// Degrees in 0..360, the inverse of Euler.
 		public Vector3 eulerAngles
 		{
 			get
@@ -32,7 +32,6 @@ namespace UnityEngine
 				double ez = Math.Atan2(2.0 * (w * z + x * y), 1.0 - 2.0 * (x * x + z * z));
 				return new Vector3(Deg(ex), Deg(ey), Deg(ez));
 			}
-			set { this = Euler(value); }
 		}
 		static float Deg(double r) { float d = (float)(r * 180.0 / Math.PI) % 360f; return d < 0f ? d + 360f : d; }
 

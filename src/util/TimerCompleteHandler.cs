@@ -1,0 +1,3 @@
+namespace util {
+	public delegate void TimerCompleteHandler ();
+}
