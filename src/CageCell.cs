@@ -279,8 +279,8 @@ public class CageCell : MonoBehaviour
             gameScene.removeItemById(ItemPropertiesDialog.userItemId);
             // The item moves between cage data lists: removed from the current cage, added to the
             // target at index.
-            DataManager.GetInstanse().GetUserCurCage().itemDataList.Remove(itemPropertiesScript.item.itemData);
-            DataManager.GetInstanse().userData.cages[index].addItemData(itemPropertiesScript.item.itemData);
+            DataManager.GetInstanse().GetUserCurCage().itemDataList.Remove(item.itemData);
+            DataManager.GetInstanse().userData.cages[index].addItemData(item.itemData);
         }
     }
 

@@ -18,6 +18,7 @@ using System.IO;
 using loader;
 
 using MiniJSON;
+using Spine.Unity;
 
 
 
@@ -530,7 +531,7 @@ public partial class GameScene : GlobalScene
 				birdListDialog.Show();
 		});
 
-		if(!AdvertManager.GetInstance().adExists)
+		if(!AdvertManager.GetInstance().AdExists())
 			HideGetFreeSeastarBtn();
 
 		AdManager.GetInstance().InitData(DataManager.GetInstanse().userData.configData.showAds, 

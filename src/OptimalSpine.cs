@@ -8,6 +8,7 @@ using data;
 using System;
 
 using Spine;
+using Spine.Unity;
 
 public class OptimalSpine : MonoBehaviour
 {
@@ -190,7 +191,7 @@ public class OptimalSpine : MonoBehaviour
 		atlasData.atlasFile.text = File.ReadAllText(path + "/skeleton.atlas.txt");
 		atlasData.atlasFile.bytes = File.ReadAllBytes(path + "/skeleton.atlas.txt");
 		atlasData.atlasFile.name = "skeleton.atlas";
-		atlasData.materials = loader.DataLoader.getInstance().GetMaterialByTexturePath(path + "/skeleton.png");
+		atlasData.materials = loader.DataLoader.getInstance().GetMaterialByTexturePath(path + "/skeleton.png", false);
 
         // Must come before InitColor, which fetches this component in ResetPlayerData.
         this.gameObject.AddComponent<SkeletonAnimation>();

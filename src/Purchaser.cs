@@ -23,7 +23,7 @@ public class Purchaser : MonoBehaviour, IStoreListener {
 	private static string kProductNameAppleSubscription = "com.unity3d.subscription.new";
 	private static string kProductNameGooglePlaySubscription = "com.unity3d.subscription.original";
 
-    private GameScene gameScene;
+    public GameScene gameScene { get; set; }
 
     public int purchaseIndex { get; set; }
 	
@@ -40,9 +40,9 @@ public class Purchaser : MonoBehaviour, IStoreListener {
     public static Purchaser GetInstance() {
 		//get instance not yet inited, first time instanciate
 		if (instance == null) {
-			// A MonoBehaviour created with new is not attached to a GameObject, so Start and
-			// Update never run on this object and gameScene stays null on it.
-			instance = new Purchaser ();
+			// Added to an object kept across scenes, so Unity runs its Start and Update.
+			instance = new GameObject ("Purchaser").AddComponent<Purchaser> ();
+			DontDestroyOnLoad (instance.gameObject);
 		}
 		return instance;
 	}
@@ -400,15 +400,15 @@ public class Purchaser : MonoBehaviour, IStoreListener {
     }
 
     /// <summary>
-    /// The server sets "exist" to 0 for a transaction it has not seen before; only then is the
+    /// The server sets "exists" to 0 for a transaction it has not seen before; only then is the
     /// reward granted, so a repeated callback does not grant twice. purchaseIndex selects the pack
     /// within the coin or feather SKU list.
     /// </summary>
     private void GoogleCheckoutCallbackHandle(object jsonObject) {
         IDictionary jsonData = (IDictionary)jsonObject;
 
-        // A reply without "exist" or with a non-numeric value throws here.
-        int exist = int.Parse(jsonData["exist"].ToString());
+        // A reply without "exists" or with a non-numeric value throws here.
+        int exist = int.Parse(jsonData["exists"].ToString());
 
         if (exist == 0)
         {
@@ -489,8 +489,8 @@ public class Purchaser : MonoBehaviour, IStoreListener {
 		
 		manager.DialogManager.GetInstance().HideLoadingScreen();
 
-		// The offer reply uses the key "exists", unlike "exist" in the coin and feather reply;
-		// without it, the loading screen is hidden and nothing is granted.
+		// The offer reply uses the key "exists", as the coin and feather reply does; without it,
+		// the loading screen is hidden and nothing is granted.
 		if (jsonData.Contains ("exists")) {
 
 			int exist = int.Parse(jsonData["exists"].ToString());

@@ -4,8 +4,7 @@ using manager;
 
 /// <summary>
 /// Plays the game's sounds and music through the AudioSource each caller hands over, with clips
-/// loaded once from Resources/Sounds by name. Nothing plays while the player has turned sound
-/// (or music) off in the settings.
+/// loaded once from Resources/Sounds by name, as the player's sound and music settings allow.
 /// </summary>
 public class SoundManager
 {
@@ -31,27 +30,31 @@ public class SoundManager
 		instance = null;
 	}
 
+	/// <summary>
+	/// Sounds always play, muted while sound is off, so a looping one (the fish in the tank) is
+	/// heard again as soon as the player turns sound back on.
+	/// </summary>
 	public void playSound(string name, AudioSource source)
 	{
-		Play(name, source, PreferenceManager.getInstance().GetSound() != 0);
+		source.mute = PreferenceManager.getInstance().GetSound() == 0;
+		Play(name, source);
 	}
 
+	/// <summary>
+	/// Music plays only while it is on in the settings.
+	/// </summary>
 	public void playMusic(string name, AudioSource source)
 	{
-		Play(name, source, PreferenceManager.getInstance().GetMusic() != 0);
-	}
-
-	private void Play(string name, AudioSource source, bool enabled)
-	{
-		if (source == null)
-		{
-			return;
-		}
-		if (!enabled)
+		if (PreferenceManager.getInstance().GetMusic() == 0)
 		{
 			source.Stop();
 			return;
 		}
+		Play(name, source);
+	}
+
+	private void Play(string name, AudioSource source)
+	{
 		AudioClip clip;
 		if (!clips.TryGetValue(name, out clip))
 		{

@@ -26,6 +26,6 @@ public abstract class BaseAnimation : MonoBehaviour
 	public float getHeight()
 	{
 		Renderer objectRenderer = GetComponent<Renderer>();
-		return objectRenderer == null ? 0f : objectRenderer.bounds.size.y;
+		return objectRenderer == null ? 0f : Mathf.Abs(objectRenderer.bounds.size.y);
 	}
 }

@@ -132,6 +132,8 @@ namespace data
             appRateState = Util.OptInt(json, "app_rate_state", Constants.APP_CAN_RATE);
             serverTime = Util.OptLong(json, "server_time", Util.GetUnixTimestamp(DateTime.Now) / 1000);
             claimedGoalsJson = OptList(json, "claimed_goals");
+            manager.SpecialOfferManager.GetInstance().Init(OptList(json, "offers"));
+            manager.UnlockedGoodsManager.GetInstance().Init(OptList(json, "unlocked_goods"));
 
             claimTimer = new Timer(1f, true, true);
             claimTimer.completeTimerHandler += () =>

@@ -111,6 +111,10 @@ namespace manager {
 			SetBool (HAS_NAME, hasName);
 		}
 
+		public int GetMusic () {
+			return PlayerPrefs.GetInt (MUSIC, 1);
+		}
+
 		public void SetMusic (int music) {
 			PlayerPrefs.SetInt (MUSIC, music);
 		}
@@ -172,6 +176,10 @@ namespace manager {
 
 		public bool IsNotificationsEnabled () {
 			return GetBool (NOTIFICATIONS_ENABLED, true);
+		}
+
+		public void SetNotificationsEnabled (bool enabled) {
+			SetBool (NOTIFICATIONS_ENABLED, enabled);
 		}
 
 		public void SetPlayStartTime (long time) {

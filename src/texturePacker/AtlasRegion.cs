@@ -21,12 +21,13 @@ namespace texturePacker
 		public Sprite sprite;
 
 		/// <summary>
-		/// A region of width x height pixels at x, y of the texture, unpacked: its original size is
-		/// its packed size.
+		/// The width x height pixels at x, y (from the bottom-left) of the texture, unpacked: its
+		/// original size is its packed size. The sprite is pivoted on its centre.
 		/// </summary>
 		public AtlasRegion (Texture2D texture, int x, int y, int width, int height)
 		{
 			packedWH = originalWH = new Vector2 (width / Global.pixelsToUnits, height / Global.pixelsToUnits);
+			sprite = Sprite.Create (texture, new Rect (x, y, width, height), new Vector2 (0.5f, 0.5f), Global.pixelsToUnits);
 		}
 	}
 }

@@ -64,13 +64,13 @@ namespace texturePacker
 			int pageW = rotated ? size [1] : size [0];
 			int pageH = rotated ? size [0] : size [1];
 
-			var region = new AtlasRegion (page, xy [0], xy [1], size [0], size [1]);
+			// Pack files count y from the top of the page; textures from the bottom.
+			var region = new AtlasRegion (page, xy [0], page.height - xy [1] - pageH, pageW, pageH);
 			region.name = name;
 			region.index = Ints (values, "index", -1, 0) [0];
+			region.packedWH = new Vector2 (size [0] / Global.pixelsToUnits, size [1] / Global.pixelsToUnits);
 			region.originalWH = new Vector2 (orig [0] / Global.pixelsToUnits, orig [1] / Global.pixelsToUnits);
 			region.offset = new Vector2 (offset [0] / Global.pixelsToUnits, offset [1] / Global.pixelsToUnits);
-			// Pack files count y from the top of the page; sprite rectangles from the bottom.
-			region.sprite = Sprite.Create (page, new Rect (xy [0], page.height - xy [1] - pageH, pageW, pageH), new Vector2 (0.5f, 0.5f), Global.pixelsToUnits);
 			regions.Add (region);
 		}
 

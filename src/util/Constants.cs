@@ -32,9 +32,9 @@ namespace util {
 		public static readonly string AMAZON_APP_STORE_URL = AdConstants.AMAZON_APP_STORE_URL;
 
 		/// <summary>
-		/// Store builds: CONFIG_VERSION tells which store this build is for.
+		/// Store builds: CONFIG_VERSION (a setting) tells which store this build is for.
 		/// </summary>
-		public static readonly string CONFIG_VERSION = AdConstants.CONFIG_VERSION;
+		public static string CONFIG_VERSION = AdConstants.CONFIG_VERSION;
 		public static readonly string GOOGLE_CONFIG_VERSION = AdConstants.GOOGLE_VERSION.ToString ();
 		public static readonly string AMAZON_CONFIG_VERSION = AdConstants.AMAZON_VERSION.ToString ();
 		/// <summary>

@@ -149,7 +149,7 @@ namespace util {
 		/// <summary>
 		/// The world point under a screen position on the plane at depth z.
 		/// </summary>
-		public static Vector3 GetWorldPositionOnPlane (Vector3 screenPosition, float z) {
+		public static Vector2 GetWorldPositionOnPlane (Vector3 screenPosition, float z) {
 			Ray ray = Camera.main.ScreenPointToRay (screenPosition);
 			float distance = (z - ray.origin.z) / ray.direction.z;
 			return ray.origin + ray.direction * distance;

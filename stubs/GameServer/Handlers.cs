@@ -238,7 +238,7 @@ namespace GameServer
 			return Ok(("user_cage", CageOut(cage)), ("events", paid));
 		}
 
-		/// <summary>The two tanks swap their places (cage_order), the first one shown first.</summary>
+		/// <summary>The two tanks swap their places (cage_order; the client sends the first tank and the one to put first).</summary>
 		JsonObject ChangeCageOrder(Req r)
 		{
 			JsonObject a = Cage(r.Me, r["old_first_cage_id"]), b = Cage(r.Me, r["new_first_cage_id"]);
@@ -249,7 +249,13 @@ namespace GameServer
 			List<JsonNode> sorted = Cages(r.Me).OrderBy(c => Num(c["cage_order"])).ToList();
 			Cages(r.Me).Clear();
 			foreach (JsonNode c in sorted) Cages(r.Me).Add(c);
-			return Ok();
+			// The gift box stands in the first tank: it moves along.
+			JsonNode box = a["items"].AsArray().FirstOrDefault(i => Str(i["item_id"]) == "419");
+			if (box == null) return Ok();
+			a["items"].AsArray().Remove(box);
+			box["user_cage_id"] = Str(b["user_cage_id"]);
+			b["items"].AsArray().Add(box);
+			return Ok(("gift_box", box.DeepClone()));
 		}
 
 		JsonObject Move(Req r, string kind, string id, JsonObject toCage)
@@ -352,24 +358,27 @@ namespace GameServer
 
 		static List<JsonNode> ParseList(string json) => json == "" ? new List<JsonNode>() : JsonNode.Parse(json).AsArray().ToList();
 
-		/// <summary>An egg of the parents' species in the tank shown, each colour taken from one parent; the elixir used is spent.</summary>
+		/// <summary>An egg of the parents' species in the tank shown, each colour taken from one parent; the elixir used is spent,
+		/// the tank gains breed_exp (and cage_level). The coins are the client's (BreedLabDialog, sent by sync_cage).</summary>
 		JsonObject Breed(Req r)
 		{
 			JsonObject mother = Find(r.Me, "parrots", r["mother_id"]).obj, father = Find(r.Me, "parrots", r["father_id"]).obj;
 			if (mother == null || father == null) return Error("parents not found");
 			JsonArray mc = mother["properties"]["colours"].AsArray(), fc = father["properties"]["colours"].AsArray();
 			JsonArray colours = new JsonArray(mc.Select((c, i) => (JsonNode)Str(i < fc.Count && random.Next(2) == 1 ? fc[i] : c)).ToArray());
-			JsonObject egg = NewFish(Species(Str(mother["parrot_id"])), r["name"], (int)r.Num("gender"), "egg", colours);
-			CurCage(r)["parrots"].AsArray().Add(egg);
+			JsonObject egg = NewFish(Species(Str(mother["parrot_id"])), r["name"], (int)r.Num("gender"), "egg", colours), cage = CurCage(r);
+			cage["parrots"].AsArray().Add(egg);
+			cage["exp"] = Num(cage["exp"]) + r.Num("breed_exp");
+			if (r["cage_level"] != "") cage["level"] = r.Num("cage_level");
 			if (r.Num("elixir_id") > 0) AddElixir(r.Me, r.Num("elixir_id"), -1);
 			r.Me["breed_log"].AsArray().Add(new JsonObject
 			{
 				["parrot_id_mother"] = Str(mother["user_parrot_id"]), ["parrot_id_father"] = Str(father["user_parrot_id"]), ["parrot_id"] = Str(egg["parrot_id"]),
-				["user_parrot_id"] = Str(egg["user_parrot_id"]), ["user_cage_id"] = Str(CurCage(r)["user_cage_id"]), ["name"] = Str(egg["name"]), ["elixir_id"] = r.Num("elixir_id"),
+				["user_parrot_id"] = Str(egg["user_parrot_id"]), ["user_cage_id"] = Str(cage["user_cage_id"]), ["name"] = Str(egg["name"]), ["elixir_id"] = r.Num("elixir_id"),
 				["mother_properties"] = mother["properties"].DeepClone(), ["father_properties"] = father["properties"].DeepClone(), ["properties"] = egg["properties"].DeepClone(),
 				["specie"] = Str(egg["specie"]), ["father_name"] = Str(father["name"]), ["mother_name"] = Str(mother["name"])
 			});
-			return Ok(("parrot", egg.DeepClone()));
+			return Ok(("parrot", egg.DeepClone()), ("resources", new JsonObject { ["url"] = ResUrl, ["bird"] = BirdRes(Str(egg["specie"])) }));
 		}
 
 		/// <summary>elixir_id "[1,2]" and count "[1,3]" are added; used_elixirs {"id": count} are taken away.</summary>

@@ -21,7 +21,8 @@ namespace GameServer
 		long lastStamp;
 		static readonly JsonSerializerOptions Plain = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
-		/// <summary>http://127.0.0.1:port/ once started; the command URL is BaseAddress + "api?", resources are under BaseAddress + "res/".</summary>
+		/// <summary>http://127.0.0.1:port/ once started. Commands go to any path with t=command (Constants.SERVER_URL = BaseAddress + "?"),
+		/// a POST without t is a crash log, resources are under BaseAddress + "res/", and any *.png or *.jpg is a blank image.</summary>
 		public string BaseAddress { get; private set; }
 		/// <summary>players (by id), clans (by id), next_id, purchases, mails, crash_logs. Lock it while reading it from another thread.</summary>
 		public JsonObject State { get; private set; }
@@ -176,7 +177,7 @@ namespace GameServer
 				case "sell_gift": return SellGift(r);
 				case "open_easter_gift": return OpenGift(r);
 				case "unlock_good": return UnlockGood(r);
-				case "windows_checkout_callback": return new JsonObject { ["exist"] = Purchase(r, r["txnid"], r["good_sku"]) };
+				case "windows_checkout_callback": return new JsonObject { ["exists"] = Purchase(r, r["txnid"], r["good_sku"]) };
 				case "offer_purchase": return new JsonObject { ["exists"] = Purchase(r, r["transaction_id"], r["sku"]) };
 				case "set_offer_end_date": return SetOfferEnd(r);
 				case "connect_google_plus": return Connect(r, "google_id", r["google_plus_id"]);

@@ -22,6 +22,7 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
 		public static void LoadLevel(string name) { Engine.RequestScene(Engine.SceneIndex(name)); }
+		public static void LoadLevel(int index) { Engine.RequestScene(index); }
 		public static AsyncOperation LoadLevelAsync(string name) { return Engine.RequestScene(Engine.SceneIndex(name)); }
 
 		public static void Quit() { Engine.RequestQuit(); }

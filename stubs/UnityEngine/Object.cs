@@ -41,9 +41,9 @@ namespace UnityEngine
 		}
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
-			Object copy = Engine.Clone(original);
+			T copy = (T)Engine.Clone(original);
 			Transform t = copy as Transform ?? (copy as GameObject)?.transform ?? (copy as Component)?.transform;
 			if (t != null) { t.position = position; t.rotation = rotation; }
 			return copy;

@@ -1,0 +1,95 @@
+// Shared start-up of the game tests: the game server stand-in on a free port, a fresh data folder and preferences, the
+// engine reset and the example's scenes registered; then scene 0 is loaded and frames stepped until a test's condition.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using manager;
+using UnityEngine;
+using util;
+using Xunit;
+
+// The game keeps its state in statics (managers, engine, settings): one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public sealed class GameHarness : IDisposable
+{
+	static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "fishtank-tests-" + Environment.ProcessId);
+
+	public readonly GameServer.Server Server = new GameServer.Server();
+
+	public GameHarness()
+	{
+		Server.Start(0);
+		Constants.SERVER_URL = Server.BaseAddress + "?";
+		Constants.CONFIG_VERSION = AdConstants.CONFIG_VERSION;
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataFolder);
+		ClearData();
+	}
+
+	/// <summary>Empties the data folder and the preferences, as on a fresh install on the same device.</summary>
+	public void ClearData()
+	{
+		if (Directory.Exists(DataFolder)) Directory.Delete(DataFolder, true);
+		PlayerPrefs.DeleteAll();
+	}
+
+	/// <summary>Starts the game as the device does: nothing left of an earlier run but the data folder, then scene 0.</summary>
+	public void StartGame()
+	{
+		Engine.Reset();
+		GlobalScene.ClearManagers();
+		Scenes.Register();
+		Engine.LoadScene(0);
+	}
+
+	/// <summary>Steps frames until the condition holds; fails with the scripts' exceptions when it does not.</summary>
+	public void WaitFor(Func<bool> condition, string what, int maxFrames = 6000)
+	{
+		Assert.True(Engine.RunUntil(condition, maxFrames),
+			"never reached: " + what + "\n" + string.Join("\n", Engine.Exceptions.Select(e => e.ToString())));
+	}
+
+	public GameScene Tank => Camera.main?.GetComponent<GameScene>();
+	public LoadingScene Loading => Camera.main?.GetComponent<LoadingScene>();
+	public DataManager Data => DataManager.GetInstanse();
+
+	/// <summary>The tank scene is up with its background, fish and items, the chest among them.</summary>
+	public bool InTank => Tank != null && Data.userData != null && Data.background != null && Data.background.activeSelf
+		&& Data.birdObjects.Count == Data.userData.cageData.birdDataList.Count && Data.itemObjects.Count > 0;
+
+	/// <summary>The alert of the scene shown now (restore, update, quit...), or null while none is open.</summary>
+	public AlertDialog Alert
+	{
+		get
+		{
+			AlertDialog a = Tank != null ? Tank.alertDialogScript : Loading?.alertDialogScript;
+			return a != null && a.IsOpen ? a : null;
+		}
+	}
+
+	public static void Click(Component button) { UIClick.Click(button.gameObject); }
+
+	/// <summary>The device's Back key: pressed for one frame, then released.</summary>
+	public static void PressBack()
+	{
+		Input.SetKey(KeyCode.Escape, true); Engine.Step();
+		Input.SetKey(KeyCode.Escape, false); Engine.Step();
+	}
+
+	public string PlayerId => PreferenceManager.GetUserID();
+
+	/// <summary>A copy of the server's record of a player (null when unknown).</summary>
+	public JsonObject ServerPlayer(string id)
+	{
+		lock (Server.State) return Server.State["players"][id]?.DeepClone().AsObject();
+	}
+
+	public int ServerPlayerCount { get { lock (Server.State) return Server.State["players"].AsObject().Count; } }
+
+	public void Dispose()
+	{
+		Engine.Reset();
+		Server.Stop();
+	}
+}
