@@ -5,13 +5,13 @@ using UnityEngine;
 
 public static class Program
 {
-	public static int Main(string[] args)
+	public static void Main(string[] args)
 	{
 		int frames = args.Length > 0 ? int.Parse(args[0]) : int.MaxValue;
 		Scenes.Register();
 		Engine.LoadScene(0);
 		Engine.Run(frames);
 		Console.WriteLine(Engine.HasQuit ? "The game quit." : "Stopped after " + frames + " frames.");
-		return 0;
+		Environment.Exit(0); // the player's process ends here, with the game's own threads
 	}
 }

@@ -8,12 +8,13 @@ PORT="${PORT:-8080}"
 export UNITY_PERSISTENT_DATA_PATH="${UNITY_PERSISTENT_DATA_PATH:-${TMPDIR:-/tmp}/fishtank-game}"
 export GAME_SERVER_URL="http://127.0.0.1:$PORT/?"
 mkdir -p "$UNITY_PERSISTENT_DATA_PATH"
-dotnet build stubs/GameServer/GameServer.csproj -v q -clp:NoSummary
-dotnet build example/Example.csproj -v q -clp:NoSummary
+build() { out=$(dotnet build "$1" -nologo -v q 2>&1) || { echo "$out"; exit 1; }; }
+build stubs/GameServer/GameServer.csproj
+build example/Example.csproj
 set -m
 dotnet run --no-build --project stubs/GameServer -- "$PORT" "$UNITY_PERSISTENT_DATA_PATH/server-state.json" &
 server=$!
 set +m
 trap 'kill -- -$server 2>/dev/null || true' EXIT
-until (exec 3<>"/dev/tcp/127.0.0.1/$PORT") 2>/dev/null; do sleep 0.2; done
+until (exec 3<>"/dev/tcp/127.0.0.1/$PORT") 2>/dev/null; do kill -0 $server 2>/dev/null || exit 1; sleep 0.2; done
 dotnet run --no-build --project example -- "$@"

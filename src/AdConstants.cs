@@ -4,9 +4,10 @@ using UnityEngine;
 public class AdConstants	{
 
 	/// <summary>
-	/// Base URL that query parameters are appended to, which is why it ends in "?".
+	/// Base URL that query parameters are appended to, which is why it ends in "?". A setting, like
+	/// Constants.SERVER_URL.
 	/// </summary>
-	public static readonly string AD_ROTATOR_SERVER_URL = "http://ng.adserver.example/appservice/api.php?"; 
+	public static string AD_ROTATOR_SERVER_URL = "http://ng.adserver.example/appservice/api.php?"; 
 
 	public static readonly string appName = "fishadventureseasons";
 	public static readonly string GAMEROOM_CONFIG_VERSION = "6";

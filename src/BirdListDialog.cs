@@ -45,12 +45,13 @@ public class BirdListDialog : Dialog
 		EventDelegate.Add (getFreeSeastarBtn.onClick, () => EventDelegate.Execute (gameScene.getFreeSeastarBtn.onClick));
 	}
 
+	/// <summary>
+	/// The list is built anew on opening, so it shows the tank as it is now.
+	/// </summary>
 	public override void Show ()
 	{
 		base.Show ();
-		for (int i = 0; i < items.Count; i++) {
-			UpdateItem (items [i]);
-		}
+		UpdateObjects ();
 		SetGenderCount ();
 		SetNoBirdsLabel ();
 		CheckAddExists ();

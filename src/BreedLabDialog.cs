@@ -1684,9 +1684,7 @@ public class BreedLabDialog : Dialog
             }
 
             loader.DataLoader.getInstance().Reset();
-            // SetLogItems is attached to the loader's success callback and also called right
-            // below, so with a download pending it can run twice, adding a second set of log items
-            // on top of the first.
+            // With a download pending, SetLogItems runs once it is done; otherwise at once.
             loader.DataLoader.getInstance().onSuccess += SetLogItems;
 
             if (data.Contains("resources"))
@@ -1700,11 +1698,10 @@ public class BreedLabDialog : Dialog
             }
             else
             {
-                manager.DialogManager.GetInstance().HideLoadingScreen();
+                SetLogItems();
             }
 
             isRequestSentFlag = true;
-            SetLogItems();
         });
     }
 

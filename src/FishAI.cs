@@ -420,9 +420,11 @@ public abstract class FishAI : MonoBehaviour
 				// Resets the wait before the next food search.
 				eatDelayCounter = 0;
 
-                toHuntedFood.GetComponent<Renderer>().material.DOFade(0, 0.2f).OnComplete(() =>
+                // The food is kept for the fade's end: toHuntedFood is cleared below.
+                FoodItem eaten = toHuntedFood;
+                eaten.GetComponent<Renderer>().material.DOFade(0, 0.2f).OnComplete(() =>
                 {
-                    toHuntedFood.gameObject.SendMessage("OnFadeToComplete");
+                    eaten.gameObject.SendMessage("OnFadeToComplete");
                 });
 			}
 		}

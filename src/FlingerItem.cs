@@ -25,6 +25,10 @@ public class FlingerItem : MonoBehaviour {
 	public GameObject panel;
 	public UISprite newBadge;
 	public UILabel lockLabel;
+	/// <summary>
+	/// Shown on a locked card: unlocks the good early for seastars.
+	/// </summary>
+	public UIButton unlockBtn;
 
 	[HideInInspector]
 	public ShopDialog shopDialog;
@@ -40,6 +44,12 @@ public class FlingerItem : MonoBehaviour {
 	/// </summary>
 	[HideInInspector]
 	public int itemNumber;
+
+	/// <summary>
+	/// Below the good's level and not unlocked early: the shop won't sell it.
+	/// </summary>
+	[HideInInspector]
+	public bool locked;
 
 	private bool wasVisible;
 
@@ -88,11 +98,29 @@ public class FlingerItem : MonoBehaviour {
 		coinSprite.gameObject.SetActive (!inFeathers && coins > 0);
 
 		newBadge.gameObject.SetActive (isNew);
-		bool locked = DataManager.GetInstanse ().userData.level < level && !UnlockedGoodsManager.GetInstance ().IsUnlocked (unlockType, goodId);
+		locked = DataManager.GetInstanse ().userData.level < level && !UnlockedGoodsManager.GetInstance ().IsUnlocked (unlockType, goodId);
 		lockLabel.text = string.Format (StringsConstants.UNLOCKS_AT_LEVEL, level);
 		lockLabel.gameObject.SetActive (locked);
+		unlockBtn.gameObject.SetActive (locked);
+		unlockBtn.onClick.Clear ();
+		EventDelegate.Add (unlockBtn.onClick, () => AskUnlock (unlockType));
 
 		LoadImage (data);
+	}
+
+	/// <summary>
+	/// Asks whether to pay the unlock price of the good's type, then has the shop unlock it.
+	/// </summary>
+	private void AskUnlock (string unlockType) {
+		ConfigData config = DataManager.GetInstanse ().userData.configData;
+		int price = unlockType == UnlockedGoodsManager.TYPE_THEME ? config.themeUnlockFeather
+			: unlockType == UnlockedGoodsManager.TYPE_ITEM ? config.itemUnlockFeather : config.fishUnlockFeather;
+		FlingerItemData data = flingerItemData;
+		DialogManager.GetInstance ().ShowAlertDialog (null, string.Format (StringsConstants.UNLOCK_GOOD, price), StringsConstants.UNLOCK, StringsConstants.cancel, true,
+			() => {
+				DialogManager.GetInstance ().HideAlertDialog ();
+				shopDialog.UnlockGoods (data);
+			}, DialogManager.GetInstance ().HideAlertDialog);
 	}
 
 	private void LoadImage (FlingerItemData data) {

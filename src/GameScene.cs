@@ -2522,7 +2522,7 @@ public partial class GameScene : GlobalScene
         callSyncCage();
 	  }
       if (friendData == null || friendData.Id.Equals(DataManager.GetInstanse ().userData.id)) {
-        if(userCageId == null || userCageId.Equals(DataManager.GetInstanse ().GetUserCurCage())) {
+        if(userCageId == null || userCageId.Equals(DataManager.GetInstanse ().GetUserCurCage().userCageId)) {
           cageSetRunnableCageData = DataManager.GetInstanse ().GetUserCurCage();
 	      RunOnMainThread(new Runnable(userCageSetRunnable));
         }else{

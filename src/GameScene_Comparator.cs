@@ -17,7 +17,7 @@ public partial class GameScene : GlobalScene
     game_mode_edit_item,
     game_mode_clean_cage,
     game_mode_invalid_state,
-    game_mode_feeding, game_mode_main_menu, game_mode_free, game_mode_normal = game_mode_interaction
+    game_mode_feeding, game_mode_main_menu = game_mode_interaction, game_mode_free = game_mode_interaction, game_mode_normal = game_mode_interaction
   }
 
   public class CoordComparator : IComparer<BaseAnimation>

@@ -128,7 +128,7 @@ public class GiftDialog : Dialog
 	{
 		OptimalData optimalData = new OptimalData ();
 		optimalData.sellPriceCoins = sellPrice;
-		DialogManager.GetInstance ().ShowGiftClaimDialog (optimalData, name, string.Format (StringsConstants.claimGiftInventory, name), () => {
+		DialogManager.GetInstance ().ShowGiftClaimDialog (optimalData, name, string.Format (StringsConstants.claimGift, name), () => {
 			DialogManager.GetInstance ().HideGiftClaimDialog ();
 			DialogManager.GetInstance ().ShowClaimedGiftDialog (gift, itemData, birdData, true);
 		}, () => {

@@ -75,6 +75,7 @@ public class GiftsListDialog : Dialog
 		}
 		BirdData bird = selectedBird;
 		ItemData item = selectedItem;
+		string receiverId = DataManager.GetInstanse ().userData.currentFriend.Id;
 		DialogManager.GetInstance ().ShowLoadingScreen ();
 		HttpClientManager.RequestObject requestObject = new HttpClientManager.RequestObject ();
 		requestObject.onSuccess += (jsonObject) => gameScene.RunOnMainThread (() => {
@@ -86,12 +87,13 @@ public class GiftsListDialog : Dialog
 				ShopDataManager.GetInstance ().inventoryItems.Remove (item);
 				InventoryManager.GetInstance ().RemoveItemFromMap (item);
 			}
+			// The next gift to this friend waits for the delay (CollectionItem).
+			PreferenceManager.getInstance ().SetSentGiftByReceiver (receiverId, Util.GetUnixTimestamp (System.DateTime.UtcNow) / 1000);
 			userBasket.curFrameIndex++;
 			userBasket.setCurRegion ();
 			Util.ShowToastMassage (StringsConstants.success, Color.white, Constants.TOAST_TIME);
 			Hide ();
 		});
-		string receiverId = DataManager.GetInstanse ().userData.currentFriend.Id;
 		if (bird != null) {
 			HttpClientManager.getInstance ().AddGiftForFriend (int.Parse (bird.birdId), "bird", receiverId, bird.userBirdId, messageInput.value, requestObject);
 		} else {

@@ -90,6 +90,8 @@ public class GlobalScene : MonoBehaviour
         HttpClientManager.ClearInstance ();
         InventoryManager.ClearInstance ();
         LayoutManager.ClearInstance ();
+        MessageLogManager.ClearInstance ();
+        NewsManager.ClearInstance ();
         OptimalSpineManager.ClearInstance ();
         PreferenceManager.ClearInstance ();
         PurchaseManager.ClearInstance ();

@@ -397,7 +397,7 @@ public class ShopDialog : Dialog {
                     return;
                 }
 
-                if (userData.level >= itmData.Level || (curCategory.Equals(ShopDataManager.CATEGORY_NEW) && ((!curCategory.Equals(ShopDataManager.CATEGORY_NEW) || itmData.Price == 0)))) {
+                if (!flingerItem.locked || (curCategory.Equals(ShopDataManager.CATEGORY_NEW) && ((!curCategory.Equals(ShopDataManager.CATEGORY_NEW) || itmData.Price == 0)))) {
                     // Feathers are checked before coins, so a player short on both is sent to the
                     // feather offer. When payment is disabled in config, only a toast is shown.
                     if (userData.feather < itmData.BuyPriceFeather) {
@@ -436,7 +436,7 @@ public class ShopDialog : Dialog {
 
             var itmData = (ShopBirdData) flingerItem.flingerItemData;
 
-            if (userData.level >= itmData.Level || (curCategory.Equals(ShopDataManager.CATEGORY_NEW) && (!curCategory.Equals(ShopDataManager.CATEGORY_NEW) || itmData.Price == 0))) {
+            if (!flingerItem.locked || (curCategory.Equals(ShopDataManager.CATEGORY_NEW) && (!curCategory.Equals(ShopDataManager.CATEGORY_NEW) || itmData.Price == 0))) {
                 if (userData.feather < itmData.BuyPriceFeather) {
                     if (DataManager.GetInstanse().userData.configData.disablePayment) {
                         Util.ShowToastMassage(StringsConstants.HAVE_NOT_MONEY, Color.white, Constants.TOAST_TIME);
@@ -568,6 +568,8 @@ public class ShopDialog : Dialog {
 				DialogManager.GetInstance().HideLoadingScreen();
 
 				int unlock_id = Util.OptInt(resp, "unlock_id");
+				UnlockedGoodsManager.GetInstance().Unlock(goodType, goodId);
+				UpdateObjects();
             }); 
 
         }; 

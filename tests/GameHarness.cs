@@ -30,7 +30,9 @@ public sealed class GameHarness : IDisposable
 	/// <summary>Empties the data folder and the preferences, as on a fresh install on the same device.</summary>
 	public void ClearData()
 	{
-		if (Directory.Exists(DataFolder)) Directory.Delete(DataFolder, true);
+		// A reply of the last run may still be writing there: try again a little later.
+		for (int i = 0; Directory.Exists(DataFolder); i++)
+			try { Directory.Delete(DataFolder, true); } catch (IOException) when (i < 20) { System.Threading.Thread.Sleep(50); }
 		PlayerPrefs.DeleteAll();
 	}
 
@@ -47,8 +49,13 @@ public sealed class GameHarness : IDisposable
 	public void WaitFor(Func<bool> condition, string what, int maxFrames = 6000)
 	{
 		Assert.True(Engine.RunUntil(condition, maxFrames),
-			"never reached: " + what + "\n" + string.Join("\n", Engine.Exceptions.Select(e => e.ToString())));
+			"never reached: " + what + " (" + State + ")\n" + string.Join("\n", Engine.Exceptions.Select(e => e.ToString())));
 	}
+
+	/// <summary>Where the game stands, for a failure's message.</summary>
+	public string State => (Tank != null ? "tank scene" : Loading != null ? "loading scene" : "no scene") + ", alert: " + (Alert?.descriptionLabel.text ?? "none")
+		+ ", player: " + (Data.userData == null ? "none" : Data.userData.id + ", fish " + Data.birdObjects.Count + "/" + Data.userData.cageData.birdDataList.Count)
+		+ ", items " + Data.itemObjects.Count + ", background " + (Data.background == null ? "none" : Data.background.activeSelf ? "shown" : "hidden");
 
 	public GameScene Tank => Camera.main?.GetComponent<GameScene>();
 	public LoadingScene Loading => Camera.main?.GetComponent<LoadingScene>();

@@ -110,7 +110,7 @@ namespace data
             {
                 var elixir = new ElixirData((IDictionary)o);
                 elixirDataList.Add(elixir);
-                if (!elixir.isCraft)
+                if (elixir.isCraft)
                 {
                     originalElixirDataList.Add(elixir);
                     continue;

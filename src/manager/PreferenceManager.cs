@@ -271,6 +271,10 @@ namespace manager {
 			return GetLong (SENT_GIFT_BY_RECEIVER + receiverId, -1);
 		}
 
+		public void SetSentGiftByReceiver (string receiverId, long seconds) {
+			SetLong (SENT_GIFT_BY_RECEIVER + receiverId, seconds);
+		}
+
 		public bool isUnlockedGoodSynched () {
 			return GetBool (UNLOCKED_GOODS_SYNCHED, false);
 		}

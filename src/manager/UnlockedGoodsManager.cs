@@ -32,12 +32,15 @@ namespace manager {
 			goodIdsByType.Clear ();
 			foreach (object good in unlockedGoods) {
 				IDictionary json = (IDictionary)good;
-				string type = Util.OptString (json, "good_type", string.Empty);
-				if (!goodIdsByType.ContainsKey (type)) {
-					goodIdsByType.Add (type, new List<string> ());
-				}
-				goodIdsByType [type].Add (Util.OptString (json, "good_id", string.Empty));
+				Unlock (Util.OptString (json, "good_type", string.Empty), Util.OptString (json, "good_id", string.Empty));
 			}
+		}
+
+		public void Unlock (string type, string goodId) {
+			if (!goodIdsByType.ContainsKey (type)) {
+				goodIdsByType.Add (type, new List<string> ());
+			}
+			goodIdsByType [type].Add (goodId);
 		}
 
 		public bool IsUnlocked (string type, string goodId) {

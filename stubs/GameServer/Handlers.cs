@@ -371,13 +371,16 @@ namespace GameServer
 			cage["exp"] = Num(cage["exp"]) + r.Num("breed_exp");
 			if (r["cage_level"] != "") cage["level"] = r.Num("cage_level");
 			if (r.Num("elixir_id") > 0) AddElixir(r.Me, r.Num("elixir_id"), -1);
-			r.Me["breed_log"].AsArray().Add(new JsonObject
+			JsonObject entry = new JsonObject
 			{
 				["parrot_id_mother"] = Str(mother["user_parrot_id"]), ["parrot_id_father"] = Str(father["user_parrot_id"]), ["parrot_id"] = Str(egg["parrot_id"]),
 				["user_parrot_id"] = Str(egg["user_parrot_id"]), ["user_cage_id"] = Str(cage["user_cage_id"]), ["name"] = Str(egg["name"]), ["elixir_id"] = r.Num("elixir_id"),
 				["mother_properties"] = mother["properties"].DeepClone(), ["father_properties"] = father["properties"].DeepClone(), ["properties"] = egg["properties"].DeepClone(),
 				["specie"] = Str(egg["specie"]), ["father_name"] = Str(father["name"]), ["mother_name"] = Str(mother["name"])
-			});
+			};
+			JsonNode elixir = Content["elixirs"].AsArray().FirstOrDefault(e => Num(e["id"]) == r.Num("elixir_id"));
+			if (elixir != null) entry["elixir_data"] = elixir.DeepClone();
+			r.Me["breed_log"].AsArray().Add(entry);
 			return Ok(("parrot", egg.DeepClone()), ("resources", new JsonObject { ["url"] = ResUrl, ["bird"] = BirdRes(Str(egg["specie"])) }));
 		}
 
@@ -540,15 +543,19 @@ namespace GameServer
 		{
 			JsonObject m = new JsonObject
 			{
-				["message_id"] = NextId(), ["timestamp"] = Now().ToString(), ["type"] = type, ["sender_user_id"] = Str(from["id"]), ["sender_name"] = Str(from["name"]),
+				["message_id"] = NextId(), ["timestamp"] = Seconds(Now()), ["type"] = type, ["sender_user_id"] = Str(from["id"]), ["sender_name"] = Str(from["name"]),
 				["role"] = Str(from["clan_role"]), ["message"] = message, ["target_user_id"] = Str(target?["id"]), ["target_name"] = Str(target?["name"]), ["extra_object"] = extra
 			};
 			clan["chat"].AsArray().Add(m);
 			return m;
 		}
 
+		/// <summary>Chat stamps are seconds (as the client's server_time), with the milliseconds as decimals so they still order.</summary>
+		static string Seconds(long ms) => (ms / 1000.0).ToString("0.000", System.Globalization.CultureInfo.InvariantCulture);
+		static double Dbl(string s) => double.TryParse(s, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double d) ? d : 0;
+
 		JsonArray ChatSince(JsonObject clan, string timestamp) =>
-			clan == null ? new JsonArray() : Copy(clan["chat"].AsArray().Where(m => Num(m["timestamp"]) > (long.TryParse(timestamp, out long t) ? t : 0)));
+			clan == null ? new JsonArray() : Copy(clan["chat"].AsArray().Where(m => Dbl(Str(m["timestamp"])) > Dbl(timestamp)));
 
 		JsonObject AddClan(Req r)
 		{

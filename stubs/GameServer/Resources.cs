@@ -59,7 +59,8 @@ namespace GameServer
 		}
 
 		/// <summary>Spine skeleton JSON. A fish: slots color1..N on the "body" region, a "baby" bone, a "bounds" box and the animations swim, eat, random1, animation.
-		/// A background: a "bg" slot, a "bounds" box over the floor and the animation "animation".</summary>
+		/// A background: a "bg" slot, a "bounds" box over the floor and the animation "animation"; it is 1920 units wide at the runtime's
+		/// scale (0.01), as GameScene.SetBgSize sizes a spine background.</summary>
 		static string Skeleton(int colours, bool fish)
 		{
 			JsonArray slots = new JsonArray();
@@ -71,15 +72,15 @@ namespace GameServer
 			}
 			JsonArray Box(params int[] v) => new JsonArray(v.Select(x => (JsonNode)x).ToArray());
 			if (fish) for (int i = 1; i <= colours; i++) Slot("color" + i, "body", new JsonObject { ["width"] = 16, ["height"] = 16 });
-			else Slot("bg", "bg", new JsonObject { ["width"] = 1920, ["height"] = 1080 });
+			else Slot("bg", "bg", new JsonObject { ["width"] = 192000, ["height"] = 108000 });
 			Slot("bounds", "bounds", new JsonObject { ["type"] = "boundingbox", ["vertexCount"] = 4,
-				["vertices"] = fish ? Box(-8, -8, 8, -8, 8, 8, -8, 8) : Box(-960, -540, 960, -540, 960, -200, -960, -200) });
+				["vertices"] = fish ? Box(-8, -8, 8, -8, 8, 8, -8, 8) : Box(-96000, -54000, 96000, -54000, 90000, -20000, -90000, -20000) });
 			JsonObject animations = new JsonObject();
 			foreach (string a in fish ? new[] { "swim", "eat", "random1", "animation" } : new[] { "animation" })
 				animations[a] = new JsonObject { ["bones"] = new JsonObject { ["root"] = new JsonObject { ["rotate"] = new JsonArray(new JsonObject { ["time"] = 0, ["angle"] = 0 }, new JsonObject { ["time"] = 1, ["angle"] = 0 }) } } };
 			return new JsonObject
 			{
-				["skeleton"] = new JsonObject { ["spine"] = "3.6.53", ["width"] = fish ? 16 : 1920, ["height"] = fish ? 16 : 1080 },
+				["skeleton"] = new JsonObject { ["spine"] = "3.6.53", ["width"] = fish ? 16 : 192000, ["height"] = fish ? 16 : 108000 },
 				["bones"] = new JsonArray(new JsonObject { ["name"] = "root" }, new JsonObject { ["name"] = "baby", ["parent"] = "root" }),
 				["slots"] = slots, ["skins"] = new JsonObject { ["default"] = skin }, ["animations"] = animations
 			}.ToJsonString();

@@ -87,6 +87,7 @@ namespace GameServer
 				lock (State)
 				{
 					if (p.ContainsKey("t")) body = Encoding.UTF8.GetBytes(Dispatch(p["t"], new Req(p, Player(p.GetValueOrDefault("user_id")))).ToJsonString(Plain));
+					else if (p.ContainsKey("app_name")) body = Encoding.UTF8.GetBytes(Ads().ToJsonString(Plain));
 					else if (ctx.Request.HttpMethod == "POST")
 					{
 						State["crash_logs"].AsArray().Add(p.GetValueOrDefault("APPLICATION_STACKTRACE", ""));
@@ -102,12 +103,25 @@ namespace GameServer
 				code = 500;
 				body = Encoding.UTF8.GetBytes(Error(e.Message).ToJsonString());
 			}
-			ctx.Response.StatusCode = code;
-			ctx.Response.OutputStream.Write(body, 0, body.Length);
-			ctx.Response.Close();
+			try
+			{
+				ctx.Response.StatusCode = code;
+				ctx.Response.OutputStream.Write(body, 0, body.Length);
+				ctx.Response.Close();
+			}
+			catch (Exception e) when (e is ObjectDisposedException || e is HttpListenerException) { } // stopped or hung up meanwhile: nobody to answer
 		}
 
-		static Dictionary<string, string> Parse(string s)
+		/// <summary>The ad rotator's answer (AdManager): its cross-promotion ads, their pictures served here.</summary>
+		JsonArray Ads() => new JsonArray(Content["ads"].AsArray().Select(a =>
+		{
+			JsonNode o = a.DeepClone();
+			o["icon_url"] = BaseAddress + "ads/" + Str(a["ad_id"]) + "/icon.png";
+			o["image_url"] = BaseAddress + "ads/" + Str(a["ad_id"]) + "/image.png";
+			return o;
+		}).ToArray());
+
+				static Dictionary<string, string> Parse(string s)
 		{
 			Dictionary<string, string> p = new Dictionary<string, string>();
 			foreach (string pair in s.Split('&'))

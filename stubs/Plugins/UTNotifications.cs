@@ -1,4 +1,4 @@
-// Stand-in for UTNotifications (device notifications): keeps the local notifications the game posts or schedules in a list a run can read; there is no push service and nobody taps a notification, so no registration id is sent and nothing is received.
+// Stand-in for UTNotifications (device notifications): keeps the local notifications the game posts or schedules in a list a run can read; there is no push service and nobody taps a notification, so nothing is received and a registration id comes only from a run's own call (RegisterDevice).
 using System;
 using System.Collections.Generic;
 
@@ -31,6 +31,9 @@ namespace UTNotifications
 		int badge;
 
 		public bool Initialize(bool willHandleReceivedNotifications, int startId, bool incrementalId) { return true; }
+
+		/// <summary>Host call: the push service hands the device's registration id to the game, as it does after Initialize on a device.</summary>
+		public void RegisterDevice(string providerName, string registrationId) { OnSendRegistrationId?.Invoke(providerName, registrationId); }
 
 		public void PostLocalNotification(string title, string text, int id, IDictionary<string, string> userData, string notificationProfile)
 		{

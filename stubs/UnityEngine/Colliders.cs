@@ -23,6 +23,20 @@ namespace UnityEngine
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh { get; set; }
+		// Inside when the point lies in one of the mesh's triangles (the mesh is flat, in the collider's plane).
+		internal override bool Contains(Vector2 p)
+		{
+			if (sharedMesh == null) return false;
+			Vector3[] v = sharedMesh.vertices;
+			int[] t = sharedMesh.triangles;
+			for (int i = 0; i + 2 < t.Length; i += 3)
+			{
+				float d1 = Side(p, v[t[i]], v[t[i + 1]]), d2 = Side(p, v[t[i + 1]], v[t[i + 2]]), d3 = Side(p, v[t[i + 2]], v[t[i]]);
+				if (!((d1 < 0 || d2 < 0 || d3 < 0) && (d1 > 0 || d2 > 0 || d3 > 0))) return true;
+			}
+			return false;
+		}
+		static float Side(Vector2 p, Vector3 a, Vector3 b) { return (p.x - b.x) * (a.y - b.y) - (a.x - b.x) * (p.y - b.y); }
 	}
 
 	public class Collider2D : Behaviour
@@ -71,10 +85,11 @@ namespace UnityEngine
 
 	public static class Physics2D
 	{
-		// The enabled 2D colliders of active objects under a world point, nearest to the camera (lowest z) first.
+		// The enabled 2D colliders of active objects under a world point, nearest to the camera (lowest z) first; at one depth
+		// the object made later (drawn over the earlier, as an item over the floor) first.
 		internal static List<Collider2D> At(Vector2 p)
 		{
-			return Engine.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider2D>())
+			return Engine.LiveObjects().Where(g => g.activeInHierarchy).Reverse().SelectMany(g => g.components.OfType<Collider2D>())
 				.Where(c => c.enabled && c.Contains(c.transform.InverseTransformPoint(new Vector3(p.x, p.y, c.transform.position.z))))
 				.OrderBy(c => c.transform.position.z).ToList();
 		}
@@ -87,10 +102,21 @@ namespace UnityEngine
 			return n;
 		}
 
-		// Rays here run along z (orthographic camera), so a ray hits the colliders under its origin.
+		// Rays here run along z (orthographic camera), so a ray hits the colliders under its origin, of the objects in the tank.
 		public static RaycastHit2D[] GetRayIntersectionAll(Ray ray)
 		{
-			return At(ray.origin).Select(c => new RaycastHit2D { collider = c }).ToArray();
+			return At(ray.origin).Where(c => InTank(c.gameObject)).Select(c => new RaycastHit2D { collider = c }).ToArray();
+		}
+
+		// The scene's one camera sees the tank and the UI in one space; in a real scene the UI lies elsewhere. Not in the tank:
+		// objects the code moved to the UI layer (previews in dialogs), and those under a scene object the placeholder rule made
+		// (dialogs, panels; a clone of a prefab is the code's own).
+		internal static bool InTank(GameObject g)
+		{
+			if (g.layer == LayerMask.NameToLayer("UI")) return false;
+			for (Transform t = g.transform; t != null; t = t.parent)
+				if (t.gameObject.placeholder && !t.gameObject.name.EndsWith("(Clone)")) return false;
+			return true;
 		}
 	}
 }

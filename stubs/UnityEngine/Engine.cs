@@ -59,12 +59,14 @@ namespace UnityEngine
 			if (HasQuit) return;
 			Time.Advance(FrameStep);
 			MouseEvents.Send();
-			foreach (MonoBehaviour b in Behaviours())
-			{
-				if (!b.live || b.started) continue;
-				b.started = true;
-				if (Messages.Call(b, "Start", null) is IEnumerator e) b.StartCoroutine(e);
-			}
+			// Scripts added while others start (a scene part reached for in Start) start in this frame too.
+			for (List<MonoBehaviour> toStart; (toStart = Behaviours().Where(b => b.live && !b.started).ToList()).Count > 0;)
+				foreach (MonoBehaviour b in toStart)
+				{
+					if (!b.live || b.started) continue;
+					b.started = true;
+					if (Messages.Call(b, "Start", null) is IEnumerator e) b.StartCoroutine(e);
+				}
 			foreach (MonoBehaviour b in Behaviours()) if (b.live && b.started) Messages.Call(b, "Update", null);
 			foreach (MonoBehaviour b in Behaviours()) if (!b.destroyed && b.owner.activeInHierarchy) b.RunScheduled();
 			foreach (MonoBehaviour b in Behaviours()) if (b.live && b.started) Messages.Call(b, "LateUpdate", null);
@@ -120,7 +122,12 @@ namespace UnityEngine
 
 		internal static Component AddComponent(GameObject go, Type type, Action<Component> beforeAwake)
 		{
-			var c = (Component)Activator.CreateInstance(type, true);
+			// Like Unity, a script with only constructors that take arguments is made without running one; the nearest base's runs (the engine's part).
+			const System.Reflection.BindingFlags all = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+			Type made = type;
+			while (made.GetConstructor(all, null, Type.EmptyTypes, null) == null) made = made.BaseType;
+			var c = (Component)(made == type ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type));
+			if (made != type) made.GetConstructor(all, null, Type.EmptyTypes, null).Invoke(c, null);
 			c.owner = go;
 			go.components.Add(c);
 			beforeAwake?.Invoke(c);

@@ -27,9 +27,12 @@ namespace UnityEngine
 		// A prefab: an object kept outside the scene (not active, not found by name) that Instantiate copies into it.
 		internal static GameObject Prefab(string name) { return new GameObject(name) { placeholder = true, asset = true }; }
 
+		// The types each placeholder was given once: one destroyed later is not made again.
+		static readonly System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, System.Collections.Generic.HashSet<Type>> given = new();
+
 		internal static Component ComponentFor(GameObject go, Type type)
 		{
-			if (!go.placeholder || type.IsAbstract || !typeof(Component).IsAssignableFrom(type)) return null;
+			if (!go.placeholder || type.IsAbstract || !typeof(Component).IsAssignableFrom(type) || !given.GetOrCreateValue(go).Add(type)) return null;
 			return Engine.AddComponent(go, type, FillSerializedFields);
 		}
 
@@ -56,22 +59,23 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					if (IsSerialized(f) && !f.IsDefined(typeof(HideInInspector)) && typeof(Object).IsAssignableFrom(f.FieldType)
 						&& ReferenceEquals(f.GetValue(c), null))
-						f.SetValue(c, Make(f.FieldType, f.Name));
+						f.SetValue(c, Make(f.FieldType, f.Name, c.transform));
 		}
 
-		// A field named as a prefab holds a prefab; a game script the scene already has is that one; others get a scene object of their own.
-		static Object Make(Type type, string name)
+		// A field named as a prefab holds a prefab; a game script the scene already has is that one; others get a scene object of their own,
+		// in a container of its own under the script's object (the scene holds a script's widgets in its hierarchy, each in its group).
+		static Object Make(Type type, string name, Transform script)
 		{
 			bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
 			if (prefab || !(type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))) return Asset(type, name);
-			if (type == typeof(GameObject)) return Root(name);
+			if (type == typeof(GameObject)) return Child(Child(script, name + " (group)"), name).gameObject;
 			if (type.IsAbstract) return null;
 			if (IsGameScript(type))
 			{
 				Object existing = Object.FindObjectsOfType(type).FirstOrDefault();
 				if (existing != null) return existing;
 			}
-			return Root(name).GetComponent(type);
+			return Child(Child(script, name + " (group)"), name).gameObject.GetComponent(type);
 		}
 	}
 }
