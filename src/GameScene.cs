@@ -1074,14 +1074,16 @@ public partial class GameScene : GlobalScene
         || claimedGoalIdsList != null
     ) {
             HttpClientManager.RequestObject req = new HttpClientManager.RequestObject();
+            int sentMoney = ActionManager.getInstanse().sendingMoney, sentFeather = ActionManager.getInstanse().sendingFeather;
+            long sentExp = ActionManager.getInstanse().sendingExp;
             req.onSuccess += delegate(object jsonObject)
             {
                 RunOnMainThread(new Runnable(
                     ()=>{
 						ActionManager.getInstanse().rouletteSpin = 0;
-	                        ActionManager.getInstanse().sendingMoney = 0;
-	                        ActionManager.getInstanse().sendingFeather = 0;
-							ActionManager.getInstanse().sendingExp = 0;
+	                        ActionManager.getInstanse().sendingMoney -= sentMoney;
+	                        ActionManager.getInstanse().sendingFeather -= sentFeather;
+							ActionManager.getInstanse().sendingExp -= sentExp;
 							ActionManager.getInstanse().instantGrowFeather = 0;
 							ActionManager.getInstanse().breedSpeedUpFeather = 0;
 							ActionManager.getInstanse().eggHatchFeather = 0;
@@ -2522,7 +2524,7 @@ public partial class GameScene : GlobalScene
         callSyncCage();
 	  }
       if (friendData == null || friendData.Id.Equals(DataManager.GetInstanse ().userData.id)) {
-        if(userCageId == null || userCageId.Equals(DataManager.GetInstanse ().GetUserCurCage().userCageId)) {
+        if(userCageId == null || userCageId.Equals(DataManager.GetInstanse ().GetUserCurCage())) {
           cageSetRunnableCageData = DataManager.GetInstanse ().GetUserCurCage();
 	      RunOnMainThread(new Runnable(userCageSetRunnable));
         }else{

@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using manager;
 using UnityEngine;
@@ -20,20 +21,39 @@ public sealed class GameHarness : IDisposable
 
 	public GameHarness()
 	{
+		// First, as the game's paths are read from the data folder when their classes are first touched.
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataFolder);
 		Server.Start(0);
 		Constants.SERVER_URL = Server.BaseAddress + "?";
 		Constants.CONFIG_VERSION = AdConstants.CONFIG_VERSION;
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataFolder);
 		ClearData();
+	}
+
+	/// <summary>Statics that only a new process of the app starts afresh (Engine.Reset and ClearManagers leave them): the
+	/// goals file's pending save, unsent earnings, the store.</summary>
+	static void NewProcess()
+	{
+		const BindingFlags fields = BindingFlags.Instance | BindingFlags.NonPublic, statics = BindingFlags.Static | BindingFlags.NonPublic;
+		object db = typeof(DbAdapter).GetField("instance", statics).GetValue(null);
+		if (db != null)
+		{
+			typeof(DbAdapter).GetField("dataChanged", fields).SetValue(db, false);
+			typeof(DbAdapter).GetField("goalsToWrite", fields).SetValue(db, null);
+		}
+		typeof(ActionManager).GetField("instance", statics).SetValue(null, null);
+		foreach (string field in new[] { "m_StoreController", "m_StoreExtensionProvider" })
+			typeof(Purchaser).GetField(field, statics).SetValue(null, null);
 	}
 
 	/// <summary>Empties the data folder and the preferences, as on a fresh install on the same device.</summary>
 	public void ClearData()
 	{
+		NewProcess();
 		// A reply of the last run may still be writing there: try again a little later.
 		for (int i = 0; Directory.Exists(DataFolder); i++)
 			try { Directory.Delete(DataFolder, true); } catch (IOException) when (i < 20) { System.Threading.Thread.Sleep(50); }
 		PlayerPrefs.DeleteAll();
+		Directory.CreateDirectory(Constants.GOAL_DATA_PATH); // DbAdapter made it once, for its timed saves
 	}
 
 	/// <summary>Starts the game as the device does: nothing left of an earlier run but the data folder, then scene 0.</summary>

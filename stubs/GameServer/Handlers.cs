@@ -135,7 +135,8 @@ namespace GameServer
 		/// <summary>The tank shown: the player's own (sync_user_cage_id) or, with cage_owner_id, another player's.</summary>
 		JsonObject ShownCage(Req r, out JsonObject owner)
 		{
-			owner = Player(r["cage_owner_id"]) ?? r.Me;
+			// A tank id names one tank of one player; without one, the owner's first tank.
+			owner = Players().FirstOrDefault(p => Cage(p, r["sync_user_cage_id"]) != null) ?? Player(r["cage_owner_id"]) ?? r.Me;
 			return Cage(owner, r["sync_user_cage_id"]) ?? Cages(owner)[0].AsObject();
 		}
 
@@ -171,9 +172,11 @@ namespace GameServer
 		{
 			JsonObject sp = Species(r["parrot_id"]);
 			if (sp == null) return Error("no such fish");
-			// The only inventory buy is a special offer's reward creature: it comes with the offer, unpaid.
-			bool reward = r["inventory"] == "1" && r.Me["offers"].AsArray().Any(o => Num(o["end_date"]) > Now() && Str(OfferOut(o.AsObject())["creature_id"]) == r["parrot_id"]);
-			JsonObject paid = reward ? Give(r.Me, 0, 0) : Pay(r.Me, sp);
+			// The only inventory buy is a special offer's reward creature: it comes with the offer, unpaid, once. The client
+			// sends it beside set_offer_end_date, which may be answered first.
+			JsonNode offer = r["inventory"] != "1" ? null : r.Me["offers"].AsArray().FirstOrDefault(o => o["creature_given"] == null && Str(OfferOut(o.AsObject())["creature_id"]) == r["parrot_id"]);
+			if (offer != null) offer["creature_given"] = true;
+			JsonObject paid = offer != null ? Give(r.Me, 0, 0) : Pay(r.Me, sp);
 			if (paid == null) return Error("not enough money");
 			JsonObject f = NewFish(sp, r["name"], (int)r.Num("gender"), r["stage"] == "" ? "adult" : r["stage"]);
 			(r["inventory"] == "1" ? r.Me["inventory_parrots"] : CurCage(r)["parrots"]).AsArray().Add(f);
@@ -348,8 +351,7 @@ namespace GameServer
 				f["can_breed"] = Num(p["can_breed"]);
 				if (Str(p["stage"]) != "" && Str(p["stage"]) != Str(f["stage"])) { f["stage"] = Str(p["stage"]); f["stage_at"] = Now(); }
 			}
-			List<string> opened = ParseList(r["expired_gifts"]).Select(Str).ToList();
-			foreach (JsonNode g in me["gifts"].AsArray().Where(g => opened.Contains(Str(g["id"]))).ToList()) me["gifts"].AsArray().Remove(g);
+			// expired_gifts: the gifts whose wait is over; they stay in the box until opened or sold.
 			JsonArray claimed = me["claimed_goals"].AsArray();
 			List<JsonNode> goals = ParseList(r["claimed_goals"]);
 			foreach (JsonNode g in goals) if (claimed.All(c => Num(c) != Num(g))) claimed.Add(Num(g));
@@ -429,7 +431,7 @@ namespace GameServer
 			return box;
 		}
 
-		/// <summary>GiftData keys; expire_time: seconds left before the gift expires.</summary>
+		/// <summary>GiftData keys; expire_time: seconds left before the gift opens for free (gift_lifetime_seconds after it was put; earlier costs seastars).</summary>
 		JsonArray GiftsOut(JsonObject pl)
 		{
 			long life = Num(Config["gift_lifetime_seconds"]) * 1000, now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();

@@ -1,0 +1,427 @@
+// Jobs B1-B7, E1-E2, G1-G3: breeding, elixirs, goals and levels from the tank, against the server stand-in.
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using util;
+using Xunit;
+
+public class BreedTests
+{
+	static string Str(JsonNode n) => n?.ToString() ?? "";
+
+	// A new player starts with the two clownfish (Nemo, Coral) and, here, an angelfish male too.
+	static GameHarness StartWithAngelfish()
+	{
+		var game = new GameHarness();
+		game.Server.Content["config"]["new_player"]["parrots"].AsArray().Add(new JsonObject { ["parrot_id"] = "2", ["name"] = "Angel", ["gender"] = 1 });
+		game.StartGame();
+		game.WaitFor(() => game.InTank, "the tank");
+		return game;
+	}
+
+	static GameHarness Start(int level = 1)
+	{
+		var game = new GameHarness();
+		JsonObject start = game.Server.Content["config"]["new_player"].AsObject();
+		start["level"] = level;
+		start["experience"] = game.Server.Content["config"]["client"]["leveling"][level - 1].DeepClone();
+		game.StartGame();
+		game.WaitFor(() => game.InTank, "the tank");
+		return game;
+	}
+
+	static string[] Toasts() => Object.FindObjectsOfType(typeof(ToastLabel)).Cast<ToastLabel>()
+		.Where(t => t.name == "Toast").Select(t => t.label.text).ToArray();
+
+	static List<BreedLabItem> Items(UIGrid grid) =>
+		grid.transform.Cast<Transform>().Select(t => t.GetComponent<BreedLabItem>()).ToList();
+
+	static BreedLabItem Item(UIGrid grid, string name) => Items(grid).First(i => i.birdName.text == name);
+
+	// Opens the lab as its button does and picks the two clownfish.
+	static BreedLabDialog OpenLabAndPick(GameHarness game)
+	{
+		game.Tank.elixirInventoryDialog.elixirPrefab.GetComponent<UIToggle>(); // the cell prefab's toggle, before its button: a tap checks it first
+		BreedLabDialog lab = game.Tank.breedLabScript;
+		game.Tank.InitBreedLab();
+		game.WaitFor(() => lab.IsOpen && lab.IsReady, "the breed lab");
+		GameHarness.Click(Item(lab.femaleGrid, "Coral"));
+		GameHarness.Click(Item(lab.maleGrid, "Nemo"));
+		return lab;
+	}
+
+	[Fact]
+	public void B1_OpenTheBreedLab()
+	{
+		using var game = StartWithAngelfish();
+		GameHarness.Click(game.Tank.birdButton);
+		Engine.Run(5);
+		BirdListDialog list = game.Tank.birdListDialog;
+		Assert.True(list.IsOpen);
+		Assert.Equal("2", list.maleCountLbl.text);
+		Assert.Equal("1", list.femaleCountLbl.text);
+		Assert.Equal(3, list.grid.transform.childCount);
+		list.Hide();
+
+		BreedLabDialog lab = game.Tank.breedLabScript;
+		game.Tank.InitBreedLab();
+		game.WaitFor(() => lab.IsOpen && lab.IsReady, "the breed lab");
+		Assert.Equal(new[] { "Coral" }, Items(lab.femaleGrid).Select(i => i.birdName.text));
+		Assert.Equal(new[] { "Angel", "Nemo" }, Items(lab.maleGrid).Select(i => i.birdName.text).OrderBy(n => n));
+		Assert.All(Items(lab.femaleGrid).Concat(Items(lab.maleGrid)), i => Assert.False(i.isBlocked || i.timerLabel.gameObject.activeSelf));
+		Assert.False(lab.breedBtn.enabled);
+
+		GameHarness.Click(Item(lab.femaleGrid, "Coral"));
+		Assert.False(Item(lab.maleGrid, "Angel").gameObject.activeSelf);
+		Assert.True(Item(lab.maleGrid, "Nemo").gameObject.activeSelf);
+		Assert.Equal("Coral", lab.selectedFemaleName.text);
+		Assert.False(lab.breedBtn.enabled);
+
+		GameHarness.Click(Item(lab.maleGrid, "Nemo"));
+		Assert.Equal("Nemo", lab.selectedMaleName.text);
+		Assert.True(lab.breedBtn.enabled);
+		Assert.True(lab.breedPriceContainer.activeSelf);
+		Assert.Equal("Breed for 50", lab.breedBriceLabel.text);
+	}
+
+	[Fact]
+	public void B2_PickAnElixir()
+	{
+		using (var game = Start())
+		{
+			BreedLabDialog lab = OpenLabAndPick(game);
+			Assert.True(lab.elixirLockedContainer.activeSelf);
+			Assert.False(lab.elixirContainer.activeSelf);
+			Assert.Equal("2", lab.unlockLabel.text);
+		}
+		using (var game = Start(2))
+		{
+			BreedLabDialog lab = OpenLabAndPick(game);
+			Assert.True(lab.elixirContainer.activeSelf);
+			Assert.False(lab.elixirLockedContainer.activeSelf);
+			// The strip holds every elixir of the game with the player's count; tapping one (its toggle, then its button) picks it.
+			Assert.Equal(new[] { "1", "0" }, lab.elixirItemList.Select(e => e.count.text));
+			ElixirItem red = lab.elixirItemList[0];
+			red.GetComponent<UIToggle>().value = true;
+			red.OnElixirChange();
+			red.SelectElixir();
+			Assert.Equal(1, lab.selectedElixirID);
+
+			// With elixirs owned, the breed button opens the inventory to choose the breed's elixir.
+			GameHarness.Click(lab.breedBtn);
+			ElixirInventoryDialog inventory = game.Tank.elixirInventoryDialog;
+			Engine.Run(5);
+			Assert.True(inventory.IsOpen);
+			Assert.Equal("Select Elixir to apply", inventory.title.text);
+			var cells = inventory.gridView.transform.Cast<Transform>().Select(t => t.GetComponent<ElixirPrefabScript>()).ToList();
+			Assert.Equal("1", Assert.Single(cells).count.text);
+			lab.selectedElixirID = -1;
+			GameHarness.Click(cells[0]);
+			Assert.Equal(1, lab.selectedElixirID);
+		}
+	}
+
+	[Fact]
+	public void B3_Roulette()
+	{
+		using var game = Start();
+		BreedLabDialog lab = OpenLabAndPick(game);
+		lab.AnimateLeftContainer();
+		Engine.Run(5);
+		Assert.True(lab.isSpinMode);
+		Assert.Equal("450", game.Tank.coinsLabel.text);
+		// Clownfish are of breed category 1: 10% mixed colours (2 segments), 25% coloured (5), the rest the parents' (13).
+		Assert.Equal(13, lab.parentSegments.Count);
+		Assert.Equal(6, lab.greenSegments.Count);
+
+		lab.AnimateRouletteContainer();
+		Assert.False(lab.spinCost.gameObject.activeSelf); // the first spin is free
+		lab.OnSpinButtonClicked();
+		game.WaitFor(() => lab.respinIndex == 1, "the first spin");
+		lab.AnimateRouletteContainer();
+		Assert.Equal("2", lab.spinCost.text);
+		lab.OnSpinButtonClicked();
+		game.WaitFor(() => lab.respinIndex == 2, "the respin");
+		Assert.Equal(11, lab.parentSegments.Count);
+		Assert.Equal(8, lab.greenSegments.Count);
+		Engine.Run(60);
+		Assert.Equal("8", game.Tank.feathersLabel.text);
+
+		lab.OnSpinButtonClicked(); // 4 seastars
+		game.WaitFor(() => lab.respinIndex == 3, "the second respin");
+		Assert.Equal(7, lab.parentSegments.Count);
+		lab.OnSpinButtonClicked(); // 8 seastars, 4 left
+		Assert.True(game.Tank.buyFeathersDialog.IsOpen);
+
+		game.Tank.callSyncCage();
+		game.WaitFor(() => Str(game.ServerPlayer(game.PlayerId)["feather"]) == "4", "the seastars on the server");
+	}
+
+	// Picks the clownfish and breeds them with the red elixir chosen in the inventory (a level 2 player).
+	static BreedLabDialog BreedWithElixir(GameHarness game)
+	{
+		BreedLabDialog lab = OpenLabAndPick(game);
+		GameHarness.Click(lab.breedBtn);
+		ElixirInventoryDialog inventory = game.Tank.elixirInventoryDialog;
+		Engine.Run(5);
+		GameHarness.Click(inventory.gridView.transform.GetChild(0).GetComponent<ElixirPrefabScript>());
+		GameHarness.Click(inventory.breedBtn);
+		game.WaitFor(() => game.Tank.breedCompletedScript.IsOpen, "the breed completed dialog");
+		return lab;
+	}
+
+	[Fact]
+	public void B4_Breed()
+	{
+		using var game = Start(2);
+		BreedLabDialog lab = BreedWithElixir(game);
+
+		Assert.Equal(string.Format(StringsConstants.breedNote, "Coral", "Nemo"), game.Tank.breedCompletedScript.descriptionLbl.text);
+		Assert.False(lab.IsOpen);
+		Assert.Equal(3, game.Data.birdObjects.Count);
+		data.BirdData egg = game.Data.birdObjects[2].birdData;
+		Assert.Equal(data.BirdData.egg, egg.age);
+		Assert.Equal("0", egg.specie);
+		Assert.All(game.Data.birdObjects.Take(2), b => Assert.False(b.birdData.canBreed));
+		Assert.Equal(0, game.Data.userData.elixirDataList.First(e => e.id == 1).count);
+		Engine.Run(60);
+		Assert.Equal("450", game.Tank.coinsLabel.text);
+
+		JsonObject me = game.ServerPlayer(game.PlayerId);
+		JsonArray fish = me["cages"][0]["parrots"].AsArray();
+		Assert.Equal("egg", Str(fish.First(f => Str(f["user_parrot_id"]) == egg.userBirdId)["stage"]));
+		Assert.Equal("0", Str(me["elixirs"].AsArray().First(e => Str(e["id"]) == "1")["count"]));
+		game.Tank.callSyncCage();
+		game.WaitFor(() => Str(game.ServerPlayer(game.PlayerId)["coin"]) == "450", "the coins on the server");
+
+		// The parents wait before they may breed again.
+		lab.Show();
+		Assert.True(Item(lab.femaleGrid, "Coral").isBlocked);
+		Assert.StartsWith(StringsConstants.NEXT_BREED_TEXT, Item(lab.femaleGrid, "Coral").timerLabel.text);
+		GameHarness.Click(Item(lab.femaleGrid, "Coral"));
+		Assert.Contains(StringsConstants.CANT_BREED_OFTEN, Toasts());
+	}
+
+	[Fact]
+	public void BreedIsRefusedInAFullTankOrWithoutCoins()
+	{
+		var game = new GameHarness();
+		JsonArray fish = game.Server.Content["config"]["new_player"]["parrots"].AsArray();
+		for (int i = fish.Count; i < Constants.BIRD_MAX_COUNT; i++) fish.Add(new JsonObject { ["parrot_id"] = "4", ["name"] = "Guppy" + i, ["gender"] = 1 });
+		using (game)
+		{
+			game.StartGame();
+			game.WaitFor(() => game.InTank, "the full tank");
+			BreedLabDialog lab = OpenLabAndPick(game);
+			GameHarness.Click(lab.breedBtn);
+			Assert.Contains(string.Format(StringsConstants.birdCountLimitEqual, Constants.BIRD_MAX_COUNT), Toasts());
+			Assert.True(lab.IsOpen);
+			Assert.Equal(Constants.BIRD_MAX_COUNT, game.Data.birdObjects.Count);
+		}
+		using (game = Start())
+		{
+			game.Data.userData.coin = 40;
+			BreedLabDialog lab = OpenLabAndPick(game);
+			GameHarness.Click(lab.breedBtn);
+			Assert.True(game.Tank.buyCoinsDialogScript.IsOpen);
+			Assert.Equal(2, game.Data.birdObjects.Count);
+		}
+	}
+
+	[Fact]
+	public void B5_BreedLog()
+	{
+		using var game = Start(2);
+		BreedLabDialog.isRequestSentFlag = false; // the log is fetched once a run of the game
+		BreedLabDialog lab = BreedWithElixir(game);
+		string egg = game.Data.birdObjects[2].birdData.name;
+		game.Tank.breedCompletedScript.Hide();
+		lab.Show();
+		lab.ChangeToLogView();
+		game.WaitFor(() => lab.logsGrid.transform.childCount > 0, "the breed log");
+		Engine.Run(120); // the log's fish files are downloaded again
+		Assert.Equal(1, lab.logsGrid.transform.childCount);
+		BreedLogItem entry = lab.logsGrid.transform.GetChild(0).GetComponent<BreedLogItem>();
+		Assert.True(entry.isEgg);
+		Engine.Step();
+		GameHarness.Click(entry.toggle);
+		Assert.Equal("Nemo", lab.logSelectedMaleName.text);
+		Assert.Equal("Coral", lab.logSelectedFemaleName.text);
+		Assert.Equal(egg, lab.logSelectedChildName.text);
+		Assert.True(lab.elixirLogImage.gameObject.activeSelf);
+		Assert.Equal(BreedLabDialog.colorString + "1", lab.elixirLogMiddleImage.spriteName);
+	}
+
+	[Fact]
+	public void B6_EggTypesAndRouletteEggs()
+	{
+		using var game = Start();
+		BreedLabDialog lab = OpenLabAndPick(game);
+		lab.InitEggTypesDialog();
+		EggTypesDialog types = game.Tank.eggTypesDialog;
+		Assert.True(types.IsOpen);
+		Assert.Equal("Fish will look identhical to the one of the parents", types.desc.text);
+		types.Egg4Handler();
+		Assert.Equal("Fish will have exotic colors unrelated to it's parents", types.desc.text);
+		types.Hide();
+
+		// The roulette's eggs tell their chance from the odds of the male's breed category (1: 25, 10, 4, the rest the parents').
+		lab.AnimateLeftContainer();
+		Engine.Run(5);
+		Transform wheel = lab.roulette.transform.Find("Bg");
+		var label = wheel.gameObject.AddComponent<UILabel>();
+		foreach (var (egg, chance) in new[] { ("Colored1 Egg", "25%"), ("Colored2 Egg", "10%"), ("Colored3 Egg", "4%"), ("Parent Egg", "61%") })
+		{
+			label.text = egg;
+			game.Tank.ShowRouletteEggDialog(label, wheel.Find(egg).gameObject);
+			Assert.True(game.Tank.rouletteEggDialogScript.IsOpen);
+			Assert.Equal(egg, game.Tank.rouletteEggDialogScript.titleLbl.text);
+			Assert.Equal(chance, game.Tank.rouletteEggDialogScript.chanceLbl.text);
+		}
+	}
+
+	[Fact]
+	public void B7_SkipTheBreedWait()
+	{
+		using var game = Start();
+		BreedLabDialog lab = OpenLabAndPick(game);
+		GameHarness.Click(lab.breedBtn);
+		game.WaitFor(() => game.Tank.breedCompletedScript.IsOpen, "the breed completed dialog");
+		game.Tank.breedCompletedScript.Hide();
+		var parents = game.Data.birdObjects.Take(2).Select(b => b.birdData).ToList();
+		Assert.All(parents, p => Assert.False(p.canBreed));
+
+		// The notice comes once the wait left costs nothing; its button skips the wait.
+		game.WaitFor(() => game.Tank.breedInfoSprite.gameObject.activeSelf, "the breed notice");
+		game.Tank.SkipBreeding();
+		Assert.All(parents, p => Assert.True(p.canBreed));
+		Assert.False(game.Tank.breedInfoSprite.gameObject.activeSelf);
+		game.WaitFor(() => game.ServerPlayer(game.PlayerId)["cages"][0]["parrots"].AsArray()
+			.Where(f => parents.Any(p => p.userBirdId == Str(f["user_parrot_id"]))).All(f => Str(f["can_breed"]) == "1"), "the parents' state on the server");
+		Assert.Equal("10", Str(game.ServerPlayer(game.PlayerId)["feather"]));
+		lab.Show();
+		Assert.False(Item(lab.femaleGrid, "Coral").isBlocked);
+	}
+
+	static Transform GoalRow(GameHarness game, string title) => game.Tank.goalsDialogScript.goalsGrid.transform.Cast<Transform>()
+		.First(r => r.Find("Title").GetComponent<UILabel>().text == title);
+
+	static string Progress(GameHarness game, string title) => GoalRow(game, title).Find("Progress").GetComponent<UILabel>().text;
+
+	// A new player's first tank shows the tutorial; closing it brings in the goal button.
+	static void CloseTutorial(GameHarness game)
+	{
+		game.Tank.tutorialDialogScript.CloseDialog();
+		game.WaitFor(() => game.Tank.goalButton.activeSelf && game.Tank.goalButton.GetComponent<UIButton>().isEnabled, "the goal button");
+		game.Tank.giftContentDialogScript.Hide();
+	}
+
+	[Fact]
+	public void G1_GoalsAdvance()
+	{
+		using var game = Start();
+		CloseTutorial(game);
+		game.WaitFor(() => System.IO.File.Exists(Constants.GOAL_DATA_FILE_PATH), "the goals kept on the device");
+		GameHarness.Click(game.Tank.goalButton.GetComponent<UIButton>());
+		GoalsDialog goals = game.Tank.goalsDialogScript;
+		Assert.True(goals.IsOpen);
+		Assert.Equal(new[] { "First purchase", "Fish lover", "Spender" },
+			goals.goalsGrid.transform.Cast<Transform>().Select(r => r.Find("Title").GetComponent<UILabel>().text));
+		Assert.Equal("0/500", Progress(game, "Spender"));
+		goals.Hide();
+
+		// Breeding spends 50 coins: the spending goal advances, and the goal list shows it.
+		BreedLabDialog lab = OpenLabAndPick(game);
+		GameHarness.Click(lab.breedBtn);
+		game.WaitFor(() => game.Tank.breedCompletedScript.IsOpen, "the breed completed dialog");
+		game.Tank.breedCompletedScript.Hide();
+		GameHarness.Click(game.Tank.goalButton.GetComponent<UIButton>());
+		Assert.Equal("50/500", Progress(game, "Spender"));
+		Assert.Contains("Spender", System.IO.File.ReadAllText(Constants.GOAL_DATA_FILE_PATH));
+	}
+
+	[Fact]
+	public void G2_ClaimAGoal()
+	{
+		var game = new GameHarness();
+		game.Server.Content["goals"].AsArray().First(g => Str(g["id"]) == "3")["count"] = 50;
+		using (game)
+		{
+			game.StartGame();
+			game.WaitFor(() => game.InTank, "the tank");
+			CloseTutorial(game);
+			BreedLabDialog lab = OpenLabAndPick(game);
+			GameHarness.Click(lab.breedBtn);
+			game.WaitFor(() => game.Tank.breedCompletedScript.IsOpen, "the breed completed dialog");
+			game.Tank.breedCompletedScript.Hide();
+
+			GoalCompleteDialog done = game.Tank.goalCompleteDialogScript;
+			game.WaitFor(() => done.IsOpen, "the goal complete dialog");
+			Assert.Equal(string.Format(StringsConstants.rewardNote, "Spender"), done.titleLbl.text);
+			Assert.Equal("2", done.featherLbl.text);
+			GameHarness.Click(done.ClaimBtn);
+			Assert.False(done.IsOpen);
+			Engine.Run(60);
+			Assert.Equal("12", game.Tank.feathersLabel.text);
+
+			game.Tank.callSyncCage();
+			game.WaitFor(() => game.ServerPlayer(game.PlayerId)["claimed_goals"].AsArray().Any(g => Str(g) == "3"), "the claimed goal on the server");
+			Assert.Equal("12", Str(game.ServerPlayer(game.PlayerId)["feather"]));
+		}
+	}
+
+	[Fact]
+	public void G3_LevelUp()
+	{
+		using var game = Start(2);
+		// Past the bound of level 3, the craft unlock level: the level-up dialog, then the craft intro.
+		ActionManager.getInstanse().AddReward(new Dictionary<string, object> { ["experience"] = 200 }, true);
+		LevelUpDialog levelUp = game.Tank.levelUpDialogScript;
+		game.WaitFor(() => levelUp.IsOpen, "the level-up dialog");
+		Assert.Equal("3", levelUp.level.text);
+		Assert.Equal("3", game.Tank.userLevelLabel.text);
+		GameHarness.Click(levelUp.okButton);
+		Assert.True(game.Tank.craftIntroDialog.IsOpen);
+		Assert.True(game.Tank.craftButton.gameObject.activeSelf);
+		game.Tank.craftIntroDialog.Hide();
+
+		// Level 5 asks to rate the game; level 7 opens the rate dialog.
+		ActionManager.getInstanse().AddReward(new Dictionary<string, object> { ["experience"] = 1200 }, true);
+		game.WaitFor(() => levelUp.IsOpen, "the level-up dialog at level 5");
+		GameHarness.Click(levelUp.okButton);
+		Assert.NotNull(game.Alert);
+		Assert.Equal(StringsConstants.RATING_NOTE, game.Alert.descriptionLabel.text);
+		GameHarness.Click(game.Alert.cancelButton);
+		ActionManager.getInstanse().AddReward(new Dictionary<string, object> { ["experience"] = 4500 }, true);
+		game.WaitFor(() => levelUp.IsOpen, "the level-up dialog at level 7");
+		GameHarness.Click(levelUp.okButton);
+		Assert.True(game.Tank.rateDialogScript.IsOpen);
+
+		game.Tank.callSyncCage();
+		game.WaitFor(() => Str(game.ServerPlayer(game.PlayerId)["level"]) == "7", "the level on the server");
+	}
+
+	[Fact]
+	public void E2_ElixirInventoryAndInfo()
+	{
+		using var game = Start(3);
+		// The craft view's inventory button: the player's elixirs with their counts, nothing to choose.
+		game.Tank.elixirInventoryDialog.isInfo = true;
+		game.Tank.ShowElixirInventory();
+		ElixirInventoryDialog inventory = game.Tank.elixirInventoryDialog;
+		Assert.True(inventory.IsOpen);
+		Assert.Equal("MY ELIXIRS", inventory.title.text);
+		Assert.False(inventory.breedBtn.gameObject.activeSelf);
+		ElixirPrefabScript cell = Assert.Single(inventory.gridView.transform.Cast<Transform>()).GetComponent<ElixirPrefabScript>();
+		Assert.Equal("Red Elixir", cell.elixirName.text);
+		Assert.Equal("1", cell.count.text);
+		inventory.Hide();
+
+		// The crafted elixirs by group with their rarity: the golden elixir's group.
+		game.Tank.elixirInfoDialog.Show();
+		ElixirInfoItem group = Assert.Single(game.Tank.elixirInfoDialog.elixirInfoList);
+		Assert.Equal("Rare", group.name.text);
+		Assert.Equal(1, group.elixirsGrid.transform.childCount);
+	}
+}
