@@ -53,6 +53,7 @@ public class ClanDialog : Dialog
 		instance = this;
 		gameScene = Camera.main.GetComponent<GameScene> ();
 		EventDelegate.Add (closeBtn.onClick, Hide);
+		EventDelegate.Add (clanInfo.editButton.onClick, ActivateEditView);
 	}
 
 	public override void Show ()
@@ -179,6 +180,20 @@ public class ClanDialog : Dialog
 	}
 
 	/// <summary>
+	/// The owner's edit button: the form filled in from the player's club.
+	/// </summary>
+	public void ActivateEditView ()
+	{
+		ClanData clanData = DataManager.GetInstanse ().userData.clanData;
+		clanNameInput.value = clanData.name;
+		clanDescriptionInput.value = clanData.description;
+		requiredLevelInput.value = clanData.requiredRating.ToString ();
+		inviteOnlyToggle.value = clanData.clanTypeId == ClanData.CLAN_TYPE_CAN_INVITE;
+		selectedFlag = int.Parse (clanData.getClanIconId ());
+		ActivateCreateView ();
+	}
+
+	/// <summary>
 	/// The flags to choose the new club's symbol from; a choice goes back to the form.
 	/// </summary>
 	public void ShowFlags ()
@@ -198,7 +213,8 @@ public class ClanDialog : Dialog
 	}
 
 	/// <summary>
-	/// Name and description are required; the player becomes the new club's owner.
+	/// Name and description are required; the player becomes the new club's owner. A player in a
+	/// club (its owner, from the edit button) edits it instead; its name stays.
 	/// </summary>
 	public void CreateClan ()
 	{
@@ -210,7 +226,8 @@ public class ClanDialog : Dialog
 		}
 		int requiredLevel;
 		int.TryParse (requiredLevelInput.value, out requiredLevel);
-		string clanType = (inviteOnlyToggle.value ? ClanData.CLAN_TYPE_CAN_INVITE : ClanData.CLAN_TYPE_OPEN).ToString ();
+		int clanType = inviteOnlyToggle.value ? ClanData.CLAN_TYPE_CAN_INVITE : ClanData.CLAN_TYPE_OPEN;
+		ClanData myClan = DataManager.GetInstanse ().userData.clanData;
 		DialogManager.GetInstance ().ShowLoadingScreen ();
 		HttpClientManager.RequestObject requestObject = new HttpClientManager.RequestObject ();
 		requestObject.onSuccess += (jsonObject) => gameScene.RunOnMainThread (() => {
@@ -221,12 +238,22 @@ public class ClanDialog : Dialog
 				return;
 			}
 			DataManager.GetInstanse ().userData.clanData = new ClanData ((IDictionary)json ["clan"]);
+			if (myClan != null) {
+				Util.ShowToastMassage (StringsConstants.EDITED_CLAN, Color.white, Constants.TOAST_TIME);
+				ShowMyRoom ();
+				return;
+			}
 			DataManager.GetInstanse ().userData.clanRole = ClanMemberData.ROLE_OWNER;
 			Util.ShowToastMassage (StringsConstants.CREATED_CLAN, Color.white, Constants.TOAST_TIME);
 			ClanManager.GetInstance ().updateClanAndChatViewAfterJoin ();
 		});
-		HttpClientManager.getInstance ().AddClanData (Util.UrlEncode (name), selectedFlag.ToString (), Util.UrlEncode (description), clanType,
-			requiredLevel.ToString (), requestObject);
+		if (myClan != null) {
+			HttpClientManager.getInstance ().EditClanData (myClan.clanId, ClanData.FLAG + selectedFlag, Util.UrlEncode (description), clanType,
+				requiredLevel.ToString (), requestObject);
+		} else {
+			HttpClientManager.getInstance ().AddClanData (Util.UrlEncode (name), selectedFlag.ToString (), Util.UrlEncode (description), clanType.ToString (),
+				requiredLevel.ToString (), requestObject);
+		}
 	}
 
 	/// <summary>

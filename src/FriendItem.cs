@@ -76,6 +76,22 @@ public class FriendItem : MonoBehaviour
 		HttpClientManager.getInstance ().AddNeighbor (friendData.Id, requestObject);
 	}
 
+	/// <summary>
+	/// Invites the neighbour to the player's club, after a question.
+	/// </summary>
+	public void Invite ()
+	{
+		DialogManager.GetInstance ().ShowAlertDialog (null, string.Format (StringsConstants.SURE_TO_INVITE, friendData.FirstName), StringsConstants.ok,
+			StringsConstants.cancel, false, InviteFriend, DialogManager.GetInstance ().HideAlertDialog);
+	}
+
+	void InviteFriend ()
+	{
+		DialogManager.GetInstance ().HideAlertDialog ();
+		DialogManager.GetInstance ().ShowLoadingScreen ();
+		MessageLogManager.GetInstance ().SendInviteToCLubMessage (friendData.Id);
+	}
+
 	public void Remove ()
 	{
 		DialogManager.GetInstance ().ShowAlertDialog (null, string.Format (StringsConstants.removeFriend, friendData.FirstName), StringsConstants.ok,

@@ -424,4 +424,38 @@ public class BreedTests
 		Assert.Equal("Rare", group.name.text);
 		Assert.Equal(1, group.elixirsGrid.transform.childCount);
 	}
+	[Fact]
+	public void E1_CraftAnElixir()
+	{
+		var game = new GameHarness();
+		JsonObject start = game.Server.Content["config"]["new_player"].AsObject();
+		start["level"] = 3;
+		start["experience"] = game.Server.Content["config"]["client"]["leveling"][2].DeepClone();
+		start["elixirs"] = new JsonArray(new JsonObject { ["id"] = 1, ["count"] = 12 });
+		using (game)
+		{
+			game.StartGame();
+			game.WaitFor(() => game.InTank, "the tank");
+			game.Tank.ShowElixirCraftDialog();
+			ElixirCraftDialog craft = game.Tank.elixirCraftDialog;
+			Engine.Run(5);
+			ElixirCraftItem red = craft.elixirItemList.First(e => e.elixirData.id == 1);
+			// At most 10 of one elixir go in: the eleventh tap is refused with a toast.
+			for (int i = 0; i < 11; i++) red.CountUp(); // its up arrow (the prefab wires the arrow to CountUp)
+			Assert.Equal("2", red.count.text);
+			Assert.Equal("10", craft.curCount.text);
+			Assert.Contains(string.Format(StringsConstants.current_selected_max_elixir, "Red Elixir"), Toasts());
+			Engine.Run(60);
+			craft.InfoLabelAnimOnFinish(); // the info panel's tween, once slid away, calls this (the scene wires it): the craft button shows
+			Assert.True(craft.craftButton.gameObject.activeInHierarchy);
+			GameHarness.Click(craft.craftButton);
+			// The crafted elixir of the only crafted group, the golden one, flies in and the claim dialog shows it.
+			game.WaitFor(() => game.Tank.elixirClaimDialog.IsOpen, "the elixir claim dialog");
+			Assert.Equal("Golden Elixir", game.Tank.elixirClaimDialog.mainTitle.text);
+			Assert.Equal(2, game.Data.userData.elixirDataList.First(e => e.id == 1).count);
+			Assert.Equal(1, game.Data.userData.elixirDataList.First(e => e.id == 3).count);
+			game.WaitFor(() => game.ServerPlayer(game.PlayerId)["elixirs"].AsArray().Any(e => Str(e["id"]) == "3" && Str(e["count"]) == "1"), "the crafted elixir on the server");
+			Assert.Equal("2", Str(game.ServerPlayer(game.PlayerId)["elixirs"].AsArray().First(e => Str(e["id"]) == "1")["count"]));
+		}
+	}
 }

@@ -144,6 +144,23 @@ public class ClanTests
 		Assert.Equal("2", Str(clan["clan_type_id"]));
 		Assert.Equal("3", Str(clan["required_rating"]));
 		Assert.Equal("owner", Role(game, game.PlayerId));
+
+		// The owner's edit button opens the form filled in; the club changes, its name stays.
+		GameHarness.Click(info.editButton);
+		Assert.True(dialog.createPanel.activeSelf);
+		Assert.Equal(("Guppy Gang", "Small fish, big plans", "3", true, "flag-3"),
+			(dialog.clanNameInput.value, dialog.clanDescriptionInput.value, dialog.requiredLevelInput.value, dialog.inviteOnlyToggle.value, dialog.flagSprite.spriteName));
+		dialog.ShowFlags();
+		GameHarness.Click(Rows<FlagItem>(dialog.flagsGridView)[4]);
+		dialog.clanDescriptionInput.value = "Open to all";
+		dialog.requiredLevelInput.value = "2";
+		dialog.inviteOnlyToggle.value = false;
+		dialog.CreateClan();
+		game.WaitFor(() => Toasts().Contains(StringsConstants.EDITED_CLAN) && dialog.clanInfoPanel.activeSelf, "the edited clan's room");
+		Assert.Equal(("Guppy Gang", "Open to all", "Anyone can join", "2", "flag-5"), (info.clanNameLABEL.text, info.clanDescription.text, info.clanTypeLabel.text, info.requiredRating.text, info.clanIcon.spriteName));
+		clan = ServerClan(game, id);
+		Assert.Equal(("Guppy Gang", "flag-5", "Open to all", "1", "2"), (Str(clan["name"]), Str(clan["icon"]), Str(clan["description"]), Str(clan["clan_type_id"]), Str(clan["required_rating"])));
+		Assert.Equal(id, PlayerClan(game, game.PlayerId));
 	}
 
 	[Fact]
@@ -312,10 +329,25 @@ public class ClanTests
 		using var game = InTank();
 		string me = game.PlayerId;
 		// Marina, owner of Reef Keepers, invites the player; Coralie, of Deep Blue, too.
+		lock (game.Server.State) game.Server.State["players"][me]["neighbors"].AsArray().Add("4");
 		InClanOnServer(game, "1", "owner", ("2", "member"));
-		MessageLogManager.GetInstance().SendInviteToCLubMessage("4");
+		// The player invites the neighbour Coralie from the friends list.
+		GameScene tank = game.Tank;
+		tank.InitFriendsDialog();
+		if (tank.renameUserScript.IsOpen)
+		{
+			tank.renameUserScript.input.value = "Pearl";
+			tank.renameUserScript.RenameUser();
+		}
+		game.WaitFor(() => Rows<FriendItem>(tank.friendsDialogScript.friendsTabScript.gridView).Any(r => r.nameLabel.text == "Coralie"), "the neighbour in the friends list");
+		Rows<FriendItem>(tank.friendsDialogScript.friendsTabScript.gridView).First(r => r.nameLabel.text == "Coralie").Invite();
+		Assert.Equal(string.Format(StringsConstants.SURE_TO_INVITE, "Coralie"), game.Alert.descriptionLabel.text);
+		Confirm(game, "the invite question");
 		game.WaitFor(() => Toasts().Contains(StringsConstants.success), "the invitation sent");
-		Assert.Equal(MessageLogManager.TYPE_INVITE_TO_CLAN, Str(game.ServerPlayer("4")["messages"][0]["type"]));
+		JsonNode sent = game.ServerPlayer("4")["messages"][0];
+		Assert.Equal((MessageLogManager.TYPE_INVITE_TO_CLAN, game.Data.userData.firstName, "1"), (Str(sent["type"]), Str(sent["sender_name"]), Str(JsonNode.Parse(Str(sent["extra"]))["clan_id"])));
+		Assert.Contains("4", MessageLogManager.GetInstance().invitedPlayers);
+		tank.friendsDialogScript.Hide();
 
 		lock (game.Server.State)
 		{

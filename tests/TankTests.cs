@@ -428,10 +428,18 @@ public class TankTests
 	[Fact]
 	public void T16_SyncBeforeQuitting()
 	{
-		using var game = InTank();
+		using var game = NewGame();
+		game.Server.Content["config"]["client"]["action_rewards"]["ACTION_FEED"] = new JsonObject { ["goal"] = 12 }; // a refill counts for "First purchase" (id 1)
+		game.StartGame();
+		game.WaitFor(() => game.InTank, "the tank");
+		game.Tank.tutorialDialogScript.CloseDialog();
+		game.WaitFor(() => game.Tank.goalButton.activeSelf && game.Tank.goalButton.GetComponent<UIButton>().isEnabled, "the goal button");
 		FeederItem feeder = (FeederItem)Item(game, "101");
 		feeder.setFullness(0);
 		Touch(OnItem(feeder));
+		GoalCompleteDialog done = game.Tank.goalCompleteDialogScript;
+		game.WaitFor(() => done.IsOpen, "the goal complete dialog");
+		GameHarness.Click(done.ClaimBtn);
 		BirdController fish = game.Data.birdObjects[0];
 		fish.birdData.hunger = 42;
 		fish.birdData.happy = 17;
@@ -446,6 +454,7 @@ public class TankTests
 		Assert.Equal(17, Num(f["happiness"]));
 		Assert.Equal("adult", Str(f["stage"]));
 		Assert.Equal(feeder.itemData.maxFullness, Num(ServerItem(game, feeder.itemData.userItemId)["fullness"]));
+		Assert.Contains(me["claimed_goals"].AsArray(), g => Str(g) == "1");
 	}
 
 	[Fact]
