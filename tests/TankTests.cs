@@ -14,20 +14,9 @@ public class TankTests
 	static string Str(JsonNode n) => n?.ToString() ?? "";
 	static double Num(JsonNode n) => double.Parse(Str(n), System.Globalization.CultureInfo.InvariantCulture);
 
-	// A harness with nothing of an earlier test's game left: the counters of what the player earned since the last sync are
-	// kept by ActionManager, which GlobalScene.ClearManagers (the harness's start) leaves as it is.
-	static GameHarness NewGame()
-	{
-		var game = new GameHarness();
-		ActionManager a = ActionManager.getInstanse();
-		a.sendingMoney = a.sendingFeather = a.rouletteSpin = a.instantGrowFeather = a.breedSpeedUpFeather = a.eggHatchFeather = 0;
-		a.sendingExp = 0;
-		return game;
-	}
-
 	static GameHarness InTank()
 	{
-		var game = NewGame();
+		var game = new GameHarness();
 		game.StartGame();
 		game.WaitFor(() => game.InTank, "the tank");
 		return game;
@@ -199,7 +188,7 @@ public class TankTests
 	// Starts the game once, changes the player's record on the server, then starts again into the tank the server now tells of.
 	static GameHarness InTankAfter(Action<JsonObject> change)
 	{
-		var game = NewGame();
+		var game = new GameHarness();
 		game.StartGame();
 		game.WaitFor(() => game.InTank, "the tank");
 		lock (game.Server.State) change(game.Server.State["players"][game.PlayerId].AsObject());
@@ -303,7 +292,7 @@ public class TankTests
 	[Fact]
 	public void T12_OpenTheChest()
 	{
-		using var game = NewGame();
+		using var game = new GameHarness();
 		game.Server.Content["config"]["new_player"]["level"] = 2;
 		foreach (JsonNode e in game.Server.Content["elixirs"].AsArray()) if (Num(e["is_craft"]) == 1) e["chest_probability"] = 100;
 		game.StartGame();
@@ -334,7 +323,7 @@ public class TankTests
 	[Fact]
 	public void T13_ProducerBox()
 	{
-		using var game = NewGame();
+		using var game = new GameHarness();
 		game.Server.Content["config"]["new_player"]["items"].AsArray().Add("105");
 		game.StartGame();
 		game.WaitFor(() => game.InTank, "the tank");
@@ -428,7 +417,7 @@ public class TankTests
 	[Fact]
 	public void T16_SyncBeforeQuitting()
 	{
-		using var game = NewGame();
+		using var game = new GameHarness();
 		game.Server.Content["config"]["client"]["action_rewards"]["ACTION_FEED"] = new JsonObject { ["goal"] = 12 }; // a refill counts for "First purchase" (id 1)
 		game.StartGame();
 		game.WaitFor(() => game.InTank, "the tank");
@@ -490,7 +479,7 @@ public class TankTests
 	[Fact]
 	public void T14_FishHouses()
 	{
-		using var game = NewGame();
+		using var game = new GameHarness();
 		game.Server.Content["config"]["new_player"]["items"].AsArray().Add("104");
 		game.StartGame();
 		game.WaitFor(() => game.InTank, "the tank");
@@ -523,7 +512,7 @@ public class TankTests
 	[Fact]
 	public void T19_BackClosesTheTopDialog()
 	{
-		using var game = NewGame();
+		using var game = new GameHarness();
 		game.StartGame();
 		TankSceneWithDialogContainer();
 		game.WaitFor(() => game.InTank, "the tank");
