@@ -9,7 +9,7 @@ using util;
 /// <summary>
 /// The mystery gifts in one of the player's gift boxes, the oldest shown. A gift opens for free once
 /// its time is up, or earlier for seastars. A fish or item goes to the inventory, then may be kept
-/// or sold (GiftClaimDialog); coins, seastars and elixirs are simply received.
+/// or sold (GiftClaimDialog); a gift of coins, seastars or an elixir is sold for them (sell_gift).
 /// </summary>
 public class GiftDialog : Dialog
 {
@@ -89,6 +89,10 @@ public class GiftDialog : Dialog
 		DialogManager.GetInstance ().ShowLoadingScreen ();
 		HttpClientManager.RequestObject requestObject = new HttpClientManager.RequestObject ();
 		requestObject.onSuccess += (jsonObject) => gameScene.RunOnMainThread (() => GiftOpened (gift, (IDictionary)jsonObject));
+		if (gift.Type.Equals ("coin") || gift.Type.Equals ("feather") || gift.Type.Equals ("elixir")) {
+			HttpClientManager.getInstance ().SellGift (gift.Id.ToString (), instantClaimFeather > 0 ? 1 : 0, requestObject);
+			return;
+		}
 		HttpClientManager.getInstance ().OpenEasterGift (gift.Id.ToString (), gift.Good_id.ToString (), gift.Type, string.Empty, false, Global.sizeString,
 			Global.animQualityString, instantClaimFeather, 1, requestObject);
 	}

@@ -203,11 +203,10 @@ public class FriendsTests
 
 	static item.ItemController GiftBox(GameHarness game) => game.Tank.GetGiftBoxItem();
 
-	/// <summary>A tap on the gift box in the tank shown.</summary>
+	/// <summary>A tap on the gift box in the tank shown, where no other item covers it.</summary>
 	static void TapGiftBox(GameHarness game)
 	{
-		GameObject box = GiftBox(game).gameObject;
-		Engine.Tap(Camera.main.WorldToScreenPoint(box.transform.position));
+		Engine.Tap(TankTests.OnItem(GiftBox(game)));
 		Engine.Run(3);
 	}
 
@@ -318,12 +317,12 @@ public class FriendsTests
 	public void F5_ClaimingEarlyCostsSeastarsAndAGiftCanBeSold()
 	{
 		using var game = InTank();
-		GiftsFromMarina(game, ("bird", "2", 28), ("bird", "3", 0)); // 32 minutes of the hour's wait left (6 seastars), the whole hour (12)
+		GiftsFromMarina(game, ("bird", "2", 28), ("coin", "40", 47), ("bird", "3", 0)); // 32 minutes of the hour's wait left (6 seastars), 13 (2), the whole hour (12)
 		long feathers = game.Data.userData.feather, coins = game.Data.userData.coin;
 		Assert.Equal(10, feathers);
 		TapGiftBox(game);
 		GiftDialog box = game.Tank.giftDialogScript;
-		Assert.Equal("2", box.giftsCountLabel.text);
+		Assert.Equal("3", box.giftsCountLabel.text);
 		Assert.Equal("6", box.openPriceLabel.text);
 		GameHarness.Click(box.openBtn);
 		Assert.Equal(string.Format(StringsConstants.instantClaimGift, 6), game.Alert.descriptionLabel.text);
@@ -340,6 +339,17 @@ public class FriendsTests
 		Assert.Empty(game.ServerPlayer(game.PlayerId)["inventory_parrots"].AsArray());
 		Assert.Empty(InventoryManager.GetInstance().GetInventoryCreatureList());
 
+		// The coins are claimed early: the gift is sold for them (sell_gift) and costs its seastars.
+		TapGiftBox(game);
+		Assert.Equal("2", box.openPriceLabel.text);
+		GameHarness.Click(box.openBtn);
+		GameHarness.Click(game.Alert.okButton);
+		game.WaitFor(() => game.Tank.claimedGiftDialogScript.IsOpen, "the coins claimed");
+		Assert.Equal(feathers - 8, game.Data.userData.feather);
+		Assert.Equal(coins + price + 40, game.Data.userData.coin);
+		Assert.Equal(feathers - 8, long.Parse(Str(game.ServerPlayer(game.PlayerId)["feather"])));
+		game.Tank.claimedGiftDialogScript.Hide();
+
 		// The other gift costs more seastars than are left: the seastar shop opens and the gift stays.
 		TapGiftBox(game);
 		Assert.Equal("1", box.giftsCountLabel.text);
@@ -349,6 +359,6 @@ public class FriendsTests
 		Assert.True(game.Tank.buyFeathersDialog.IsOpen);
 		Assert.False(keepOrSell.IsOpen);
 		Assert.Single(ServerGifts(game));
-		Assert.Equal(feathers - 6, long.Parse(Str(game.ServerPlayer(game.PlayerId)["feather"])));
+		Assert.Equal(feathers - 8, long.Parse(Str(game.ServerPlayer(game.PlayerId)["feather"])));
 	}
 }

@@ -206,7 +206,7 @@ public class TankTests
 		game.ServerPlayer(game.PlayerId)["cages"].AsArray().SelectMany(c => c["items"].AsArray()).First(i => Str(i["user_item_id"]) == userItemId).AsObject();
 
 	// A screen point on the item that no other item covers (items stand at random on the floor, and may overlap).
-	static Vector2 OnItem(ItemController item)
+	internal static Vector2 OnItem(ItemController item)
 	{
 		static (Vector2 min, Vector2 max) Box(GameObject o)
 		{

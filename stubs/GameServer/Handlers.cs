@@ -467,15 +467,18 @@ namespace GameServer
 			return g;
 		}
 
-		/// <summary>Coins, feathers or an elixir are given as they are; a fish or item is sold for its price.</summary>
+		/// <summary>Coins, feathers or an elixir are given as they are; a fish or item is sold for its price. claim_early=1 pays a feather for each 5 minutes left.</summary>
 		JsonObject SellGift(Req r)
 		{
-			JsonObject g = TakeGift(r);
+			JsonObject g = r.Me["gifts"].AsArray().FirstOrDefault(x => Str(x["id"]) == r["gift_id"])?.AsObject();
 			if (g == null) return Error("no such gift");
+			long early = r["claim_early"] == "1" ? Math.Max(0, Num(g["sent_at"]) + Num(Config["gift_lifetime_seconds"]) * 1000 - Now()) / 1000 / 300 : 0;
+			if (Num(r.Me["feather"]) < early) return Error("not enough feathers");
+			TakeGift(r);
 			string type = Str(g["type"]), good = Str(g["good_id"]);
 			long coins = type == "coin" ? Num(good) : type == "feather" || type == "elixir" ? 0 : Num((IsFish(type) ? Species(good) : ItemDef(good))?["sell_price_coins"]);
 			if (type == "elixir") AddElixir(r.Me, Num(good), 1);
-			return Ok(("sell_price_coins", coins), ("events", Give(r.Me, coins, type == "feather" ? Num(good) : 0)));
+			return Ok(("sell_price_coins", coins), ("events", Give(r.Me, coins, (type == "feather" ? Num(good) : 0) - early)));
 		}
 
 		/// <summary>The gift's good is given: a fish or item into the tank shown (or the inventory), a theme, or as SellGift.</summary>
