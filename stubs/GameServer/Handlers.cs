@@ -434,14 +434,16 @@ namespace GameServer
 		/// <summary>GiftData keys; expire_time: seconds left before the gift opens for free (gift_lifetime_seconds after it was put; earlier costs seastars).</summary>
 		JsonArray GiftsOut(JsonObject pl)
 		{
-			long life = Num(Config["gift_lifetime_seconds"]) * 1000, now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 			return new JsonArray(pl["gifts"].AsArray().Select(g =>
 			{
 				JsonObject o = g.DeepClone().AsObject();
-				o["expire_time"] = Math.Max(0, Num(g["sent_at"]) + life - now) / 1000;
+				o["expire_time"] = SecondsLeft(g);
 				return (JsonNode)o;
 			}).ToArray());
 		}
+
+		long SecondsLeft(JsonNode gift) =>
+			Math.Max(0, Num(gift["sent_at"]) + Num(Config["gift_lifetime_seconds"]) * 1000 - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()) / 1000;
 
 		static bool IsFish(string goodType) => goodType == "bird" || goodType == "creature";
 
@@ -460,21 +462,16 @@ namespace GameServer
 			return Ok();
 		}
 
-		JsonObject TakeGift(Req r)
-		{
-			JsonObject g = r.Me["gifts"].AsArray().FirstOrDefault(x => Str(x["id"]) == r["gift_id"])?.AsObject();
-			r.Me["gifts"].AsArray().Remove(g);
-			return g;
-		}
+		JsonObject Gift(Req r) => r.Me["gifts"].AsArray().FirstOrDefault(x => Str(x["id"]) == r["gift_id"])?.AsObject();
 
 		/// <summary>Coins, feathers or an elixir are given as they are; a fish or item is sold for its price. claim_early=1 pays a feather for each 5 minutes left.</summary>
 		JsonObject SellGift(Req r)
 		{
-			JsonObject g = r.Me["gifts"].AsArray().FirstOrDefault(x => Str(x["id"]) == r["gift_id"])?.AsObject();
+			JsonObject g = Gift(r);
 			if (g == null) return Error("no such gift");
-			long early = r["claim_early"] == "1" ? Math.Max(0, Num(g["sent_at"]) + Num(Config["gift_lifetime_seconds"]) * 1000 - Now()) / 1000 / 300 : 0;
+			long early = r["claim_early"] == "1" ? SecondsLeft(g) / 300 : 0;
 			if (Num(r.Me["feather"]) < early) return Error("not enough feathers");
-			TakeGift(r);
+			r.Me["gifts"].AsArray().Remove(g);
 			string type = Str(g["type"]), good = Str(g["good_id"]);
 			long coins = type == "coin" ? Num(good) : type == "feather" || type == "elixir" ? 0 : Num((IsFish(type) ? Species(good) : ItemDef(good))?["sell_price_coins"]);
 			if (type == "elixir") AddElixir(r.Me, Num(good), 1);
@@ -484,12 +481,12 @@ namespace GameServer
 		/// <summary>The gift's good is given: a fish or item into the tank shown (or the inventory), a theme, or as SellGift.</summary>
 		JsonObject OpenGift(Req r)
 		{
-			JsonObject g = r.Me["gifts"].AsArray().FirstOrDefault(x => Str(x["id"]) == r["gift_id"])?.AsObject();
+			JsonObject g = Gift(r);
 			if (g == null) return Error("no such gift");
 			string type = Str(g["type"]), good = Str(g["good_id"]);
 			JsonObject def = ItemDef(good), res = new JsonObject { ["url"] = ResUrl };
 			if (!IsFish(type) && (type != "item" || def == null)) return SellGift(r);
-			TakeGift(r);
+			r.Me["gifts"].AsArray().Remove(g);
 			JsonObject paid = Give(r.Me, 0, -Math.Min(Num(r.Me["feather"]), r.Num("instant_claim_feather")));
 			if (IsFish(type))
 			{
