@@ -16,6 +16,8 @@ namespace GameServer
 	public partial class Server
 	{
 		HttpListener listener;
+		int serving; // requests taken and not yet answered
+		long lastAnswered; // Environment.TickCount64 when the last was answered
 		readonly string saveFile;
 		readonly Random random = new Random();
 		long lastStamp;
@@ -64,12 +66,16 @@ namespace GameServer
 			listener.Prefixes.Add(BaseAddress);
 			listener.Start();
 			HttpListener l = listener;
-			new Thread(() => { while (l.IsListening) { try { HttpListenerContext c = l.GetContext(); ThreadPool.QueueUserWorkItem(_ => Serve(c)); } catch (Exception) { } } }) { IsBackground = true }.Start();
+			new Thread(() => { while (l.IsListening) { try { HttpListenerContext c = l.GetContext(); Interlocked.Increment(ref serving); ThreadPool.QueueUserWorkItem(_ => Serve(c)); } catch (Exception) { } } }) { IsBackground = true }.Start();
 			return BaseAddress;
 		}
 
+		/// <summary>Stops once the requests taken are answered and none has come for a moment (5 s at most): a game's last
+		/// requests, sent just before, are answered rather than refused.</summary>
 		public void Stop()
 		{
+			for (long end = Environment.TickCount64 + 5000; Environment.TickCount64 < end && (serving > 0 || Environment.TickCount64 - lastAnswered < 300);)
+				Thread.Sleep(20);
 			listener?.Close();
 			listener = null;
 		}
@@ -110,6 +116,8 @@ namespace GameServer
 				ctx.Response.Close();
 			}
 			catch (Exception e) when (e is ObjectDisposedException || e is HttpListenerException) { } // stopped or hung up meanwhile: nobody to answer
+			lastAnswered = Environment.TickCount64;
+			Interlocked.Decrement(ref serving);
 		}
 
 		/// <summary>The ad rotator's answer (AdManager): its cross-promotion ads, their pictures served here.</summary>
