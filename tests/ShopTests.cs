@@ -178,6 +178,19 @@ public class ShopTests
 		JsonObject me = game.ServerPlayer(game.PlayerId);
 		Assert.Equal(coins - 100, Num(me["coin"]));
 		Assert.Contains(me["cages"][0]["parrots"].AsArray(), f => Str(f["name"]) == "Dory" && Str(f["gender"]) == BirdData.female.ToString());
+
+		// A frame-drawn Guppy (a walking species) walks along the floor after the next start.
+		GameHarness.Click(Card(OpenShop(game, s => s.birdButton), "Guppy").buyBtn);
+		Engine.Step();
+		GameHarness.Click(dialog.buyBtn);
+		game.WaitFor(() => game.Data.birdObjects.Count == fish + 2, "the Guppy in the tank");
+		game.StartGame();
+		game.WaitFor(() => game.InTank, "the tank at the next start");
+		Transform guppy = game.Data.birdObjects.Single(b => b.birdData.specie == "3").birdTransform;
+		float x = guppy.position.x;
+		Engine.Run(30);
+		Assert.NotEqual(x, guppy.position.x);
+		Assert.Equal(game.Tank.bottomItemsY + guppy.GetComponent<Renderer>().bounds.size.y / 2, guppy.position.y, 3);
 	}
 
 	[Fact]

@@ -1,29 +1,103 @@
+using DG.Tweening;
 using UnityEngine;
 using util;
 
 namespace creature
 {
 	/// <summary>
-	/// A fish of a walking specie: it moves like any fish, but along the floor line only.
+	/// A fish of a walking specie, drawn by frames (AnimatedBird): it walks to and fro along the floor line and runs
+	/// 1 to 2 units away from a touch. What FishAI does through a SpineBird (hunger, food, houses, petting) is not
+	/// a walking fish's: its hunger and happiness stay as they are.
 	/// </summary>
-	public class WalkingFishAI : BirdAI
+	public class WalkingFishAI : FishAI
 	{
+		private AnimatedBird bird;
+
+		public override void InitAI ()
+		{
+			if (isStart)
+				return;
+
+			base.InitAI ();
+			gameScene = Camera.main.GetComponent<GameScene> ();
+			bird = GetComponent<AnimatedBird> ();
+			halfSizeY = GetComponent<Renderer> ().bounds.size.y / 2;
+			ai = new WalkAI ();
+			ai.InitFish (this);
+			ai.Start ();
+			if (!bird.birdData.fromEgg)
+				transform.position = new Vector2 (Random.Range (-5, 5), GetYForHatch ());
+		}
+
+		public override void Update ()
+		{
+		}
+
+		public override void MakePanic (Vector2 fromPos)
+		{
+			float away = Util.GetWorldPositionOnPlane (fromPos, 0f).x < transform.position.x ? 1f : -1f;
+			SetPositionSwim (new Vector2 (transform.position.x + away * Random.Range (1f, 2f), 0), "PanicCompleteListenerFree", true);
+		}
+
 		public override void SetPositionSwim (Vector2 newPosition, string actionCompleted, bool sweemFast)
 		{
-			base.SetPositionSwim (new Vector2 (newPosition.x, GetYForHatch ()), actionCompleted, sweemFast);
+			bird.Flip (newPosition.x < transform.position.x);
+			bird.gotoAndPlay (BaseAnimation.ANIM_NAME_SWIM);
+			DOTween.Kill (transform);
+			float time = Mathf.Abs (newPosition.x - transform.position.x) / bird.swimSpeed / (sweemFast ? 4 : 1);
+			transform.DOMove (new Vector3 (newPosition.x, GetYForHatch (), transform.position.z), time, false).SetEase (Ease.Linear).OnComplete (delegate {
+				gameObject.SendMessage (actionCompleted);
+			});
+		}
+
+		protected override void PositionCompleteListenerFree ()
+		{
+			canDoAction = true;
+			ai.DoAction (AI.Action.ACTION_SWIM);
+		}
+
+		protected override void PanicCompleteListenerFree ()
+		{
+			PositionCompleteListenerFree ();
+		}
+
+		protected override void SearchForFood ()
+		{
+		}
+
+		public override void SwimToFood (FoodItem toHunted)
+		{
+		}
+
+		public override float GetYForHatch ()
+		{
+			return gameScene.bottomItemsY + halfSizeY;
+		}
+
+		protected override float refreshTimeScale (float newX, float newY, float time)
+		{
+			return 1f;
 		}
 
 		/// <summary>
-		/// Runs 1 to 2 units away from the touch along the floor.
+		/// Walks 3 to 6 units back toward the middle; a touch makes it run.
 		/// </summary>
-		public override void MakePanic (Vector2 fromPos)
+		private class WalkAI : AI
 		{
-			if (inFishHouse)
-				return;
+			public override Action GetRandomAction ()
+			{
+				return Action.ACTION_SWIM;
+			}
 
-			float away = Util.GetWorldPositionOnPlane (fromPos, 0f).x < transform.position.x ? 1f : -1f;
-			bubbleParticles.Play ();
-			PanicSwim (new Vector2 (transform.position.x + away * Random.Range (1f, 2f), GetYForHatch ()), 1f, "PanicCompleteListenerFree");
+			public override void DoAction (Action newAction)
+			{
+				currentAction = newAction;
+				float x = fishAI.transform.position.x;
+				if (newAction == Action.ACTION_FINGER)
+					fishAI.MakePanic (Input.mousePosition);
+				else
+					fishAI.SetPositionSwim (new Vector2 (x > 0 ? Random.Range (x - 6, x - 3) : Random.Range (x + 3, x + 6), 0), "PositionCompleteListenerFree", false);
+			}
 		}
 	}
 }
