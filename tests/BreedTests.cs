@@ -183,6 +183,10 @@ public class BreedTests
 		data.BirdData egg = game.Data.birdObjects[2].birdData;
 		Assert.Equal(data.BirdData.egg, egg.age);
 		Assert.Equal("0", egg.specie);
+		// The elixir's egg (egg type 3): the parents' colours mixed, the first the red elixir's, glowing.
+		Assert.Equal(3, egg.eggType);
+		Assert.Equal(new object[] { "FF0000FF", "FFFFFFFF" }, egg.colours.Cast<object>());
+		Assert.Equal(new[] { 1, 0 }, egg.coloursPlpl);
 		Assert.All(game.Data.birdObjects.Take(2), b => Assert.False(b.birdData.canBreed));
 		Assert.Equal(0, game.Data.userData.elixirDataList.First(e => e.id == 1).count);
 		Engine.Run(60);

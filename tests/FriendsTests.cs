@@ -169,11 +169,12 @@ public class FriendsTests
 			second["user_cage_id"] = "910000";
 			second["cage_order"] = "1";
 			foreach (JsonNode item in second["items"].AsArray()) item["user_item_id"] = "91" + Str(item["user_item_id"]);
-			JsonObject fish = second["parrots"][0].AsObject();
+			JsonObject fish = game.Server.State["players"]["3"]["cages"][0]["parrots"][0].DeepClone().AsObject(); // Finn's frame-drawn Zip
 			fish["user_parrot_id"] = "910001";
 			fish["name"] = "Solo";
-			second["parrots"] = new JsonArray(fish.DeepClone());
+			second["parrots"] = new JsonArray(fish);
 			cages.Add(second);
+			cages[0]["items"].AsArray().First(i => Str(i["item_id"]) == "101")["fullness"] = 20; // her feeder
 		}
 		VisitMarina(game);
 		Assert.False(tank.friendsDialogScript.IsOpen);
@@ -182,6 +183,12 @@ public class FriendsTests
 		Assert.Equal("Marina", tank.friendName.text);
 		Assert.Equal("homeBtn", tank.shopBtn.normalSprite);
 		Assert.False(tank.breedLabBtn.activeSelf || tank.birdButton.gameObject.activeSelf || tank.craftButton.gameObject.activeSelf || tank.clanDialogBtn.activeSelf);
+
+		// A visitor's refill is saved to her tank (sent with the sync on leaving it).
+		var feeder = (item.FeederItem)game.Data.itemObjects.Select(o => o.GetComponent<item.ItemController>()).First(i => i.itemData.itemId == "101");
+		Assert.Equal(20, feeder.itemData.currentFullness);
+		Engine.Tap(TankTests.OnItem(feeder));
+		Assert.Equal(feeder.itemData.maxFullness, feeder.itemData.currentFullness);
 
 		tank.InitCageCells(); // the tanks button's handler
 		CagesDialog panel = tank.cagesSwitchDialogScript;
@@ -192,6 +199,11 @@ public class FriendsTests
 		game.WaitFor(() => game.Data.userData.cageData.userCageId == "910000" && Shows(game, "2"), "Marina's second tank");
 		Assert.Equal(new[] { "Solo" }, Fish(game));
 		Assert.Equal("Marina", tank.friendName.text);
+		Transform solo = game.Data.birdObjects[0].birdTransform;
+		float x = solo.position.x;
+		Engine.Run(30);
+		Assert.NotEqual(x, solo.position.x); // it walks
+		game.WaitFor(() => Str(game.ServerPlayer("2")["cages"][0]["items"].AsArray().First(i => Str(i["item_id"]) == "101")["fullness"]) == feeder.itemData.maxFullness.ToString(), "her feeder full on the server");
 
 		GameHarness.Click(tank.shopBtn); // Home
 		game.WaitFor(() => Shows(game, game.PlayerId), "the player's own tank");
@@ -279,7 +291,14 @@ public class FriendsTests
 	public void F5_OpenTheGiftsInTheGiftBox()
 	{
 		using var game = InTank();
-		GiftsFromMarina(game, ("coin", "50", 60), ("bird", "2", 60));
+		string angel;
+		lock (game.Server.State)
+		{
+			JsonNode hers = game.Server.State["players"]["2"]["cages"][0]["parrots"].AsArray().First(f => Str(f["name"]) == "Angel");
+			hers["properties"]["colours"] = new JsonArray("102030FF", "405060FF", "708090FF");
+			angel = Str(hers["user_parrot_id"]);
+		}
+		GiftsFromMarina(game, ("coin", "50", 60), ("bird", "2&referenced_item_id=" + angel, 60)); // she sends her Angel
 		long coins = game.Data.userData.coin;
 		TapGiftBox(game);
 		GiftDialog box = game.Tank.giftDialogScript;
@@ -303,11 +322,12 @@ public class FriendsTests
 		GiftClaimDialog keepOrSell = game.Tank.giftClaimDialog;
 		game.WaitFor(() => keepOrSell.IsOpen, "the fish out of the gift");
 		JsonNode fish = game.ServerPlayer(game.PlayerId)["inventory_parrots"].AsArray().Single();
-		Assert.Equal(Str(fish["name"]), keepOrSell.titleLabel.text);
+		Assert.Equal("Angel", keepOrSell.titleLabel.text);
+		Assert.Equal(new object[] { "102030FF", "405060FF", "708090FF" }, InventoryManager.GetInstance().GetInventoryCreatureList().Single().colours.Cast<object>());
 		Assert.Equal(Str(fish["sell_price_coins"]), keepOrSell.sellPriceLabel.text);
 		GameHarness.Click(keepOrSell.buyBtn); // keep it
 		game.WaitFor(() => claimed.IsOpen, "what the gift held");
-		Assert.Equal(string.Format(StringsConstants.claimGift, Str(fish["name"])), claimed.description.text);
+		Assert.Equal(string.Format(StringsConstants.claimGift, "Angelfish"), claimed.description.text); // the species, as the dialog names it
 		Assert.True(claimed.inventoryDescription.gameObject.activeSelf);
 		Assert.Contains(InventoryManager.GetInstance().GetInventoryCreatureList(), b => b.userBirdId == Str(fish["user_parrot_id"]));
 		Assert.Empty(ServerGifts(game));

@@ -124,7 +124,8 @@ namespace GameServer
 			{
 				["url"] = ResUrl,
 				["birds"] = new JsonArray(fish.Select(f => Str(f["specie"])).Distinct().Select(s => (JsonNode)BirdRes(s)).ToArray()),
-				["birds_xmls"] = new JsonArray(fish.Select(f => "birds_xmls/" + Str(f["parrot_id"]) + ".xml").Distinct().Select(s => (JsonNode)s).ToArray()),
+				// Every species' layout: the client fetches them at start only (LoadingScene), not on a tank switch or a visit.
+				["birds_xmls"] = new JsonArray(Content["species"].AsArray().Select(s => (JsonNode)("birds_xmls/" + Str(s["parrot_id"]) + ".xml")).ToArray()),
 				["items_xmls"] = "items/items_data.xml",
 				["items"] = new JsonArray(items.Select(i => Str(i["pack_id"])).Distinct().Select(p => (JsonNode)ItemRes(p)).ToArray())
 			};
@@ -326,7 +327,7 @@ namespace GameServer
 			return Ok();
 		}
 
-		/// <summary>The client's deltas (money, experience, feathers), feeders' fullness, fish state, opened gifts and claimed goals.</summary>
+		/// <summary>The client's deltas (money, experience, feathers), feeders' fullness (the sender's or the visited tank's), fish state, opened gifts and claimed goals.</summary>
 		JsonObject SyncCage(Req r)
 		{
 			JsonObject me = r.Me;
@@ -337,9 +338,11 @@ namespace GameServer
 			int level = 1;
 			while (level < levels.Count - 1 && Num(me["experience"]) >= Num(levels[level])) level++;
 			me["level"] = level;
+			// A visitor refills the feeders of the tank named (sync_user_cage_id, cage_owner_id): they are its owner's.
+			ShownCage(r, out JsonObject owner);
 			foreach (JsonNode i in ParseList(r["items"]))
 			{
-				JsonObject it = Find(me, "items", Str(i["user_item_id"])).obj;
+				JsonObject it = Find(me, "items", Str(i["user_item_id"])).obj ?? Find(owner, "items", Str(i["user_item_id"])).obj;
 				if (it != null) it["fullness"] = Num(i["value"]);
 			}
 			foreach (JsonNode p in ParseList(r["parrots"]))
@@ -360,15 +363,29 @@ namespace GameServer
 
 		static List<JsonNode> ParseList(string json) => json == "" ? new List<JsonNode>() : JsonNode.Parse(json).AsArray().ToList();
 
-		/// <summary>An egg of the parents' species in the tank shown, each colour taken from one parent; the elixir used is spent,
+		/// <summary>An egg of the parents' species in the tank shown, its colours and egg type by the roulette's breed_type
+		/// (BreedManager.BREED_TYPE_*, as EggTypesDialog tells them): 1 one parent's colours (egg 1); 2, 3 each colour from
+		/// one parent (egg 2); 4 each colour mixed from both (egg 3); 6 colours unrelated to the parents (egg 4); 5, an elixir's:
+		/// mixed, the first colour the elixir's hue, glowing (the "1" after the colour code). The elixir used is spent,
 		/// the tank gains breed_exp (and cage_level). The coins are the client's (BreedLabDialog, sent by sync_cage).</summary>
 		JsonObject Breed(Req r)
 		{
 			JsonObject mother = Find(r.Me, "parrots", r["mother_id"]).obj, father = Find(r.Me, "parrots", r["father_id"]).obj;
 			if (mother == null || father == null) return Error("parents not found");
 			JsonArray mc = mother["properties"]["colours"].AsArray(), fc = father["properties"]["colours"].AsArray();
-			JsonArray colours = new JsonArray(mc.Select((c, i) => (JsonNode)Str(i < fc.Count && random.Next(2) == 1 ? fc[i] : c)).ToArray());
+			long type = r.Num("breed_type");
+			JsonNode elixir = Content["elixirs"].AsArray().FirstOrDefault(e => Num(e["id"]) == r.Num("elixir_id"));
+			bool fatherOnly = random.Next(2) == 1;
+			string Colour(string m, string f, int i)
+			{
+				if (type == 1) return fatherOnly ? f : m;
+				if (type == 2 || type == 3) return random.Next(2) == 1 ? f : m;
+				if (type == 6) return random.Next(0x1000000).ToString("X6") + "FF";
+				return type == 5 && i == 0 && elixir != null ? Hue(Num(elixir["hue"])) + "1" : Mix(m, f);
+			}
+			JsonArray colours = new JsonArray(mc.Select((c, i) => (JsonNode)Colour(Str(c), i < fc.Count ? Str(fc[i]) : Str(c), i)).ToArray());
 			JsonObject egg = NewFish(Species(Str(mother["parrot_id"])), r["name"], (int)r.Num("gender"), "egg", colours), cage = CurCage(r);
+			egg["properties"]["egg_type"] = type == 1 ? 1 : type <= 3 ? 2 : type == 6 ? 4 : 3;
 			cage["parrots"].AsArray().Add(egg);
 			cage["exp"] = Num(cage["exp"]) + r.Num("breed_exp");
 			if (r["cage_level"] != "") cage["level"] = r.Num("cage_level");
@@ -380,10 +397,21 @@ namespace GameServer
 				["mother_properties"] = mother["properties"].DeepClone(), ["father_properties"] = father["properties"].DeepClone(), ["properties"] = egg["properties"].DeepClone(),
 				["specie"] = Str(egg["specie"]), ["father_name"] = Str(father["name"]), ["mother_name"] = Str(mother["name"])
 			};
-			JsonNode elixir = Content["elixirs"].AsArray().FirstOrDefault(e => Num(e["id"]) == r.Num("elixir_id"));
 			if (elixir != null) entry["elixir_data"] = elixir.DeepClone();
 			r.Me["breed_log"].AsArray().Add(entry);
 			return Ok(("parrot", egg.DeepClone()), ("resources", new JsonObject { ["url"] = ResUrl, ["bird"] = BirdRes(Str(egg["specie"])) }));
+		}
+
+		/// <summary>The colour code (RRGGBBAA) halfway between two (their glow mark left off).</summary>
+		static string Mix(string a, string b) =>
+			string.Concat(Enumerable.Range(0, 4).Select(k => ((Convert.ToInt32(a.Substring(k * 2, 2), 16) + Convert.ToInt32(b.Substring(k * 2, 2), 16)) / 2).ToString("X2")));
+
+		/// <summary>A hue (degrees) at full saturation and brightness, as a colour code (Util.GetElixirColor's colour).</summary>
+		static string Hue(long degrees)
+		{
+			double h = (degrees % 360 + 360) % 360 / 60.0, x = 1 - Math.Abs(h % 2 - 1);
+			double[] rgb = h < 1 ? new[] { 1, x, 0 } : h < 2 ? new[] { x, 1, 0 } : h < 3 ? new[] { 0, 1, x } : h < 4 ? new[] { 0, x, 1 } : h < 5 ? new[] { x, 0, 1 } : new[] { 1, 0, x };
+			return string.Concat(rgb.Select(c => ((int)Math.Round(c * 255)).ToString("X2"))) + "FF";
 		}
 
 		/// <summary>elixir_id "[1,2]" and count "[1,3]" are added; used_elixirs {"id": count} are taken away.</summary>
@@ -447,24 +475,28 @@ namespace GameServer
 
 		static bool IsFish(string goodType) => goodType == "bird" || goodType == "creature";
 
-		/// <summary>The good (type item|bird|coin|feather|elixir; a fish or item named by referenced_item_id leaves the sender) goes into the receiver's gift box.</summary>
+		/// <summary>The good (type item|bird|coin|feather|elixir; a fish or item named by referenced_item_id leaves the sender, the fish
+		/// kept as it is) goes into the receiver's gift box.</summary>
 		JsonObject AddGift(Req r)
 		{
 			JsonObject to = Player(r["receiver_id"]);
 			if (to == null) return Error("no such player");
 			var (list, obj) = Find(r.Me, IsFish(r["good_type"]) ? "parrots" : "items", r["referenced_item_id"]);
 			list?.Remove(obj);
-			to["gifts"].AsArray().Add(new JsonObject
+			JsonObject gift = new JsonObject
 			{
 				["id"] = long.Parse(NextId()), ["user_item_id"] = Num(GiftBox(to, true)["user_item_id"]), ["type"] = r["good_type"], ["good_id"] = r.Num("good_id"),
 				["sender_id"] = Str(r.Me["id"]), ["sender_name"] = Str(r.Me["name"]), ["message"] = r["message"], ["sent_at"] = Now()
-			});
+			};
+			if (obj != null && IsFish(r["good_type"])) gift["parrot"] = obj;
+			to["gifts"].AsArray().Add(gift);
 			return Ok();
 		}
 
 		JsonObject Gift(Req r) => r.Me["gifts"].AsArray().FirstOrDefault(x => Str(x["id"]) == r["gift_id"])?.AsObject();
 
-		/// <summary>Coins, feathers or an elixir are given as they are; a fish or item is sold for its price. claim_early=1 pays a feather for each 5 minutes left.</summary>
+		/// <summary>Coins, feathers or an elixir are given as they are (an elixir's reply holds the player's "elixirs" then); a fish or item
+		/// is sold for its price. claim_early=1 pays a feather for each 5 minutes left.</summary>
 		JsonObject SellGift(Req r)
 		{
 			JsonObject g = Gift(r);
@@ -474,11 +506,16 @@ namespace GameServer
 			r.Me["gifts"].AsArray().Remove(g);
 			string type = Str(g["type"]), good = Str(g["good_id"]);
 			long coins = type == "coin" ? Num(good) : type == "feather" || type == "elixir" ? 0 : Num((IsFish(type) ? Species(good) : ItemDef(good))?["sell_price_coins"]);
-			if (type == "elixir") AddElixir(r.Me, Num(good), 1);
-			return Ok(("sell_price_coins", coins), ("events", Give(r.Me, coins, (type == "feather" ? Num(good) : 0) - early)));
+			JsonObject reply = Ok(("sell_price_coins", coins), ("events", Give(r.Me, coins, (type == "feather" ? Num(good) : 0) - early)));
+			if (type == "elixir")
+			{
+				AddElixir(r.Me, Num(good), 1);
+				reply["elixirs"] = r.Me["elixirs"].DeepClone(); // the player's elixirs now, as update_user_elixir answers them
+			}
+			return reply;
 		}
 
-		/// <summary>The gift's good is given: a fish or item into the tank shown (or the inventory), a theme, or as SellGift.</summary>
+		/// <summary>The gift's good is given: a fish (the one sent, else a new one of the species) or item into the tank shown (or the inventory), a theme, or as SellGift.</summary>
 		JsonObject OpenGift(Req r)
 		{
 			JsonObject g = Gift(r);
@@ -490,7 +527,7 @@ namespace GameServer
 			JsonObject paid = Give(r.Me, 0, -Math.Min(Num(r.Me["feather"]), r.Num("instant_claim_feather")));
 			if (IsFish(type))
 			{
-				JsonObject sp = Species(good), f = NewFish(sp, Str(sp["title"]), random.Next(2), "adult");
+				JsonObject sp = Species(good), f = g["parrot"]?.DeepClone().AsObject() ?? NewFish(sp, Str(sp["title"]), random.Next(2), "adult");
 				(r["inventory"] == "1" ? r.Me["inventory_parrots"] : CurCage(r)["parrots"]).AsArray().Add(f);
 				res["bird"] = BirdRes(Str(sp["specie"]));
 				return Ok(("parrot", f.DeepClone()), ("resources", res), ("events", paid));
