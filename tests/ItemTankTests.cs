@@ -328,27 +328,19 @@ public class ItemTankTests
 		Assert.Single(game.Data.userData.cages);
 	}
 
-	[Fact]
-	public void K3_MakeATankTheFirst()
+	// The tanks list's "make first" on the tank at index, confirmed: the list shows the new order with its toast.
+	static void MakeFirst(GameHarness game, int index)
 	{
-		using var game = InTank(StringsConstants.GIFT_BOX_ID);
-		SecondTank(game);
-		string box = Item(game, StringsConstants.GIFT_BOX_ID).itemData.userItemId;
 		game.Tank.InitCageCells();
 		CageCell[] cells = Cells(game.Tank.cagesDialogScript);
 		Assert.False(cells[0].setDefaultBtn.gameObject.activeSelf);
-		GameHarness.Click(cells[1].setDefaultBtn);
+		string id = game.Data.userData.cages[index].userCageId;
+		GameHarness.Click(cells[index].setDefaultBtn);
 		Assert.Equal(StringsConstants.orderCageDialogDesc, game.Alert.descriptionLabel.text);
 		GameHarness.Click(game.Alert.okButton);
-		game.WaitFor(() => game.Data.userData.cages[0].userCageId == "900000", "the tanks in their new order");
-		Assert.Contains(StringsConstants.orderCageSuccess, Toasts());
-		JsonObject me = game.ServerPlayer(game.PlayerId);
-		Assert.Equal("900000", Str(me["cages"][0]["user_cage_id"]));
-		// The gift box followed the first tank.
-		Assert.Null(Item(game, StringsConstants.GIFT_BOX_ID));
-		Assert.Contains(game.Data.userData.cages[0].itemDataList, i => i.userItemId == box);
-		Assert.Contains(me["cages"][0]["items"].AsArray(), i => Str(i["user_item_id"]) == box);
-		Assert.DoesNotContain(me["cages"][1]["items"].AsArray(), i => Str(i["user_item_id"]) == box);
+		game.WaitFor(() => Toasts().Contains(StringsConstants.orderCageSuccess), "the tanks in their new order");
+		Assert.Equal(id, game.Data.userData.cages[0].userCageId);
+		Assert.Equal(id, Str(ServerTank(game, 0)["user_cage_id"]));
 		// The list shows the new order; the tank shown is still the one left second.
 		CagesDialog list = game.Tank.cagesDialogScript;
 		Assert.True(list.IsOpen);
@@ -356,6 +348,27 @@ public class ItemTankTests
 		Assert.True(cells[0].cageBtn.isEnabled);
 		Assert.False(cells[1].cageBtn.isEnabled);
 		Assert.Equal(1, game.Data.userData.curCage);
+	}
+
+	[Fact]
+	public void K3_MakeATankTheFirst()
+	{
+		using var game = InTank();
+		SecondTank(game);
+		MakeFirst(game, 1); // no gift box in the tank shown
+
+		// A friend's gift puts a gift box into the first tank; it follows the first place.
+		using (var http = new System.Net.Http.HttpClient())
+			http.GetStringAsync(game.Server.BaseAddress + "?t=add_gift_for_friend&user_id=2&receiver_id=" + game.PlayerId + "&good_type=coin&good_id=5").Wait();
+		game.StartGame();
+		game.WaitFor(() => game.InTank && Item(game, StringsConstants.GIFT_BOX_ID) != null, "the first tank with the gift box");
+		string box = Item(game, StringsConstants.GIFT_BOX_ID).itemData.userItemId;
+		MakeFirst(game, 1);
+		JsonObject me = game.ServerPlayer(game.PlayerId);
+		Assert.Null(Item(game, StringsConstants.GIFT_BOX_ID));
+		Assert.Contains(game.Data.userData.cages[0].itemDataList, i => i.userItemId == box);
+		Assert.Contains(me["cages"][0]["items"].AsArray(), i => Str(i["user_item_id"]) == box);
+		Assert.DoesNotContain(me["cages"][1]["items"].AsArray(), i => Str(i["user_item_id"]) == box);
 	}
 
 	[Fact]

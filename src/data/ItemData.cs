@@ -17,7 +17,7 @@ namespace data
     {
         public static readonly int TYPE_BOTTOM = 1;
         public string userItemId;
-        public string itemId;
+        public string itemId = string.Empty;
         public string userCageId;
         public string name;
         public string packId;
