@@ -52,7 +52,7 @@ public class FriendItem : MonoBehaviour
 	public void Visit ()
 	{
 		HttpClientManager.getInstance ().cageOwnerId = friendData.Id;
-		gameScene.setCage (friendData, null);
+		gameScene.setCage (friendData, friendData.Cages == null ? null : friendData.Cages [0].userCageId);
 		gameScene.friendsDialogScript.Hide ();
 	}
 

@@ -199,6 +199,12 @@ public class FriendsTests
 		Assert.False(tank.friendNameObject.activeSelf);
 		Assert.Equal("shopBtn", tank.shopBtn.normalSprite);
 		Assert.Equal(ownButtons, new[] { tank.breedLabBtn.activeSelf, tank.birdButton.gameObject.activeSelf, tank.craftButton.gameObject.activeSelf, tank.clanDialogBtn.activeSelf });
+
+		// A second visit opens her first tank again.
+		FriendsDialog friends = OpenFriends(game);
+		GameHarness.Click(Row(friends.friendsTabScript.gridView, "Marina").visitBtn);
+		game.WaitFor(() => game.Data.userData.cageData.userCageId != "910000" && Shows(game, "2"), "Marina's tank again");
+		Assert.Equal(new[] { "Angel", "Bubbles", "Halo" }, Fish(game));
 	}
 
 	static item.ItemController GiftBox(GameHarness game) => game.Tank.GetGiftBoxItem();
