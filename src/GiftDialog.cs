@@ -111,7 +111,7 @@ public class GiftDialog : Dialog
 		if (json.Contains ("parrot")) {
 			BirdData birdData = new BirdData ((IDictionary)json ["parrot"]);
 			InventoryManager.GetInstance ().addCreatureDataToInventory (birdData);
-			ShowClaim (gift, birdData.name, birdData.sellPriceCoins, () => InventoryManager.GetInstance ().SellCreatureFromInventory (birdData), null, birdData);
+			ShowClaim (gift, birdData.name, birdData.sellPriceCoins, () => SellFish (birdData), null, birdData);
 			OptimalSpineManager.GetInstance ().LoadOptimal (birdData.specie, new BirdProperties (birdData.colours, null, 0), gameScene.giftClaimDialog.picTex, false, 1f);
 		} else if (json.Contains ("item")) {
 			ItemData itemData = new ItemData ((IDictionary)json ["item"]);
@@ -121,8 +121,32 @@ public class GiftDialog : Dialog
 			// A theme: it is now among the player's themes.
 			Util.ShowToastMassage (string.Format (StringsConstants.claimGift, StringsConstants.THEME), Color.white, Constants.TOAST_TIME);
 		} else {
+			if (gift.Type.Equals ("elixir")) {
+				// The server gave the gift's elixir: one more in the player's list, shown flying on closing.
+				ElixirData mine = DataManager.GetInstanse ().userData.elixirDataList.Find (e => e.id == gift.Good_id);
+				if (mine == null)
+					DataManager.GetInstanse ().userData.elixirDataList.Add (mine = Util.GetElixirDataById (gift.Good_id));
+				mine.count++;
+				gameScene.claimedGiftDialogScript.addedElixirCnt = 1;
+			}
 			DialogManager.GetInstance ().ShowClaimedGiftDialog (gift, null, null, false);
 		}
+	}
+
+	/// <summary>
+	/// As the inventory sells a fish, without the shop's list to update: the shop is closed.
+	/// </summary>
+	void SellFish (BirdData birdData)
+	{
+		DialogManager.GetInstance ().ShowLoadingScreen ();
+		HttpClientManager.RequestObject requestObject = new HttpClientManager.RequestObject ();
+		requestObject.onSuccess += (jsonObject) => gameScene.RunOnMainThread (() => {
+			DialogManager.GetInstance ().HideLoadingScreen ();
+			ActionManager.getInstanse ().DoAction (ActionManager.Actions.ACTION_SELL_BIRD, birdData, false);
+			Util.ShowToastMassage (StringsConstants.SUCCESSFULLY_SOLD, Color.white, Constants.TOAST_TIME);
+			InventoryManager.GetInstance ().removeCreatureData (birdData);
+		});
+		HttpClientManager.getInstance ().SellBird (birdData.userBirdId, requestObject, true);
 	}
 
 	/// <summary>

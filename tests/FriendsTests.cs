@@ -285,12 +285,12 @@ public class FriendsTests
 	public void F5_OpenTheGiftsInTheGiftBox()
 	{
 		using var game = InTank();
-		GiftsFromMarina(game, ("coin", "50", 60), ("bird", "2", 60));
+		GiftsFromMarina(game, ("coin", "50", 60), ("bird", "2", 60), ("elixir", "2", 60));
 		long coins = game.Data.userData.coin;
 		TapGiftBox(game);
 		GiftDialog box = game.Tank.giftDialogScript;
 		Assert.True(box.IsOpen);
-		Assert.Equal("2", box.giftsCountLabel.text);
+		Assert.Equal("3", box.giftsCountLabel.text);
 		Assert.Equal(StringsConstants.FREE, box.openPriceLabel.text);
 
 		GameHarness.Click(box.openBtn);
@@ -298,13 +298,13 @@ public class FriendsTests
 		game.WaitFor(() => claimed.IsOpen, "the coins claimed");
 		Assert.Equal(string.Format(StringsConstants.claimGift, "50 coins"), claimed.description.text);
 		Assert.Equal(coins + 50, game.Data.userData.coin);
-		Assert.Single(ServerGifts(game));
+		Assert.Equal(2, ServerGifts(game).Count);
 		game.WaitFor(() => long.Parse(Str(game.ServerPlayer(game.PlayerId)["coin"])) == coins + 50, "the coins on the server");
 		claimed.Hide();
 		game.WaitFor(() => game.Tank.coinsLabel.text == (coins + 50).ToString(), "the coins counted");
 
 		TapGiftBox(game);
-		Assert.Equal("1", box.giftsCountLabel.text);
+		Assert.Equal("2", box.giftsCountLabel.text);
 		GameHarness.Click(box.openBtn);
 		GiftClaimDialog keepOrSell = game.Tank.giftClaimDialog;
 		game.WaitFor(() => keepOrSell.IsOpen, "the fish out of the gift");
@@ -316,6 +316,17 @@ public class FriendsTests
 		Assert.Equal(string.Format(StringsConstants.claimGift, Str(fish["name"])), claimed.description.text);
 		Assert.True(claimed.inventoryDescription.gameObject.activeSelf);
 		Assert.Contains(InventoryManager.GetInstance().GetInventoryCreatureList(), b => b.userBirdId == Str(fish["user_parrot_id"]));
+		Assert.Single(ServerGifts(game));
+		claimed.Hide();
+
+		// An elixir the player had none of: one at once, "+1" flying to the breed lab.
+		TapGiftBox(game);
+		GameHarness.Click(box.openBtn);
+		game.WaitFor(() => claimed.IsOpen, "the elixir claimed");
+		claimed.Hide();
+		Assert.Contains("+1", Object.FindObjectsOfType(typeof(ToastLabel)).Cast<ToastLabel>().Where(t => t.name == "MoneyLabel").Select(t => t.label.text));
+		Assert.Equal(1, game.Data.userData.elixirDataList.Single(e => e.id == 2).count);
+		Assert.Contains(game.ServerPlayer(game.PlayerId)["elixirs"].AsArray(), e => Str(e["id"]) == "2" && Str(e["count"]) == "1");
 		Assert.Empty(ServerGifts(game));
 	}
 
@@ -344,6 +355,8 @@ public class FriendsTests
 		game.WaitFor(() => long.Parse(Str(game.ServerPlayer(game.PlayerId)["coin"])) == coins + price, "the coins on the server");
 		Assert.Empty(game.ServerPlayer(game.PlayerId)["inventory_parrots"].AsArray());
 		Assert.Empty(InventoryManager.GetInstance().GetInventoryCreatureList());
+		Assert.Contains(StringsConstants.SUCCESSFULLY_SOLD, Toasts());
+		lock (game.Server.State) Assert.Empty(game.Server.State["crash_logs"].AsArray()); // the sale threw nothing
 
 		// The coins are claimed early: the gift is sold for them (sell_gift) and costs its seastars.
 		TapGiftBox(game);
