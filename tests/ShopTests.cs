@@ -412,6 +412,8 @@ public class ShopTests
 		using var game = InTank();
 		Assert.False(game.Tank.getFreeSeastarBtn.gameObject.activeSelf); // no video ready at the start
 		AdColony.MakeVideoReady();
+		Engine.Step();
+		Assert.True(game.Tank.getFreeSeastarBtn.gameObject.activeSelf);
 		GameHarness.Click(game.Tank.birdButton);
 		Engine.Step();
 		UIButton video = game.Tank.birdListDialog.getFreeSeastarBtn;

@@ -19,6 +19,7 @@ namespace manager {
 			adverts.Add (new AdColonyAdvert (new VideoAdData (), 0));
 			foreach (Advert advert in adverts) {
 				advert.onCompleted += OnAdvertCompleted;
+				advert.onCached += OnAdvertCached;
 				advert.Init ();
 			}
 		}
@@ -52,6 +53,18 @@ namespace manager {
 					return advert;
 			}
 			return null;
+		}
+
+		/// <summary>
+		/// The tank's free-seastar button is shown while a video is ready (the tank hides it at its start when none is).
+		/// </summary>
+		private void OnAdvertCached (bool available) {
+			GameScene scene = Camera.main.GetComponent<GameScene> ();
+			if (scene != null) {
+				scene.RunOnMainThread (() => {
+					if (AdExists ()) scene.ShowGetFreeSeastarBtn (); else scene.HideGetFreeSeastarBtn ();
+				});
+			}
 		}
 
 		private void OnAdvertCompleted () {
