@@ -129,13 +129,13 @@ public class PlayerTests
 		Assert.False(rate.IsOpen);
 		Assert.True(support.IsOpen);
 
-		support.emailInput.value = "me@example.org";
-		support.titleInput.value = "Slow eggs";
-		support.detailInput.value = "The eggs take long.";
+		support.emailInput.value = "me+fish@example.org";
+		support.titleInput.value = "Q&A";
+		support.detailInput.value = "Fish & chips: 50% off?";
 		GameHarness.Click(support.submitBtn);
 		game.WaitFor(() => !support.IsOpen, "the support dialog closed");
 		JsonObject mail = Mails(game).Single().AsObject();
-		Assert.Equal(new[] { game.PlayerId, "me@example.org", "Slow eggs", "The eggs take long.", "3" },
+		Assert.Equal(new[] { game.PlayerId, "me+fish@example.org", "Q&A", "Fish & chips: 50% off?", "3" },
 			new[] { "user_id", "email", "title", "message", "rating" }.Select(k => Str(mail[k])));
 		Assert.Equal("", support.titleInput.value);
 		Assert.Equal("0", Str(game.ServerPlayer(game.PlayerId)["app_rate_state"]));
@@ -226,12 +226,12 @@ public class PlayerTests
 		tank.InitFriendsDialog(); // the friends button: a player without a name is asked for one first
 		Rename rename = tank.renameUserScript;
 		Assert.True(rename.IsOpen);
-		rename.input.value = "Captain";
+		rename.input.value = "Fish & Chips";
 		rename.RenameUser(); // its OK button (wired by the scene file)
 		game.WaitFor(() => !rename.IsOpen, "the rename done");
-		Assert.Equal("Captain", Str(game.ServerPlayer(game.PlayerId)["name"]));
-		Assert.Equal("Captain", tank.friendsDialogScript.profileTabScript.userName.text);
-		Assert.Equal("Captain", game.Data.userData.firstName);
+		Assert.Equal("Fish & Chips", Str(game.ServerPlayer(game.PlayerId)["name"]));
+		Assert.Equal("Fish & Chips", tank.friendsDialogScript.profileTabScript.userName.text);
+		Assert.Equal("Fish & Chips", game.Data.userData.firstName);
 		Assert.Contains(StringsConstants.userRenameSuccess, Toasts());
 		Assert.True(tank.friendsDialogScript.IsOpen);
 		Assert.True(PreferenceManager.getInstance().HasName());

@@ -301,15 +301,15 @@ namespace manager {
 				.Append("&")
 				.Append("email")
 				.Append("=")
-				.Append(email)
+				.Append(Util.UrlEncode(email))
 				.Append("&")
 				.Append("title")
 				.Append("=")
-				.Append(title)
+				.Append(Util.UrlEncode(title))
 				.Append("&")
 				.Append("message")
 				.Append("=")
-				.Append(message)
+				.Append(Util.UrlEncode(message))
 				.Append("&")
 				.Append("rating")
 				.Append("=")
@@ -595,7 +595,7 @@ namespace manager {
 		public void RenameUser (string updateName, RequestObject requestObject) {
 			requestObject.command = RENAME_USER;
 			requestObject.requestMethod = "POST";
-			SendRequestAsync (requestObject, "&update_name=" + updateName);
+			SendRequestAsync (requestObject, "&update_name=" + Util.UrlEncode (updateName));
 		}
 		
 		//Neighbors
