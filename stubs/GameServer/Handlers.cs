@@ -495,8 +495,7 @@ namespace GameServer
 
 		JsonObject Gift(Req r) => r.Me["gifts"].AsArray().FirstOrDefault(x => Str(x["id"]) == r["gift_id"])?.AsObject();
 
-		/// <summary>Coins, feathers or an elixir are given as they are (an elixir's reply holds the player's "elixirs" then); a fish or item
-		/// is sold for its price. claim_early=1 pays a feather for each 5 minutes left.</summary>
+		/// <summary>Coins, feathers or an elixir are given as they are; a fish or item is sold for its price. claim_early=1 pays a feather for each 5 minutes left.</summary>
 		JsonObject SellGift(Req r)
 		{
 			JsonObject g = Gift(r);
@@ -506,13 +505,8 @@ namespace GameServer
 			r.Me["gifts"].AsArray().Remove(g);
 			string type = Str(g["type"]), good = Str(g["good_id"]);
 			long coins = type == "coin" ? Num(good) : type == "feather" || type == "elixir" ? 0 : Num((IsFish(type) ? Species(good) : ItemDef(good))?["sell_price_coins"]);
-			JsonObject reply = Ok(("sell_price_coins", coins), ("events", Give(r.Me, coins, (type == "feather" ? Num(good) : 0) - early)));
-			if (type == "elixir")
-			{
-				AddElixir(r.Me, Num(good), 1);
-				reply["elixirs"] = r.Me["elixirs"].DeepClone(); // the player's elixirs now, as update_user_elixir answers them
-			}
-			return reply;
+			if (type == "elixir") AddElixir(r.Me, Num(good), 1);
+			return Ok(("sell_price_coins", coins), ("events", Give(r.Me, coins, (type == "feather" ? Num(good) : 0) - early)));
 		}
 
 		/// <summary>The gift's good is given: a fish (the one sent, else a new one of the species) or item into the tank shown (or the inventory), a theme, or as SellGift.</summary>
