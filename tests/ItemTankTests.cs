@@ -379,14 +379,14 @@ public class ItemTankTests
 		RenameCage rename = game.Tank.renameCageScript;
 		Assert.True(rename.IsOpen);
 		Assert.Equal(game.Data.GetUserCurCage().name, rename.input.value);
-		rename.input.value = "  Reef  ";
+		rename.input.value = "  Reef & Rocks  ";
 		GameHarness.Click(rename.okBtn);
 		game.WaitFor(() => !rename.IsOpen, "the rename done");
-		Assert.Equal("Reef", game.Tank.cageNameLabel.text);
+		Assert.Equal("Reef & Rocks", game.Tank.cageNameLabel.text);
 		Assert.Contains(StringsConstants.userRenameSuccess, Toasts());
-		Assert.Equal("Reef", Str(ServerTank(game, 0)["name"]));
+		Assert.Equal("Reef & Rocks", Str(ServerTank(game, 0)["name"]));
 		game.Tank.InitCageCells();
-		Assert.Equal("Reef", Cells(game.Tank.cagesDialogScript)[0].LockedLevel.text);
+		Assert.Equal("Reef & Rocks", Cells(game.Tank.cagesDialogScript)[0].LockedLevel.text);
 	}
 
 	[Fact]

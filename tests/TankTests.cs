@@ -175,14 +175,14 @@ public class TankTests
 		RenameBird rename = tank.renameBirdScript;
 		Assert.True(rename.IsOpen);
 		Assert.Equal(fish.birdData.name, rename.input.value);
-		rename.input.value = "Bubbles";
+		rename.input.value = "Bubbles & Co";
 		GameHarness.Click(rename.okBtn);
 		game.WaitFor(() => !rename.IsOpen, "the rename done");
-		Assert.Equal("Bubbles", fish.birdData.name);
-		Assert.Equal("Bubbles", Str(ServerFish(game, fish.birdData.userBirdId)["name"]));
+		Assert.Equal("Bubbles & Co", fish.birdData.name);
+		Assert.Equal("Bubbles & Co", Str(ServerFish(game, fish.birdData.userBirdId)["name"]));
 		Touch(OnFish(fish));
 		Assert.True(card.IsOpen);
-		Assert.Equal("Bubbles", card.birdName.text);
+		Assert.Equal("Bubbles & Co", card.birdName.text);
 	}
 
 	// Starts the game once, changes the player's record on the server, then starts again into the tank the server now tells of.

@@ -529,7 +529,7 @@ namespace manager {
 					.Append ("&")
 					.Append ("name")
 					.Append ("=")
-					.Append (birdName);
+					.Append (Util.UrlEncode (birdName));
 			requestObject.command = SET_BIRD_NAME;
 			requestObject.requestMethod = "POST";
 			SendRequestAsync (requestObject, params_string.ToString ());
@@ -582,7 +582,7 @@ namespace manager {
 					.Append ("&")
 					.Append ("name")
 					.Append ("=")
-					.Append (cageName)
+					.Append (Util.UrlEncode (cageName))
 					.Append ("&")	
 					.Append ("user_cage_id")
 					.Append ("=")
