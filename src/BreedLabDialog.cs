@@ -268,8 +268,7 @@ public class BreedLabDialog : Dialog
         logsGrid.Reposition();
 
 		spinCount = 0;
-		// A new close handler is added on every Show without removing the old one, so handlers
-		// pile up; each one ignores clicks while the roulette is open.
+		// Added on every Show; EventDelegate.Add keeps one. It ignores clicks while the roulette is open.
 		EventDelegate.Add(closeBtn.onClick, () =>
 		{
 			if (!isSpinMode)
@@ -322,7 +321,7 @@ public class BreedLabDialog : Dialog
 
         #endregion
     
-        // Like the close handler, this is added again on each Show. With elixirs owned and the
+        // Like the close handler, added on each Show and kept once. With elixirs owned and the
         // level reached, the elixir picker is opened first instead of breeding directly.
         EventDelegate.Add(breedBtn.onClick, () =>
         {

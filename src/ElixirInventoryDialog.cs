@@ -72,8 +72,6 @@ public class ElixirInventoryDialog : Dialog
 			CreateElixitItems();
 		}
 
-		// A new handler is added on every Show, so after several opens one click calls Breed
-		// several times.
 		EventDelegate.Add (breedBtn.GetComponent<UIButton> ().onClick, () => {
 
 			if (gameScene != null) {

@@ -25,8 +25,6 @@ public class ItemBuyDialog : Dialog
 	public override void Show ()
 	{
 	
-		// Both handlers are added on every Show, so reopening stacks duplicates and one tap on buy
-		// can call ItemBuy more than once.
 		EventDelegate.Add (cancelBtn.onClick, new EventDelegate.Callback(Hide));
 		EventDelegate.Add (buyBtn.onClick, new EventDelegate.Callback( () => {
 			ItemBuy ();

@@ -175,6 +175,14 @@ public class BreedTests
 	public void B4_Breed()
 	{
 		using var game = Start(2);
+		// The lab opened and closed twice before: its handlers, added on every Show, still run once a tap.
+		for (int i = 0; i < 2; i++)
+		{
+			game.Tank.InitBreedLab();
+			game.WaitFor(() => game.Tank.breedLabScript.IsOpen && game.Tank.breedLabScript.IsReady, "the breed lab");
+			GameHarness.Click(game.Tank.breedLabScript.closeBtn);
+			game.WaitFor(() => !game.Tank.breedLabScript.IsOpen, "the breed lab closed");
+		}
 		BreedLabDialog lab = BreedWithElixir(game);
 
 		Assert.Equal(string.Format(StringsConstants.breedNote, "Coral", "Nemo"), game.Tank.breedCompletedScript.descriptionLbl.text);
@@ -190,6 +198,8 @@ public class BreedTests
 
 		JsonObject me = game.ServerPlayer(game.PlayerId);
 		JsonArray fish = me["cages"][0]["parrots"].AsArray();
+		Assert.Equal(3, fish.Count);
+		Assert.Equal(3, game.Data.birdObjects.Count);
 		Assert.Equal("egg", Str(fish.First(f => Str(f["user_parrot_id"]) == egg.userBirdId)["stage"]));
 		Assert.Equal("0", Str(me["elixirs"].AsArray().First(e => Str(e["id"]) == "1")["count"]));
 		game.Tank.callSyncCage();

@@ -83,19 +83,25 @@ public class ShopTests
 		using var game = InTank();
 		long coins = Coin(game);
 		int items = game.Data.itemObjects.Count;
-		ShopDialog shop = OpenShop(game, s => s.decorButton);
-		GameHarness.Click(Card(shop, "Sea Shell").buyBtn);
-		Engine.Step();
-		ItemBuyDialog dialog = game.Tank.itemBuyDialogScript;
-		Assert.True(dialog.IsOpen);
-		Assert.Equal("Sea Shell", dialog.title.text);
-		Assert.Equal(StringsConstants.buyCage, dialog.buyLabel.text);
-		GameHarness.Click(dialog.buyBtn);
-		game.WaitFor(() => game.Data.itemObjects.Count == items + 1, "the shell in the tank");
-		Assert.False(shop.IsOpen);
-		Assert.Equal((coins - 40).ToString(), game.Tank.coinsLabel.text);
-		Assert.Equal(coins - 40, Coin(game));
-		Assert.Equal(2, game.ServerPlayer(game.PlayerId)["cages"][0]["items"].AsArray().Count(i => Str(i["item_id"]) == "102"));
+		// Three buys in a row: each charges once and adds one shell, though the dialog adds its handlers on every Show.
+		for (int n = 1; n <= 3; n++)
+		{
+			ShopDialog shop = OpenShop(game, s => s.decorButton);
+			GameHarness.Click(Card(shop, "Sea Shell").buyBtn);
+			Engine.Step();
+			ItemBuyDialog dialog = game.Tank.itemBuyDialogScript;
+			Assert.True(dialog.IsOpen);
+			Assert.Equal("Sea Shell", dialog.title.text);
+			Assert.Equal(StringsConstants.buyCage, dialog.buyLabel.text);
+			GameHarness.Click(dialog.buyBtn);
+			game.WaitFor(() => game.Data.itemObjects.Count == items + n && Coin(game) == coins - 40 * n, "the shell in the tank and paid for");
+			Engine.Run(30);
+			Assert.False(shop.IsOpen);
+			Assert.Equal(items + n, game.Data.itemObjects.Count);
+			Assert.Equal((coins - 40 * n).ToString(), game.Tank.coinsLabel.text);
+			Assert.Equal(coins - 40 * n, Coin(game));
+			Assert.Equal(1 + n, game.ServerPlayer(game.PlayerId)["cages"][0]["items"].AsArray().Count(i => Str(i["item_id"]) == "102"));
+		}
 	}
 
 	[Fact]

@@ -23,7 +23,26 @@ public class EventDelegate
 	}
 
 	public static EventDelegate Add(List<EventDelegate> list, Callback call) { return Add(list, new EventDelegate(call)); }
-	public static EventDelegate Add(List<EventDelegate> list, EventDelegate del) { list.Add(del); return del; }
+	// As NGUI's: a callback equal to one already in the list (the same delegate, or the same MonoBehaviour
+	// target and method name) is not added again; a closure over locals is a new callback each time.
+	public static EventDelegate Add(List<EventDelegate> list, EventDelegate del)
+	{
+		foreach (EventDelegate d in list) if (d.Equals(del)) return d;
+		list.Add(del); return del;
+	}
+
+	MonoBehaviour Target { get { return callback != null ? callback.Target as MonoBehaviour : target; } }
+	string MethodName { get { return callback != null ? callback.Method.Name : methodName; } }
+
+	public override bool Equals(object obj)
+	{
+		EventDelegate o = obj as EventDelegate;
+		if (o == null) return false;
+		if (callback != null && callback.Equals(o.callback)) return true;
+		return Target != null && Target == o.Target && MethodName == o.MethodName;
+	}
+
+	public override int GetHashCode() { return MethodName == null ? 0 : MethodName.GetHashCode(); }
 
 	// Runs each delegate in turn; a handler may change the list while it runs.
 	public static void Execute(List<EventDelegate> list)
