@@ -327,9 +327,17 @@ public class ShopTests
 		Assert.Equal(0, Purchases(game));
 
 		UnityEngine.Purchasing.FakeStore.ApproveNextPurchase();
-		UIClick.Click(Packs(coinPacks)[1]);
+		string log = Logged(() => UIClick.Click(Packs(coinPacks)[1]));
 		game.WaitFor(() => game.Tank.coinsLabel.text == (coins + 5000).ToString(), "the coins of the pack");
-		lock (game.Server.State) Assert.Equal("coins_big", Str(game.Server.State["purchases"][0]["sku"]));
+		// The store's receipt (this build's: Amazon's) is read without an error, and its id is the purchase the server keeps.
+		Assert.DoesNotContain("purchasemanager", log);
+		JsonNode receipt = JsonNode.Parse(log.Split('\n').First(l => l.Contains("receiptDatareceiptData ")).Split("receiptDatareceiptData ")[1]);
+		lock (game.Server.State)
+		{
+			Assert.Equal("coins_big", Str(game.Server.State["purchases"][0]["sku"]));
+			Assert.Equal(Str(receipt["Payload"]["receiptId"]), Str(game.Server.State["purchases"][0]["txn"]));
+			Assert.Empty(game.Server.State["crash_logs"].AsArray());
+		}
 		game.Tank.callSyncCage();
 		game.WaitFor(() => Coin(game) == coins + 5000, "the coins on the server");
 

@@ -33,9 +33,13 @@ namespace UnityEngine.Purchasing
 	public class StandardPurchasingModule : IPurchasingModule
 	{
 		public static StandardPurchasingModule Instance() { return new StandardPurchasingModule(); }
+
+		// The store the build targets (in Unity a build setting), whose ids and receipt form the store uses; this build is for Amazon's.
+		public static string TargetStore = AmazonApps.Name;
 	}
 
 	public static class GooglePlay { public const string Name = "GooglePlay"; }
+	public static class AmazonApps { public const string Name = "AmazonAppStore"; }
 
 	// A product's id in each store, by store name.
 	public class IDs : IEnumerable<KeyValuePair<string, string>>
@@ -88,7 +92,7 @@ namespace UnityEngine.Purchasing
 
 		public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
 		{
-			string storeId = storeIDs.FirstOrDefault(s => s.Key == GooglePlay.Name).Value ?? id;
+			string storeId = storeIDs.FirstOrDefault(s => s.Key == StandardPurchasingModule.TargetStore).Value ?? id;
 			products.Add(new ProductDefinition(id, storeId, type));
 			return this;
 		}
@@ -121,20 +125,23 @@ namespace UnityEngine.Purchasing
 			this.products = new ProductCollection(products);
 		}
 
-		// Declined unless a test approved it; a paid purchase gets a new transaction and a Google Play style receipt.
+		// Declined unless a test approved it; a paid purchase gets a new transaction and a receipt in the target store's form:
+		// Amazon's Payload an object holding receiptId (the transaction), Google Play's a JSON string holding json and signature.
 		public void InitiatePurchase(Product product)
 		{
 			if (!approveNext) { listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined); return; }
 			approveNext = false;
-			string transaction = "GPA." + Guid.NewGuid().ToString("N");
+			bool amazon = StandardPurchasingModule.TargetStore == AmazonApps.Name;
+			string transaction = (amazon ? "" : "GPA.") + Guid.NewGuid().ToString("N");
 			string purchaseData = MiniJSON.Json.Serialize(new Dictionary<string, object> {
 				{ "orderId", transaction }, { "productId", product.definition.storeSpecificId },
 				{ "purchaseTime", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() }, { "purchaseState", 0 },
 				{ "purchaseToken", Guid.NewGuid().ToString("N") } });
 			product.transactionID = transaction;
 			product.receipt = MiniJSON.Json.Serialize(new Dictionary<string, object> {
-				{ "Store", GooglePlay.Name }, { "TransactionID", transaction },
-				{ "Payload", MiniJSON.Json.Serialize(new Dictionary<string, object> { { "json", purchaseData }, { "signature", "" } }) } });
+				{ "Store", StandardPurchasingModule.TargetStore }, { "TransactionID", transaction },
+				{ "Payload", amazon ? (object)new Dictionary<string, object> { { "receiptId", transaction }, { "userId", "amazon-user" }, { "isSandbox", false } }
+					: MiniJSON.Json.Serialize(new Dictionary<string, object> { { "json", purchaseData }, { "signature", "" } }) } });
 			listener.ProcessPurchase(new PurchaseEventArgs(product));
 		}
 
