@@ -6,7 +6,7 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 PORT="${PORT:-8080}"
 export UNITY_PERSISTENT_DATA_PATH="${UNITY_PERSISTENT_DATA_PATH:-${TMPDIR:-/tmp}/fishtank-game}"
-export GAME_SERVER_URL="http://127.0.0.1:$PORT/?"
+export GAME_SERVER_URL="http://127.0.0.1:$PORT/?" AD_ROTATOR_SERVER_URL="http://127.0.0.1:$PORT/?"
 mkdir -p "$UNITY_PERSISTENT_DATA_PATH"
 build() { out=$(dotnet build "$1" -nologo -v q 2>&1) || { echo "$out"; exit 1; }; }
 build stubs/GameServer/GameServer.csproj

@@ -5,9 +5,9 @@ public class AdConstants	{
 
 	/// <summary>
 	/// Base URL that query parameters are appended to, which is why it ends in "?". A setting, like
-	/// Constants.SERVER_URL.
+	/// Constants.SERVER_URL: AD_ROTATOR_SERVER_URL in the environment, or assigning it.
 	/// </summary>
-	public static string AD_ROTATOR_SERVER_URL = "http://ng.adserver.example/appservice/api.php?"; 
+	public static string AD_ROTATOR_SERVER_URL = System.Environment.GetEnvironmentVariable ("AD_ROTATOR_SERVER_URL") ?? "http://127.0.0.1:8080/?";
 
 	public static readonly string appName = "fishadventureseasons";
 	public static readonly string GAMEROOM_CONFIG_VERSION = "6";

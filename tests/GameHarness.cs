@@ -24,7 +24,7 @@ public sealed class GameHarness : IDisposable
 		// First, as the game's paths are read from the data folder when their classes are first touched.
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataFolder);
 		Server.Start(0);
-		Constants.SERVER_URL = Server.BaseAddress + "?";
+		Constants.SERVER_URL = AdConstants.AD_ROTATOR_SERVER_URL = Server.BaseAddress + "?";
 		Constants.CONFIG_VERSION = AdConstants.CONFIG_VERSION;
 		ClearData();
 	}
