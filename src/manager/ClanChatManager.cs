@@ -46,6 +46,7 @@ namespace manager
 			instance = null;
 		}
 
+		// Camera.main is read on the main thread only, as Unity allows: a request takes the scene before its reply comes.
 		GameScene Scene {
 			get { return Camera.main.GetComponent<GameScene> (); }
 		}
@@ -80,7 +81,8 @@ namespace manager
 				return;
 			}
 			HttpClientManager.RequestObject requestObject = new HttpClientManager.RequestObject ();
-			requestObject.onSuccess += OnMessages;
+			GameScene scene = Scene;
+			requestObject.onSuccess += (jsonObject) => OnMessages (scene, jsonObject);
 			HttpClientManager.getInstance ().PullMessage (lastTimestamp, userData.getClanId (), requestObject);
 		}
 
@@ -106,14 +108,15 @@ namespace manager
 		{
 			UserData userData = DataManager.GetInstanse ().userData;
 			HttpClientManager.RequestObject requestObject = new HttpClientManager.RequestObject ();
-			requestObject.onSuccess += OnMessages;
+			GameScene scene = Scene;
+			requestObject.onSuccess += (jsonObject) => OnMessages (scene, jsonObject);
 			HttpClientManager.getInstance ().SendChatMessage (messageType, message, userData.getClanId (), userData.firstName, userData.id,
 				userData.clanRole, lastTimestamp, string.Empty, requestObject);
 		}
 
-		void OnMessages (object jsonObject)
+		void OnMessages (GameScene scene, object jsonObject)
 		{
-			Scene.RunOnMainThread (delegate {
+			scene.RunOnMainThread (delegate {
 				IDictionary json = (IDictionary)jsonObject;
 				if (json.Contains ("messages") && json ["messages"] != null) {
 					AddMessages ((IList)json ["messages"]);

@@ -30,6 +30,7 @@ namespace manager
 			instance = null;
 		}
 
+		// Camera.main is read on the main thread only, as Unity allows: a request takes the scene before its reply comes.
 		GameScene Scene {
 			get { return Camera.main.GetComponent<GameScene> (); }
 		}
@@ -74,8 +75,9 @@ namespace manager
 		{
 			UserData userData = DataManager.GetInstanse ().userData;
 			HttpClientManager.RequestObject requestObject = new HttpClientManager.RequestObject ();
+			GameScene scene = Scene;
 			requestObject.onSuccess += (jsonObject) => {
-				Scene.RunOnMainThread (delegate {
+				scene.RunOnMainThread (delegate {
 					DialogManager.GetInstance ().HideLoadingScreen ();
 					IDictionary json = (IDictionary)jsonObject;
 					string status = Util.OptString (json, "status", string.Empty);
@@ -104,8 +106,9 @@ namespace manager
 		{
 			UserData userData = DataManager.GetInstanse ().userData;
 			HttpClientManager.RequestObject requestObject = new HttpClientManager.RequestObject ();
+			GameScene scene = Scene;
 			requestObject.onSuccess += (jsonObject) => {
-				Scene.RunOnMainThread (delegate {
+				scene.RunOnMainThread (delegate {
 					DialogManager.GetInstance ().HideLoadingScreen ();
 					DataManager.GetInstanse ().userData.clanData = null;
 					DataManager.GetInstanse ().userData.clanRole = null;
@@ -131,8 +134,9 @@ namespace manager
 		{
 			UserData userData = DataManager.GetInstanse ().userData;
 			HttpClientManager.RequestObject requestObject = new HttpClientManager.RequestObject ();
+			GameScene scene = Scene;
 			requestObject.onSuccess += (jsonObject) => {
-				Scene.RunOnMainThread (delegate {
+				scene.RunOnMainThread (delegate {
 					DialogManager.GetInstance ().HideLoadingScreen ();
 					IDictionary json = (IDictionary)jsonObject;
 					if (!Util.OptString (json, "status", string.Empty).Equals ("ok")) {

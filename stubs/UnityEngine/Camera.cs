@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.Camera: an orthographic camera looking along +z; main is the one tagged MainCamera.
+// Stand-in for Unity's UnityEngine.Camera: an orthographic camera looking along +z; main is the one tagged MainCamera,
+// read on the main thread only (elsewhere it throws, as Unity's does).
 using System.Linq;
 
 namespace UnityEngine
@@ -12,6 +13,8 @@ namespace UnityEngine
 		{
 			get
 			{
+				if (System.Environment.CurrentManagedThreadId != Engine.mainThread)
+					throw new UnityException("get_main can only be called from the main thread.");
 				return Engine.LiveObjects().Where(g => g.tag == "MainCamera" && g.activeInHierarchy)
 					.SelectMany(g => g.components.OfType<Camera>()).FirstOrDefault();
 			}
@@ -38,6 +41,8 @@ namespace UnityEngine
 		}
 		public Ray ScreenPointToRay(Vector3 p) { return new Ray(ScreenToWorldPoint(new Vector3(p.x, p.y, 0f)), Vector3.forward); }
 	}
+
+	public class UnityException : System.Exception { public UnityException(string message) : base(message) { } }
 
 	public struct Ray
 	{

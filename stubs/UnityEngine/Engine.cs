@@ -27,6 +27,7 @@ namespace UnityEngine
 		static List<Component> building; // components added while a scene is built; woken when it is complete
 
 		internal static int loadedLevel = -1;
+		internal static int mainThread; // the thread that loaded the first scene: the player loop's
 		internal static string loadedLevelName = "";
 
 		// ---- host API ----
@@ -36,6 +37,7 @@ namespace UnityEngine
 		public static void LoadScene(int index)
 		{
 			if (!scenes.ContainsKey(index)) throw new ArgumentException("no scene " + index);
+			mainThread = Environment.CurrentManagedThreadId;
 			foreach (GameObject go in objects.Where(g => g.transform.parent == null && !g.keepOnLoad && !g.asset).ToList()) DestroyNow(go);
 			loadedLevel = index;
 			loadedLevelName = scenes[index].name;
