@@ -25,6 +25,8 @@ public sealed class GameHarness : IDisposable
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataFolder);
 		Server.Start(0);
 		Constants.SERVER_URL = AdConstants.AD_ROTATOR_SERVER_URL = Server.BaseAddress + "?";
+		// The cross-promo ad opens over the game by itself 5 s after the start and takes the taps: off, but in its own test.
+		Server.Content["config"]["client"]["show_ads"] = 0;
 		Constants.CONFIG_VERSION = AdConstants.CONFIG_VERSION;
 		ClearData();
 	}

@@ -447,6 +447,7 @@ public class ShopTests
 	public void P10_CrossPromoAd()
 	{
 		var game = new GameHarness();
+		game.Server.Content["config"]["client"]["show_ads"] = 1;
 		game.Server.Content["ads"][0]["fullscreen_count"] = -1; // never opened by itself: the player taps the icon
 		using var _ = InTank(null, game);
 		game.WaitFor(() => AdManager.GetInstance().adIcon != null && AdManager.GetInstance().adIcon.ready, "the ad icon");
