@@ -83,19 +83,25 @@ public class ShopTests
 		using var game = InTank();
 		long coins = Coin(game);
 		int items = game.Data.itemObjects.Count;
-		ShopDialog shop = OpenShop(game, s => s.decorButton);
-		GameHarness.Click(Card(shop, "Sea Shell").buyBtn);
-		Engine.Step();
-		ItemBuyDialog dialog = game.Tank.itemBuyDialogScript;
-		Assert.True(dialog.IsOpen);
-		Assert.Equal("Sea Shell", dialog.title.text);
-		Assert.Equal(StringsConstants.buyCage, dialog.buyLabel.text);
-		GameHarness.Click(dialog.buyBtn);
-		game.WaitFor(() => game.Data.itemObjects.Count == items + 1, "the shell in the tank");
-		Assert.False(shop.IsOpen);
-		Assert.Equal((coins - 40).ToString(), game.Tank.coinsLabel.text);
-		Assert.Equal(coins - 40, Coin(game));
-		Assert.Equal(2, game.ServerPlayer(game.PlayerId)["cages"][0]["items"].AsArray().Count(i => Str(i["item_id"]) == "102"));
+		// Three buys in a row: each charges once and adds one shell, though the dialog adds its handlers on every Show.
+		for (int n = 1; n <= 3; n++)
+		{
+			ShopDialog shop = OpenShop(game, s => s.decorButton);
+			GameHarness.Click(Card(shop, "Sea Shell").buyBtn);
+			Engine.Step();
+			ItemBuyDialog dialog = game.Tank.itemBuyDialogScript;
+			Assert.True(dialog.IsOpen);
+			Assert.Equal("Sea Shell", dialog.title.text);
+			Assert.Equal(StringsConstants.buyCage, dialog.buyLabel.text);
+			GameHarness.Click(dialog.buyBtn);
+			game.WaitFor(() => game.Data.itemObjects.Count == items + n && Coin(game) == coins - 40 * n, "the shell in the tank and paid for");
+			Engine.Run(30);
+			Assert.False(shop.IsOpen);
+			Assert.Equal(items + n, game.Data.itemObjects.Count);
+			Assert.Equal((coins - 40 * n).ToString(), game.Tank.coinsLabel.text);
+			Assert.Equal(coins - 40 * n, Coin(game));
+			Assert.Equal(1 + n, game.ServerPlayer(game.PlayerId)["cages"][0]["items"].AsArray().Count(i => Str(i["item_id"]) == "102"));
+		}
 	}
 
 	[Fact]
@@ -334,9 +340,17 @@ public class ShopTests
 		Assert.Equal(0, Purchases(game));
 
 		UnityEngine.Purchasing.FakeStore.ApproveNextPurchase();
-		UIClick.Click(Packs(coinPacks)[1]);
+		string log = Logged(() => UIClick.Click(Packs(coinPacks)[1]));
 		game.WaitFor(() => game.Tank.coinsLabel.text == (coins + 5000).ToString(), "the coins of the pack");
-		lock (game.Server.State) Assert.Equal("coins_big", Str(game.Server.State["purchases"][0]["sku"]));
+		// The store's receipt (this build's: Amazon's) is read without an error, and its id is the purchase the server keeps.
+		Assert.DoesNotContain("purchasemanager", log);
+		JsonNode receipt = JsonNode.Parse(log.Split('\n').First(l => l.Contains("receiptDatareceiptData ")).Split("receiptDatareceiptData ")[1]);
+		lock (game.Server.State)
+		{
+			Assert.Equal("coins_big", Str(game.Server.State["purchases"][0]["sku"]));
+			Assert.Equal(Str(receipt["Payload"]["receiptId"]), Str(game.Server.State["purchases"][0]["txn"]));
+			Assert.Empty(game.Server.State["crash_logs"].AsArray());
+		}
 		game.Tank.callSyncCage();
 		game.WaitFor(() => Coin(game) == coins + 5000, "the coins on the server");
 
@@ -450,7 +464,6 @@ public class ShopTests
 		var game = new GameHarness();
 		game.Server.Content["config"]["client"]["show_ads"] = 1;
 		game.Server.Content["ads"][0]["fullscreen_count"] = -1; // never opened by itself: the player taps the icon
-		AdConstants.AD_ROTATOR_SERVER_URL = Constants.SERVER_URL; // the ad rotator: the server stand-in answers it too
 		using var _ = InTank(null, game);
 		game.WaitFor(() => AdManager.GetInstance().adIcon != null && AdManager.GetInstance().adIcon.ready, "the ad icon");
 		AdIconScript icon = AdManager.GetInstance().adIcon;
