@@ -392,10 +392,10 @@ public class TankTests
 		GameScene tank = game.Tank;
 		BirdController egg = game.Data.birdObjects.First(b => b.birdData.age == BirdData.egg);
 		string id = egg.birdData.userBirdId;
-		// The egg's collider is sized from its skeleton, a resource of the app's own not written here: the handler a tap on
-		// the egg reaches (InputController.CheckElixirOrEgg) is called.
+		// A tap on the egg opens its dialog.
 		SpineEggBird eggBird = egg.getGameObject().GetComponent<SpineEggBird>();
-		eggBird.ShowEggDialog();
+		Vector2 onEgg = ScreenOf(eggBird.transform.TransformPoint(eggBird.GetComponent<BoxCollider2D>().offset));
+		Touch(onEgg);
 		Assert.True(tank.eggDialogScript.IsOpen);
 		int price = int.Parse(tank.eggDialogScript.instantHatchPriceLabel.text);
 		int feathers = game.Data.userData.feather;
@@ -407,7 +407,7 @@ public class TankTests
 		tank.buyFeathersDialog.Hide();
 		game.Data.userData.feather = feathers;
 
-		eggBird.ShowEggDialog();
+		Touch(onEgg);
 		GameHarness.Click(tank.eggDialogScript.instantHatchButton);
 		game.WaitFor(() => game.Data.birdObjects.Any(b => b.birdData.userBirdId == id && b.birdData.age == BirdData.teenage), "the egg hatched", 300);
 		Assert.Equal(feathers - price, game.Data.userData.feather);

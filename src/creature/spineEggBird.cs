@@ -116,12 +116,12 @@ namespace creature
             scene = Camera.main.GetComponent<GameScene>();
 
             string path = "Eggs/" + eggType;
-            TextAsset skeletonData = Resources.Load<TextAsset>(path + "/skeleton");
+            TextAsset skeletonData = Resources.Load(path + "/skeleton") as TextAsset;
 
             atlasData = ScriptableObject.CreateInstance<AtlasAsset>();
             playerData = ScriptableObject.CreateInstance<SkeletonDataAsset>();
 
-            atlasData.atlasFile = new MyTextAsset(Resources.Load<TextAsset>(path + "/skeleton.atlas"));
+            atlasData.atlasFile = new MyTextAsset(Resources.Load(path + "/skeleton.atlas") as TextAsset);
             atlasData.materials = DataLoader.getInstance().GetMaterialByTexturePath(path + "/skeleton", true);
             playerData.atlasAssets = new AtlasAsset[1] { atlasData };
             playerData.skeletonJSON = new MyTextAsset(skeletonData);

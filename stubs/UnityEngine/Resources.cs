@@ -1,6 +1,9 @@
-// Stand-in for Unity's UnityEngine.Resources: the resource folders are not written, so loads give placeholders (see Placeholders).
+// Stand-in for Unity's UnityEngine.Resources: loads the app's own resource files that the start ships (a "Resources" folder
+// beside the app; a path names a file without its extension) as text assets; the rest are not written, so loads give
+// placeholders (see Placeholders).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 
 namespace UnityEngine
@@ -8,13 +11,17 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static readonly Dictionary<(string, Type), Object> loaded = new Dictionary<(string, Type), Object>();
+		static readonly string folder = Path.Combine(AppContext.BaseDirectory, "Resources");
 
-		public static Object Load(string path) { return Load(path, typeof(GameObject)); }
+		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 		public static Object Load(string path, Type type)
 		{
+			string file = File(path);
+			if (type == typeof(Object)) type = file != null ? typeof(TextAsset) : typeof(GameObject);
 			if (!loaded.TryGetValue((path, type), out Object asset) || asset == null)
-				loaded[(path, type)] = asset = Placeholders.Asset(type, path.Substring(path.LastIndexOf('/') + 1));
+				loaded[(path, type)] = asset = file != null && type == typeof(TextAsset) ? new TextAsset(System.IO.File.ReadAllBytes(file)) { name = Path.GetFileName(path) }
+					: Placeholders.Asset(type, path.Substring(path.LastIndexOf('/') + 1));
 			return asset;
 		}
 		public static T[] LoadAll<T>(string path) where T : Object
@@ -23,5 +30,12 @@ namespace UnityEngine
 		}
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
 		internal static void Reset() { loaded.Clear(); }
+
+		// The shipped file at path (its name without the extension), or null.
+		static string File(string path)
+		{
+			string dir = Path.GetDirectoryName(Path.Combine(folder, path));
+			return Directory.Exists(dir) ? Directory.GetFiles(dir).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == Path.GetFileName(path)) : null;
+		}
 	}
 }
