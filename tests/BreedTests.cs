@@ -28,6 +28,7 @@ public class BreedTests
 		start["experience"] = game.Server.Content["config"]["client"]["leveling"][level - 1].DeepClone();
 		game.StartGame();
 		game.WaitFor(() => game.InTank, "the tank");
+		game.CloseTutorial();
 		return game;
 	}
 

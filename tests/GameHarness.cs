@@ -95,6 +95,17 @@ public sealed class GameHarness : IDisposable
 		}
 	}
 
+	/// <summary>A new player's first tank shows the tutorial, and closing it the gift box's card: the player closes the one
+	/// by its button (CloseDialog), the other by a tap on the water.</summary>
+	public void CloseTutorial()
+	{
+		WaitFor(() => Tank.tutorialDialogScript.IsOpen, "the tutorial");
+		Tank.tutorialDialogScript.CloseDialog();
+		WaitFor(() => Tank.giftContentDialogScript.IsReady, "the gift box's card");
+		Engine.Tap(new Vector2(Screen.width / 2, Screen.height * 3 / 4));
+		Assert.False(Tank.giftContentDialogScript.IsOpen);
+	}
+
 	public static void Click(Component button) { UIClick.Click(button.gameObject); }
 
 	/// <summary>The device's Back key: pressed for one frame, then released.</summary>

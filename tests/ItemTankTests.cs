@@ -101,6 +101,8 @@ public class ItemTankTests
 		dialog.ZoomPlusItem();
 		Assert.Equal(-1.2f, shell.transform.localScale.x, 3);
 		Assert.Equal(1.2f, shell.transform.localScale.y, 3);
+		Engine.Tap(new Vector2(Screen.width / 2, Screen.height * 3 / 4)); // a tap on the water closes the menu
+		Assert.False(dialog.IsOpen);
 
 		// The position update (every 10 s) saves the place, side and size.
 		game.WaitFor(() => Str(ServerItem(game, id)?["position"]).Contains("flip:-1"), "the saved item", 600);

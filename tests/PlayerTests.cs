@@ -285,6 +285,7 @@ public class PlayerTests
 		// Signed in at an earlier start: the start tries again, is refused and goes on; signing out clears the flag.
 		PreferenceManager.getInstance().SetGooglePlusConnectDialogViewed(true);
 		InTank(game);
+		Assert.True(game.Tank.newsInfoBg.gameObject.activeSelf); // the tank started whole: the news dot, at the end of its Start
 		profile = game.Tank.friendsDialogScript.profileTabScript;
 		Engine.Run(2);
 		profile.GPlusSignOut();

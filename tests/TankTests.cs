@@ -19,6 +19,7 @@ public class TankTests
 		var game = new GameHarness();
 		game.StartGame();
 		game.WaitFor(() => game.InTank, "the tank");
+		game.CloseTutorial();
 		return game;
 	}
 
@@ -297,6 +298,7 @@ public class TankTests
 		foreach (JsonNode e in game.Server.Content["elixirs"].AsArray()) if (Num(e["is_craft"]) == 1) e["chest_probability"] = 100;
 		game.StartGame();
 		game.WaitFor(() => game.InTank, "the tank");
+		game.CloseTutorial();
 		GameScene tank = game.Tank;
 		ChestItem chest = game.Data.itemObjects.Select(o => o.GetComponent<ChestItem>()).First(c => c != null);
 		int before = game.Data.userData.elixirDataList.Sum(e => e.count);
@@ -421,7 +423,7 @@ public class TankTests
 		game.Server.Content["config"]["client"]["action_rewards"]["ACTION_FEED"] = new JsonObject { ["goal"] = 12 }; // a refill counts for "First purchase" (id 1)
 		game.StartGame();
 		game.WaitFor(() => game.InTank, "the tank");
-		game.Tank.tutorialDialogScript.CloseDialog();
+		game.CloseTutorial();
 		game.WaitFor(() => game.Tank.goalButton.activeSelf && game.Tank.goalButton.GetComponent<UIButton>().isEnabled, "the goal button");
 		FeederItem feeder = (FeederItem)Item(game, "101");
 		feeder.setFullness(0);
@@ -483,6 +485,7 @@ public class TankTests
 		game.Server.Content["config"]["new_player"]["items"].AsArray().Add("104");
 		game.StartGame();
 		game.WaitFor(() => game.InTank, "the tank");
+		game.CloseTutorial();
 		BirdHouseItem house = (BirdHouseItem)Item(game, "104");
 		game.WaitFor(() => house.birdsInside.Count > 0, "a fish in the house", 20000);
 		GameObject inside = house.birdsInside[0];
@@ -493,28 +496,11 @@ public class TankTests
 		Assert.False(inside.GetComponent<FishAI>().inFishHouse);
 	}
 
-	// The tank scene as its scene file holds it: the dialogs (LayoutManager's names) under "Dialog Container", which
-	// InputController reads its dialog list from. example/Scenes.cs does not build the container yet: it is put before
-	// the scene's registered builder here.
-	static void TankSceneWithDialogContainer()
-	{
-		var scenes = (System.Collections.IDictionary)typeof(Engine).GetField("scenes", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-		var (name, build) = ((string, Action))scenes[1];
-		Engine.RegisterScene(1, name, () =>
-		{
-			GameObject container = new GameObject("Dialog Container");
-			foreach (var f in typeof(manager.LayoutManager).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
-				if (f.FieldType == typeof(string)) new GameObject((string)f.GetValue(null)).transform.SetParent(container.transform, false);
-			build();
-		});
-	}
-
 	[Fact]
 	public void T19_BackClosesTheTopDialog()
 	{
 		using var game = new GameHarness();
 		game.StartGame();
-		TankSceneWithDialogContainer();
 		game.WaitFor(() => game.InTank, "the tank");
 		Engine.Run(5);
 		GameScene tank = game.Tank;

@@ -2,8 +2,8 @@
 // reaches for it: an object looked up by name that no code created (GameObject.Find, Transform.Find), the component asked
 // of such an object (GetComponent adds it the first time), a prefab or asset named to Resources.Load, and the null
 // serialized fields (public or [SerializeField], not [HideInInspector]) of engine and UI types on a game script of a
-// scene, as the scene file would have set them. A clone of a placeholder is a placeholder. Objects the code makes with
-// `new GameObject` are not placeholders.
+// scene, as the scene file would have set them. A placeholder holding a script of the game is given no other one. A clone
+// of a placeholder is a placeholder. Objects the code makes with `new GameObject` are not placeholders.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -30,9 +30,11 @@ namespace UnityEngine
 		// The types each placeholder was given once: one destroyed later is not made again.
 		static readonly System.Runtime.CompilerServices.ConditionalWeakTable<GameObject, System.Collections.Generic.HashSet<Type>> given = new();
 
+		// A placeholder that holds a script of the game is that script's object: it is given no other script of the game.
 		internal static Component ComponentFor(GameObject go, Type type)
 		{
-			if (!go.placeholder || type.IsAbstract || !typeof(Component).IsAssignableFrom(type) || !given.GetOrCreateValue(go).Add(type)) return null;
+			if (!go.placeholder || type.IsAbstract || !typeof(Component).IsAssignableFrom(type)
+				|| IsGameScript(type) && go.components.Any(c => IsGameScript(c.GetType())) || !given.GetOrCreateValue(go).Add(type)) return null;
 			return Engine.AddComponent(go, type, FillSerializedFields);
 		}
 
