@@ -51,6 +51,10 @@ public static class Scenes
 			for (int i = 0; i < 6; i++) tutorial.tutorialItems[i] = tutorial.tutorialObjects.transform.Find("Page " + (i + 1)).gameObject;
 			// The claim dialog holds no bottle until a craft makes one: its placeholder bottle goes (the field then reads null, as in Unity).
 			Object.DestroyImmediate(manager.LayoutManager.GetInstance().GetLayoutByName<ElixirClaimDialog>(manager.LayoutManager.ELIXIR_CLAIM_DIALOG).curClaimBottle.gameObject);
+			// Prefab content: the chest's elixir popup is tapped on its 2D collider; the inventory's elixir cell holds its toggle
+			// before its button, so a tap checks the toggle before the button's handler reads it.
+			Resources.Load<GameObject>("Prefabs/ElixirPopup").GetComponent<BoxCollider2D>();
+			LayoutManager.GetInstance().GetLayoutByName<ElixirInventoryDialog>(ELIXIR_INVENTORY_DIALOG).elixirPrefab.GetComponent<UIToggle>();
 		});
 	}
 

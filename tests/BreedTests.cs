@@ -43,7 +43,6 @@ public class BreedTests
 	// Opens the lab as its button does and picks the two clownfish.
 	static BreedLabDialog OpenLabAndPick(GameHarness game)
 	{
-		game.Tank.elixirInventoryDialog.elixirPrefab.GetComponent<UIToggle>(); // the cell prefab's toggle, before its button: a tap checks it first
 		BreedLabDialog lab = game.Tank.breedLabScript;
 		game.Tank.InitBreedLab();
 		game.WaitFor(() => lab.IsOpen && lab.IsReady, "the breed lab");
@@ -271,9 +270,9 @@ public class BreedTests
 		lab.AnimateLeftContainer();
 		Engine.Run(5);
 		Transform wheel = lab.roulette.transform.Find("Bg");
-		var label = wheel.gameObject.AddComponent<UILabel>();
 		foreach (var (egg, chance) in new[] { ("Colored1 Egg", "25%"), ("Colored2 Egg", "10%"), ("Colored3 Egg", "4%"), ("Parent Egg", "61%") })
 		{
+			UILabel label = wheel.Find(egg + "/Label").GetComponent<UILabel>(); // the egg's name on the wheel
 			label.text = egg;
 			game.Tank.ShowRouletteEggDialog(label, wheel.Find(egg).gameObject);
 			Assert.True(game.Tank.rouletteEggDialogScript.IsOpen);

@@ -312,11 +312,10 @@ public class TankTests
 		game.WaitFor(() => Num(game.ServerPlayer(game.PlayerId)["cages"][0]["chest_opened_at"]) > 0, "set_open_chest on the server");
 		game.WaitFor(() => game.ServerPlayer(game.PlayerId)["elixirs"].AsArray().Sum(e => (int)Num(e["count"])) == before + added, "the elixirs on the server");
 
-		// The popups fly out; a tap on one that has landed claims it (the popup prefab's collider is the scene's, not written
-		// here, so the handler a tap on it reaches is called).
+		// The popups fly out; a tap on one that has landed claims it.
 		Assert.Equal(2, tank.userElixirsList.Count);
 		game.WaitFor(() => tank.userElixirsList.All(p => p.GetComponent<ElixirPopupPrefab>().isReady), "the popups landed", 200);
-		foreach (GameObject popup in tank.userElixirsList.ToList()) popup.GetComponent<ElixirPopupPrefab>().ClaimElixir();
+		foreach (GameObject popup in tank.userElixirsList.ToList()) Touch(ScreenOf(popup.transform.position));
 		Engine.Step();
 		Assert.Empty(tank.userElixirsList);
 		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType(typeof(ToastLabel)).Cast<ToastLabel>().Count(t => t.name == "MoneyLabel"));
