@@ -19,6 +19,7 @@ public class TankTests
 		var game = new GameHarness();
 		game.StartGame();
 		game.WaitFor(() => game.InTank, "the tank");
+		game.CloseTutorial();
 		return game;
 	}
 
@@ -297,6 +298,7 @@ public class TankTests
 		foreach (JsonNode e in game.Server.Content["elixirs"].AsArray()) if (Num(e["is_craft"]) == 1) e["chest_probability"] = 100;
 		game.StartGame();
 		game.WaitFor(() => game.InTank, "the tank");
+		game.CloseTutorial();
 		GameScene tank = game.Tank;
 		ChestItem chest = game.Data.itemObjects.Select(o => o.GetComponent<ChestItem>()).First(c => c != null);
 		int before = game.Data.userData.elixirDataList.Sum(e => e.count);
@@ -310,11 +312,10 @@ public class TankTests
 		game.WaitFor(() => Num(game.ServerPlayer(game.PlayerId)["cages"][0]["chest_opened_at"]) > 0, "set_open_chest on the server");
 		game.WaitFor(() => game.ServerPlayer(game.PlayerId)["elixirs"].AsArray().Sum(e => (int)Num(e["count"])) == before + added, "the elixirs on the server");
 
-		// The popups fly out; a tap on one that has landed claims it (the popup prefab's collider is the scene's, not written
-		// here, so the handler a tap on it reaches is called).
+		// The popups fly out; a tap on one that has landed claims it.
 		Assert.Equal(2, tank.userElixirsList.Count);
 		game.WaitFor(() => tank.userElixirsList.All(p => p.GetComponent<ElixirPopupPrefab>().isReady), "the popups landed", 200);
-		foreach (GameObject popup in tank.userElixirsList.ToList()) popup.GetComponent<ElixirPopupPrefab>().ClaimElixir();
+		foreach (GameObject popup in tank.userElixirsList.ToList()) Touch(ScreenOf(popup.transform.position));
 		Engine.Step();
 		Assert.Empty(tank.userElixirsList);
 		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType(typeof(ToastLabel)).Cast<ToastLabel>().Count(t => t.name == "MoneyLabel"));
@@ -392,10 +393,10 @@ public class TankTests
 		GameScene tank = game.Tank;
 		BirdController egg = game.Data.birdObjects.First(b => b.birdData.age == BirdData.egg);
 		string id = egg.birdData.userBirdId;
-		// The egg's collider is sized from its skeleton, a resource of the app's own not written here: the handler a tap on
-		// the egg reaches (InputController.CheckElixirOrEgg) is called.
+		// A tap on the egg opens its dialog.
 		SpineEggBird eggBird = egg.getGameObject().GetComponent<SpineEggBird>();
-		eggBird.ShowEggDialog();
+		Vector2 onEgg = ScreenOf(eggBird.transform.TransformPoint(eggBird.GetComponent<BoxCollider2D>().offset));
+		Touch(onEgg);
 		Assert.True(tank.eggDialogScript.IsOpen);
 		int price = int.Parse(tank.eggDialogScript.instantHatchPriceLabel.text);
 		int feathers = game.Data.userData.feather;
@@ -407,7 +408,7 @@ public class TankTests
 		tank.buyFeathersDialog.Hide();
 		game.Data.userData.feather = feathers;
 
-		eggBird.ShowEggDialog();
+		Touch(onEgg);
 		GameHarness.Click(tank.eggDialogScript.instantHatchButton);
 		game.WaitFor(() => game.Data.birdObjects.Any(b => b.birdData.userBirdId == id && b.birdData.age == BirdData.teenage), "the egg hatched", 300);
 		Assert.Equal(feathers - price, game.Data.userData.feather);
@@ -421,7 +422,7 @@ public class TankTests
 		game.Server.Content["config"]["client"]["action_rewards"]["ACTION_FEED"] = new JsonObject { ["goal"] = 12 }; // a refill counts for "First purchase" (id 1)
 		game.StartGame();
 		game.WaitFor(() => game.InTank, "the tank");
-		game.Tank.tutorialDialogScript.CloseDialog();
+		game.CloseTutorial();
 		game.WaitFor(() => game.Tank.goalButton.activeSelf && game.Tank.goalButton.GetComponent<UIButton>().isEnabled, "the goal button");
 		FeederItem feeder = (FeederItem)Item(game, "101");
 		feeder.setFullness(0);
@@ -483,6 +484,7 @@ public class TankTests
 		game.Server.Content["config"]["new_player"]["items"].AsArray().Add("104");
 		game.StartGame();
 		game.WaitFor(() => game.InTank, "the tank");
+		game.CloseTutorial();
 		BirdHouseItem house = (BirdHouseItem)Item(game, "104");
 		game.WaitFor(() => house.birdsInside.Count > 0, "a fish in the house", 20000);
 		GameObject inside = house.birdsInside[0];
@@ -493,28 +495,11 @@ public class TankTests
 		Assert.False(inside.GetComponent<FishAI>().inFishHouse);
 	}
 
-	// The tank scene as its scene file holds it: the dialogs (LayoutManager's names) under "Dialog Container", which
-	// InputController reads its dialog list from. example/Scenes.cs does not build the container yet: it is put before
-	// the scene's registered builder here.
-	static void TankSceneWithDialogContainer()
-	{
-		var scenes = (System.Collections.IDictionary)typeof(Engine).GetField("scenes", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-		var (name, build) = ((string, Action))scenes[1];
-		Engine.RegisterScene(1, name, () =>
-		{
-			GameObject container = new GameObject("Dialog Container");
-			foreach (var f in typeof(manager.LayoutManager).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
-				if (f.FieldType == typeof(string)) new GameObject((string)f.GetValue(null)).transform.SetParent(container.transform, false);
-			build();
-		});
-	}
-
 	[Fact]
 	public void T19_BackClosesTheTopDialog()
 	{
 		using var game = new GameHarness();
 		game.StartGame();
-		TankSceneWithDialogContainer();
 		game.WaitFor(() => game.InTank, "the tank");
 		Engine.Run(5);
 		GameScene tank = game.Tank;
