@@ -158,6 +158,7 @@ public class FriendsTests
 	public void F3_VisitANeighbourSwitchTheirTanksAndComeHome()
 	{
 		using var game = InTank();
+		game.CloseTutorial(); // the visitor taps the world
 		string[] own = Fish(game);
 		GameScene tank = game.Tank;
 		bool[] ownButtons = { tank.breedLabBtn.activeSelf, tank.birdButton.gameObject.activeSelf, tank.craftButton.gameObject.activeSelf, tank.clanDialogBtn.activeSelf };
