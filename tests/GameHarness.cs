@@ -119,6 +119,15 @@ public sealed class GameHarness : IDisposable
 
 	public string PlayerId => PreferenceManager.GetUserID();
 
+	/// <summary>Changes the player's record on the server as another device would: the game running ends first, and its last
+	/// requests (a sync on the way) are answered before the change, so none undoes it.</summary>
+	public void ChangePlayer(Action<JsonObject> change)
+	{
+		Engine.Reset();
+		Server.WaitQuiet();
+		lock (Server.State) change(Server.State["players"][PlayerId].AsObject());
+	}
+
 	/// <summary>A copy of the server's record of a player (null when unknown).</summary>
 	public JsonObject ServerPlayer(string id)
 	{

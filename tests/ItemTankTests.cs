@@ -43,7 +43,7 @@ public class ItemTankTests
 	// The player's data changed on the server (as on another device), then the game started again.
 	static void OnServer(GameHarness game, Action<JsonObject> change)
 	{
-		lock (game.Server.State) change(game.Server.State["players"][game.PlayerId].AsObject());
+		game.ChangePlayer(change);
 		game.StartGame();
 		game.WaitFor(() => game.InTank, "the tank at the next start");
 	}

@@ -192,7 +192,7 @@ public class TankTests
 		var game = new GameHarness();
 		game.StartGame();
 		game.WaitFor(() => game.InTank, "the tank");
-		lock (game.Server.State) change(game.Server.State["players"][game.PlayerId].AsObject());
+		game.ChangePlayer(change);
 		game.StartGame();
 		game.WaitFor(() => game.InTank, "the tank again");
 		return game;

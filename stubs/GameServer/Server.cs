@@ -74,10 +74,16 @@ namespace GameServer
 		/// requests, sent just before, are answered rather than refused.</summary>
 		public void Stop()
 		{
-			for (long end = Environment.TickCount64 + 5000; Environment.TickCount64 < end && (serving > 0 || Environment.TickCount64 - lastAnswered < 300);)
-				Thread.Sleep(20);
+			WaitQuiet();
 			listener?.Close();
 			listener = null;
+		}
+
+		/// <summary>Returns once the requests taken are answered and none has come for 300 ms (5 s at most).</summary>
+		public void WaitQuiet()
+		{
+			for (long end = Environment.TickCount64 + 5000; Environment.TickCount64 < end && (serving > 0 || Environment.TickCount64 - lastAnswered < 300);)
+				Thread.Sleep(20);
 		}
 
 		void Serve(HttpListenerContext ctx)
