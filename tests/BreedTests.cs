@@ -293,6 +293,20 @@ public class BreedTests
 			Assert.Equal(egg, game.Tank.rouletteEggDialogScript.titleLbl.text);
 			Assert.Equal(chance, game.Tank.rouletteEggDialogScript.chanceLbl.text);
 		}
+
+		// The roulette hides the breed button; its finish button breeds (Breed) the spin's outcome: at level 1, egg 2 (each colour one parent's).
+		game.Tank.rouletteEggDialogScript.Hide();
+		lab.OnSpinButtonClicked();
+		game.WaitFor(() => lab.respinIndex == 1, "the spin");
+		Assert.Equal(manager.BreedManager.BREED_TYPE_COLORED2, lab.breedType);
+		Assert.False(lab.breedBtn.gameObject.activeSelf);
+		lab.Breed();
+		game.WaitFor(() => game.Tank.breedCompletedScript.IsOpen, "the breed completed dialog");
+		data.BirdData bred = game.Data.birdObjects[2].birdData;
+		Assert.Equal(2, bred.eggType);
+		Assert.Equal(new object[] { "FF8000FF", "FFFFFFFF" }, bred.colours.Cast<object>());
+		JsonNode onServer = game.ServerPlayer(game.PlayerId)["cages"][0]["parrots"].AsArray().First(f => Str(f["user_parrot_id"]) == bred.userBirdId);
+		Assert.Equal("2", Str(onServer["properties"]["egg_type"]));
 	}
 
 	[Fact]
