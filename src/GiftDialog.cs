@@ -111,12 +111,12 @@ public class GiftDialog : Dialog
 		if (json.Contains ("parrot")) {
 			BirdData birdData = new BirdData ((IDictionary)json ["parrot"]);
 			InventoryManager.GetInstance ().addCreatureDataToInventory (birdData);
-			ShowClaim (gift, birdData.name, birdData.sellPriceCoins, () => SellFish (birdData), null, birdData);
+			ShowClaim (gift, birdData.name, birdData.sellPriceCoins, null, birdData);
 			OptimalSpineManager.GetInstance ().LoadOptimal (birdData.specie, new BirdProperties (birdData.colours, null, 0), gameScene.giftClaimDialog.picTex, false, 1f);
 		} else if (json.Contains ("item")) {
 			ItemData itemData = new ItemData ((IDictionary)json ["item"]);
 			InventoryManager.GetInstance ().addItemDataToInventory (itemData);
-			ShowClaim (gift, itemData.name, itemData.sellPriceCoins, () => InventoryManager.GetInstance ().SellItemFromInventory (itemData), itemData, null);
+			ShowClaim (gift, itemData.name, itemData.sellPriceCoins, itemData, null);
 		} else if (gift.Type.Equals ("item")) {
 			// A theme: it is now among the player's themes.
 			Util.ShowToastMassage (string.Format (StringsConstants.claimGift, StringsConstants.THEME), Color.white, Constants.TOAST_TIME);
@@ -134,25 +134,29 @@ public class GiftDialog : Dialog
 	}
 
 	/// <summary>
-	/// As the inventory sells a fish, without the shop's list to update: the shop is closed.
+	/// As the inventory sells a fish or an item, without the shop's list to update: the shop is closed.
 	/// </summary>
-	void SellFish (BirdData birdData)
+	void Sell (BirdData birdData, ItemData itemData)
 	{
 		DialogManager.GetInstance ().ShowLoadingScreen ();
 		HttpClientManager.RequestObject requestObject = new HttpClientManager.RequestObject ();
 		requestObject.onSuccess += (jsonObject) => gameScene.RunOnMainThread (() => {
 			DialogManager.GetInstance ().HideLoadingScreen ();
-			ActionManager.getInstanse ().DoAction (ActionManager.Actions.ACTION_SELL_BIRD, birdData, false);
+			ActionManager.getInstanse ().DoAction (birdData != null ? ActionManager.Actions.ACTION_SELL_BIRD : ActionManager.Actions.ACTION_SELL_ITEM, (object)birdData ?? itemData, false);
 			Util.ShowToastMassage (StringsConstants.SUCCESSFULLY_SOLD, Color.white, Constants.TOAST_TIME);
 			InventoryManager.GetInstance ().removeCreatureData (birdData);
+			InventoryManager.GetInstance ().GetInventoryItemsList ().Remove (itemData);
 		});
-		HttpClientManager.getInstance ().SellBird (birdData.userBirdId, requestObject, true);
+		if (birdData != null)
+			HttpClientManager.getInstance ().SellBird (birdData.userBirdId, requestObject, true);
+		else
+			HttpClientManager.getInstance ().SellItem (itemData.userItemId, requestObject, true);
 	}
 
 	/// <summary>
 	/// Keeping the good shows what the gift held; selling it sells it from the inventory.
 	/// </summary>
-	void ShowClaim (GiftData gift, string name, int sellPrice, EventDelegate.Callback sell, ItemData itemData, BirdData birdData)
+	void ShowClaim (GiftData gift, string name, int sellPrice, ItemData itemData, BirdData birdData)
 	{
 		OptimalData optimalData = new OptimalData ();
 		optimalData.sellPriceCoins = sellPrice;
@@ -161,7 +165,7 @@ public class GiftDialog : Dialog
 			DialogManager.GetInstance ().ShowClaimedGiftDialog (gift, itemData, birdData, true);
 		}, () => {
 			DialogManager.GetInstance ().HideGiftClaimDialog ();
-			sell ();
+			Sell (birdData, itemData);
 		});
 	}
 }

@@ -355,12 +355,12 @@ public class FriendsTests
 	public void F5_ClaimingEarlyCostsSeastarsAndAGiftCanBeSold()
 	{
 		using var game = InTank();
-		GiftsFromMarina(game, ("bird", "2", 28), ("coin", "40", 47), ("bird", "3", 0)); // 32 minutes of the hour's wait left (6 seastars), 13 (2), the whole hour (12)
+		GiftsFromMarina(game, ("bird", "2", 28), ("item", "102", 60), ("coin", "40", 47), ("bird", "3", 0)); // 32 minutes of the hour's wait left (6 seastars), none, 13 (2), the whole hour (12)
 		long feathers = game.Data.userData.feather, coins = game.Data.userData.coin;
 		Assert.Equal(10, feathers);
 		TapGiftBox(game);
 		GiftDialog box = game.Tank.giftDialogScript;
-		Assert.Equal("3", box.giftsCountLabel.text);
+		Assert.Equal("4", box.giftsCountLabel.text);
 		Assert.Equal("6", box.openPriceLabel.text);
 		GameHarness.Click(box.openBtn);
 		Assert.Equal(string.Format(StringsConstants.instantClaimGift, 6), game.Alert.descriptionLabel.text);
@@ -372,12 +372,21 @@ public class FriendsTests
 		long price = long.Parse(keepOrSell.sellPriceLabel.text);
 		GameHarness.Click(keepOrSell.cancelBtn); // sell it
 		game.WaitFor(() => game.Data.userData.coin == coins + price, "the fish sold");
-		game.Tank.callSyncCage(); // the sale's coins reach the server with the tank's sync
+		TapGiftBox(game); // the Sea Shell, free, sold too
+		GameHarness.Click(box.openBtn);
+		game.WaitFor(() => keepOrSell.IsOpen, "the item out of the gift");
+		Assert.Equal("20", keepOrSell.sellPriceLabel.text);
+		price += 20;
+		GameHarness.Click(keepOrSell.cancelBtn);
+		game.WaitFor(() => game.Data.userData.coin == coins + price, "the item sold");
+		game.Tank.callSyncCage(); // the sales' coins reach the server with the tank's sync
 		game.WaitFor(() => long.Parse(Str(game.ServerPlayer(game.PlayerId)["coin"])) == coins + price, "the coins on the server");
 		Assert.Empty(game.ServerPlayer(game.PlayerId)["inventory_parrots"].AsArray());
+		Assert.Empty(game.ServerPlayer(game.PlayerId)["inventory_items"].AsArray());
 		Assert.Empty(InventoryManager.GetInstance().GetInventoryCreatureList());
+		Assert.Empty(InventoryManager.GetInstance().GetInventoryItemsList());
 		Assert.Contains(StringsConstants.SUCCESSFULLY_SOLD, Toasts());
-		lock (game.Server.State) Assert.Empty(game.Server.State["crash_logs"].AsArray()); // the sale threw nothing
+		lock (game.Server.State) Assert.Empty(game.Server.State["crash_logs"].AsArray()); // the sales threw nothing
 
 		// The coins are claimed early: the gift is sold for them (sell_gift) and costs its seastars.
 		TapGiftBox(game);
