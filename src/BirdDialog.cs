@@ -45,7 +45,7 @@ public class BirdDialog : Dialog
 	public void Show (FishAI fishAI)
 	{
 		base.Show ();
-		UpdateData (fishAI.spineBird);
+		UpdateData (fishAI.GetComponent<BirdController> ());
 
 		Vector2 birdPosition = fishAI.transform.position;
 		birdPosition.x += birdController.getX () < 0 ? 1.5f : -1.5f;

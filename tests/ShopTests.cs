@@ -197,6 +197,12 @@ public class ShopTests
 		Engine.Run(30);
 		Assert.NotEqual(x, guppy.position.x);
 		Assert.Equal(game.Tank.bottomItemsY + guppy.GetComponent<Renderer>().bounds.size.y / 2, guppy.position.y, 3);
+		// Tapped in the tank, then in the fish tool: its card tells of it, and nothing throws.
+		TankTests.Touch(TankTests.OnFish(guppy.GetComponent<creature.BirdController>()));
+		game.Tank.onBirdChange();
+		TankTests.Touch(TankTests.OnFish(guppy.GetComponent<creature.BirdController>()));
+		Assert.Equal(guppy.GetComponent<creature.BirdController>().birdData.name, game.Tank.birdDialogScript.birdName.text);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]

@@ -28,7 +28,7 @@ public class TankTests
 	static Vector2 ScreenOf(Vector3 world) => Camera.main.WorldToScreenPoint(world);
 
 	// A screen point on the fish: the middle of its collider's shape.
-	static Vector2 OnFish(BirdController fish)
+	internal static Vector2 OnFish(BirdController fish)
 	{
 		GameObject go = fish.getGameObject();
 		MeshCollider mesh = go.GetComponent<MeshCollider>();
@@ -37,7 +37,7 @@ public class TankTests
 	}
 
 	// A finger pressed on a screen point for a frame, then lifted.
-	static void Touch(Vector2 at)
+	internal static void Touch(Vector2 at)
 	{
 		Input.SetMouse(at, true); Engine.Step();
 		Input.SetMouse(at, false); Engine.Step();

@@ -6,8 +6,8 @@ namespace creature
 {
 	/// <summary>
 	/// A fish of a walking specie, drawn by frames (AnimatedBird): it walks to and fro along the floor line and runs
-	/// 1 to 2 units away from a touch. What FishAI does through a SpineBird (hunger, food, houses, petting) is not
-	/// a walking fish's: its hunger and happiness stay as they are.
+	/// 1 to 2 units away from a touch. What FishAI does through a SpineBird (hunger, food, houses) is not
+	/// a walking fish's: its hunger and happiness don't fall; petting it fills its happiness, as FishAI's does.
 	/// </summary>
 	public class WalkingFishAI : FishAI
 	{
@@ -48,6 +48,15 @@ namespace creature
 			transform.DOMove (new Vector3 (newPosition.x, GetYForHatch (), transform.position.z), time, false).SetEase (Ease.Linear).OnComplete (delegate {
 				gameObject.SendMessage (actionCompleted);
 			});
+		}
+
+		public override void OnMouseUp ()
+		{
+			if (InputController.GetInstance ().AllowWorldTouch () && GameScene.gameMode == GameScene.GameMode.game_mode_free && !blockTouch
+				&& bird.birdData.happy < bird.birdData.maxValue * 0.9f) {
+				ActionManager.getInstanse ().DoAction (ActionManager.Actions.ACTION_LOVE, bird.birdObject, true);
+				bird.birdData.happy = bird.birdData.maxValue;
+			}
 		}
 
 		protected override void PositionCompleteListenerFree ()
