@@ -337,19 +337,15 @@ public class BreedTests
 
 	static string Progress(GameHarness game, string title) => GoalRow(game, title).Find("Progress").GetComponent<UILabel>().text;
 
-	// A new player's first tank shows the tutorial; closing it brings in the goal button.
-	static void CloseTutorial(GameHarness game)
-	{
-		game.Tank.tutorialDialogScript.CloseDialog();
+	// Closing a new player's first-run tutorial brings in the goal button.
+	static void WaitForGoalButton(GameHarness game) =>
 		game.WaitFor(() => game.Tank.goalButton.activeSelf && game.Tank.goalButton.GetComponent<UIButton>().isEnabled, "the goal button");
-		game.Tank.giftContentDialogScript.Hide();
-	}
 
 	[Fact]
 	public void G1_GoalsAdvance()
 	{
 		using var game = Start();
-		CloseTutorial(game);
+		WaitForGoalButton(game);
 		game.WaitFor(() => System.IO.File.Exists(Constants.GOAL_DATA_FILE_PATH), "the goals kept on the device");
 		GameHarness.Click(game.Tank.goalButton.GetComponent<UIButton>());
 		GoalsDialog goals = game.Tank.goalsDialogScript;
@@ -378,7 +374,8 @@ public class BreedTests
 		{
 			game.StartGame();
 			game.WaitFor(() => game.InTank, "the tank");
-			CloseTutorial(game);
+			game.CloseTutorial();
+			WaitForGoalButton(game);
 			BreedLabDialog lab = OpenLabAndPick(game);
 			GameHarness.Click(lab.breedBtn);
 			game.WaitFor(() => game.Tank.breedCompletedScript.IsOpen, "the breed completed dialog");
