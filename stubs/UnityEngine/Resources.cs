@@ -17,10 +17,10 @@ namespace UnityEngine
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 		public static Object Load(string path, Type type)
 		{
-			string file = File(path);
+			string file = type == typeof(Object) || type == typeof(TextAsset) ? File(path) : null; // only text assets are shipped
 			if (type == typeof(Object)) type = file != null ? typeof(TextAsset) : typeof(GameObject);
 			if (!loaded.TryGetValue((path, type), out Object asset) || asset == null)
-				loaded[(path, type)] = asset = file != null && type == typeof(TextAsset) ? new TextAsset(System.IO.File.ReadAllBytes(file)) { name = Path.GetFileName(path) }
+				loaded[(path, type)] = asset = file != null ? new TextAsset(System.IO.File.ReadAllBytes(file)) { name = Path.GetFileName(path) }
 					: Placeholders.Asset(type, path.Substring(path.LastIndexOf('/') + 1));
 			return asset;
 		}
