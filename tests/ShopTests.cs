@@ -164,6 +164,7 @@ public class ShopTests
 	public void P4_BuyAFish()
 	{
 		using var game = InTank();
+		game.CloseTutorial(); // the Guppy is tapped in the tank
 		long coins = Coin(game);
 		int fish = game.Data.birdObjects.Count;
 		ShopDialog shop = OpenShop(game, s => s.birdButton);
@@ -185,19 +186,27 @@ public class ShopTests
 		Assert.Equal(coins - 100, Num(me["coin"]));
 		Assert.Contains(me["cages"][0]["parrots"].AsArray(), f => Str(f["name"]) == "Dory" && Str(f["gender"]) == BirdData.female.ToString());
 
-		// A frame-drawn Guppy (a walking species) walks along the floor after the next start.
+		// A frame-drawn Guppy (a walking species) walks along the floor as soon as it is bought, and after the next start.
 		GameHarness.Click(Card(OpenShop(game, s => s.birdButton), "Guppy").buyBtn);
 		Engine.Step();
 		GameHarness.Click(dialog.buyBtn);
 		game.WaitFor(() => game.Data.birdObjects.Count == fish + 2, "the Guppy in the tank");
+		GuppyWalks(game, fish + 2);
 		game.StartGame();
 		game.WaitFor(() => game.InTank, "the tank at the next start");
+		GuppyWalks(game, fish + 2);
+	}
+
+	/// <summary>The Guppy walks on the floor and is counted; tapped in the tank, then in the fish tool, its card tells of it,
+	/// and nothing throws.</summary>
+	static void GuppyWalks(GameHarness game, int fish)
+	{
 		Transform guppy = game.Data.birdObjects.Single(b => b.birdData.specie == "3").birdTransform;
 		float x = guppy.position.x;
 		Engine.Run(30);
 		Assert.NotEqual(x, guppy.position.x);
 		Assert.Equal(game.Tank.bottomItemsY + guppy.GetComponent<Renderer>().bounds.size.y / 2, guppy.position.y, 3);
-		// Tapped in the tank, then in the fish tool: its card tells of it, and nothing throws.
+		Assert.Equal(fish.ToString(), game.Tank.birdCountLabel.text);
 		TankTests.Touch(TankTests.OnFish(guppy.GetComponent<creature.BirdController>()));
 		game.Tank.onBirdChange();
 		TankTests.Touch(TankTests.OnFish(guppy.GetComponent<creature.BirdController>()));

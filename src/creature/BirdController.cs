@@ -20,10 +20,13 @@ namespace creature
 		/// </summary>
 		ItemController interactingItem { get; set; }
 		IList<AtlasRegion> spriteRegions { get; set; }
+		float swimSpeed { get; set; }
 
 		GameObject getGameObject ();
 		float getX ();
 		void initSettings ();
+		void Flip (bool isFlip);
+		void gotoAndPlay (string animName);
 		/// <summary>
 		/// Reads the foot offset from the root attributes of the fish's layout XML.
 		/// </summary>

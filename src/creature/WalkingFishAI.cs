@@ -5,13 +5,13 @@ using util;
 namespace creature
 {
 	/// <summary>
-	/// A fish of a walking specie, drawn by frames (AnimatedBird): it walks to and fro along the floor line and runs
+	/// A fish of a walking specie, drawn by frames (AnimatedBird) or by Spine (SpineBird): it walks to and fro along the floor line and runs
 	/// 1 to 2 units away from a touch. What FishAI does through a SpineBird (hunger, food, houses) is not
 	/// a walking fish's: its hunger and happiness don't fall; petting it fills its happiness, as FishAI's does.
 	/// </summary>
 	public class WalkingFishAI : FishAI
 	{
-		private AnimatedBird bird;
+		private BirdController bird;
 
 		public override void InitAI ()
 		{
@@ -20,7 +20,7 @@ namespace creature
 
 			base.InitAI ();
 			gameScene = Camera.main.GetComponent<GameScene> ();
-			bird = GetComponent<AnimatedBird> ();
+			bird = GetComponent<BirdController> ();
 			halfSizeY = GetComponent<Renderer> ().bounds.size.y / 2;
 			ai = new WalkAI ();
 			ai.InitFish (this);
