@@ -20,9 +20,10 @@ public class BreedTests
 		return game;
 	}
 
-	static GameHarness Start(int level = 1)
+	static GameHarness Start(int level = 1, System.Action<JsonObject> client = null)
 	{
 		var game = new GameHarness();
+		client?.Invoke(game.Server.Content["config"]["client"].AsObject());
 		JsonObject start = game.Server.Content["config"]["new_player"].AsObject();
 		start["level"] = level;
 		start["experience"] = game.Server.Content["config"]["client"]["leveling"][level - 1].DeepClone();
@@ -307,6 +308,40 @@ public class BreedTests
 		Assert.Equal(new object[] { "FF8000FF", "FFFFFFFF" }, bred.colours.Cast<object>());
 		JsonNode onServer = game.ServerPlayer(game.PlayerId)["cages"][0]["parrots"].AsArray().First(f => Str(f["user_parrot_id"]) == bred.userBirdId);
 		Assert.Equal("2", Str(onServer["properties"]["egg_type"]));
+	}
+
+	[Fact]
+	public void B6_AnExoticColoursEgg()
+	{
+		// At level 3 the breed's roll counts; the clownfish's category here lands every roll on the exotic colours (breed type 6).
+		using var game = Start(3, c =>
+		{
+			JsonObject clownfish = c["breed_categories"][0].AsObject();
+			clownfish["egg_colored_prob1"] = 0;
+			clownfish["egg_colored_prob2"] = 0;
+			clownfish["egg_colored_prob3"] = 100;
+		});
+		BreedLabDialog.isRequestSentFlag = false; // the log is fetched once a run of the game
+		BreedLabDialog lab = OpenLabAndPick(game);
+		GameHarness.Click(lab.breedBtn);
+		Engine.Run(5);
+		GameHarness.Click(game.Tank.elixirInventoryDialog.breedBtn); // no elixir chosen
+		game.WaitFor(() => game.Tank.breedCompletedScript.IsOpen, "the breed completed dialog");
+		Assert.Equal(manager.BreedManager.BREED_TYPE_COLORED6, lab.breedType);
+		data.BirdData egg = game.Data.birdObjects[2].birdData;
+		Assert.Equal(3, egg.eggType);
+		Assert.True(game.Data.birdObjects[2].getGameObject().activeInHierarchy);
+		Assert.Empty(Engine.Exceptions);
+
+		game.Tank.breedCompletedScript.Hide();
+		lab.Show();
+		lab.ChangeToLogView();
+		game.WaitFor(() => lab.logsGrid.transform.childCount > 0, "the breed log");
+		Engine.Run(120); // the log's fish files are downloaded again
+		BreedLogItem entry = lab.logsGrid.transform.GetChild(0).GetComponent<BreedLogItem>();
+		Assert.True(entry.isEgg);
+		GameHarness.Click(entry.toggle);
+		Assert.Equal(egg.name, lab.logSelectedChildName.text);
 	}
 
 	[Fact]

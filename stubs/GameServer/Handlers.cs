@@ -365,7 +365,7 @@ namespace GameServer
 
 		/// <summary>An egg of the parents' species in the tank shown, its colours and egg type by the roulette's breed_type
 		/// (BreedManager.BREED_TYPE_*, as EggTypesDialog tells them): 1 one parent's colours (egg 1); 2, 3 each colour from
-		/// one parent (egg 2); 4 each colour mixed from both (egg 3); 6 colours unrelated to the parents (egg 4); 5, an elixir's:
+		/// one parent (egg 2); 4 each colour mixed from both (egg 3); 6 colours unrelated to the parents (egg 3); 5, an elixir's:
 		/// mixed, the first colour the elixir's hue, glowing (the "1" after the colour code). The elixir used is spent,
 		/// the tank gains breed_exp (and cage_level). The coins are the client's (BreedLabDialog, sent by sync_cage).</summary>
 		JsonObject Breed(Req r)
@@ -385,7 +385,7 @@ namespace GameServer
 			}
 			JsonArray colours = new JsonArray(mc.Select((c, i) => (JsonNode)Colour(Str(c), i < fc.Count ? Str(fc[i]) : Str(c), i)).ToArray());
 			JsonObject egg = NewFish(Species(Str(mother["parrot_id"])), r["name"], (int)r.Num("gender"), "egg", colours), cage = CurCage(r);
-			egg["properties"]["egg_type"] = type == 1 ? 1 : type <= 3 ? 2 : type == 6 ? 4 : 3;
+			egg["properties"]["egg_type"] = type == 1 ? 1 : type <= 3 ? 2 : 3;
 			cage["parrots"].AsArray().Add(egg);
 			cage["exp"] = Num(cage["exp"]) + r.Num("breed_exp");
 			if (r["cage_level"] != "") cage["level"] = r.Num("cage_level");
