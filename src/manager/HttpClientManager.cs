@@ -1753,7 +1753,8 @@ namespace manager {
 
 					 
 					lock (requestQueue) {
-						Monitor.Wait (requestQueue);
+						if (requestQueue.Count == 0)
+							Monitor.Wait (requestQueue);
 					}
 				}
 			}
