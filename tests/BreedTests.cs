@@ -244,6 +244,16 @@ public class BreedTests
 		}
 	}
 
+	// After a breed: the completed dialog closed, the lab shows its log, whose entries' fish files are downloaded again.
+	static void OpenLog(GameHarness game, BreedLabDialog lab)
+	{
+		game.Tank.breedCompletedScript.Hide();
+		lab.Show();
+		lab.ChangeToLogView();
+		game.WaitFor(() => lab.logsGrid.transform.childCount > 0, "the breed log");
+		Engine.Run(120); // the log's fish files are downloaded again
+	}
+
 	[Fact]
 	public void B5_BreedLog()
 	{
@@ -251,11 +261,7 @@ public class BreedTests
 		BreedLabDialog.isRequestSentFlag = false; // the log is fetched once a run of the game
 		BreedLabDialog lab = BreedWithElixir(game);
 		string egg = game.Data.birdObjects[2].birdData.name;
-		game.Tank.breedCompletedScript.Hide();
-		lab.Show();
-		lab.ChangeToLogView();
-		game.WaitFor(() => lab.logsGrid.transform.childCount > 0, "the breed log");
-		Engine.Run(120); // the log's fish files are downloaded again
+		OpenLog(game, lab);
 		Assert.Equal(1, lab.logsGrid.transform.childCount);
 		BreedLogItem entry = lab.logsGrid.transform.GetChild(0).GetComponent<BreedLogItem>();
 		Assert.True(entry.isEgg);
@@ -333,11 +339,7 @@ public class BreedTests
 		Assert.True(game.Data.birdObjects[2].getGameObject().activeInHierarchy);
 		Assert.Empty(Engine.Exceptions);
 
-		game.Tank.breedCompletedScript.Hide();
-		lab.Show();
-		lab.ChangeToLogView();
-		game.WaitFor(() => lab.logsGrid.transform.childCount > 0, "the breed log");
-		Engine.Run(120); // the log's fish files are downloaded again
+		OpenLog(game, lab);
 		BreedLogItem entry = lab.logsGrid.transform.GetChild(0).GetComponent<BreedLogItem>();
 		Assert.True(entry.isEgg);
 		GameHarness.Click(entry.toggle);
