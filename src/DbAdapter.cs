@@ -164,8 +164,8 @@ public class DbAdapter {
 			Directory.CreateDirectory(Constants.GOAL_DATA_PATH);
 		}	
 
-		// The callback runs on a thread-pool thread, not on Unity's main thread. It reads the
-		// dictionary while the game code may be changing it.
+		// The callback runs on a thread-pool thread, not on Unity's main thread, so it copies the
+		// goals under goalsLock, which the game's changes also take.
 		timer = new System.Threading.Timer(SaveFile, null, DbAdapter.SAVE_FILE_TIME_MILLISECONDS, DbAdapter.SAVE_FILE_TIME_MILLISECONDS);
 	}
 
@@ -188,24 +188,34 @@ public class DbAdapter {
 	private bool dataChanged;
 	private bool isSaving;
 	private System.Threading.Timer timer;
+	private readonly object goalsLock = new object ();
 
 	/// <summary>
 	/// Writes one line per goal, replacing the whole file. isSaving stops a tick from starting a
-	/// write while an earlier tick is still writing.
+	/// write while an earlier tick is still writing. dataChanged is cleared with the copy, so a
+	/// change made after it is written on the next tick; a failed write is tried again then.
 	/// </summary>
 	private void SaveFile(System.Object state) {
 		if (dataChanged && !isSaving) {
 			isSaving = true;
-			IList<string> output = new List<string>();
-			// Throws if goalsToWrite is still null, which is the case until one of the getters has
-			// loaded the file. It also throws if the dictionary is changed while this loop runs.
-			foreach (long id in goalsToWrite.Keys) {
-				GoalData data = goalsToWrite[id];
-				output.Add(data.ConvertDataToString(GOAL_DATA_SEPARATOR));
+			try {
+				IList<string> output = new List<string>();
+				lock (goalsLock) {
+					// Throws if goalsToWrite is still null, which is the case until one of the getters
+					// has loaded the file.
+					foreach (long id in goalsToWrite.Keys) {
+						GoalData data = goalsToWrite[id];
+						output.Add(data.ConvertDataToString(GOAL_DATA_SEPARATOR));
+					}
+					dataChanged = false;
+				}
+				Util.WriteLinesToFile(Constants.GOAL_DATA_FILE_PATH, output);
+			} catch (Exception e) {
+				dataChanged = true;
+				Debug.Log (e.StackTrace);
+			} finally {
+				isSaving = false;
 			}
-			Util.WriteLinesToFile(Constants.GOAL_DATA_FILE_PATH, output);
-			dataChanged = false;
-			isSaving = false;
 		}
 	}
 
@@ -216,21 +226,25 @@ public class DbAdapter {
 	public long CreateOrUpdateGoal (GoalData data) {
 		// Throws if goalsToWrite is still null, which means a getter must run before the first
 		// update.
-		if (goalsToWrite.ContainsKey(data.Id)) {
-			goalsToWrite[data.Id] = data;
+		lock (goalsLock) {
+			if (goalsToWrite.ContainsKey(data.Id)) {
+				goalsToWrite[data.Id] = data;
+			}
+			else {
+				goalsToWrite.Add(data.Id, data);
+			}
+			dataChanged = true;
 		}
-		else {
-			goalsToWrite.Add(data.Id, data);
-		}
-		dataChanged = true;
 		return data.Id;
 	}
 
 	public bool DeleteGoal (long id)
 	{
 		// Removing an id that is absent is harmless, which is why this always returns true.
-		goalsToWrite.Remove(id);
-		dataChanged = true;
+		lock (goalsLock) {
+			goalsToWrite.Remove(id);
+			dataChanged = true;
+		}
 		return true;
 	}
 
@@ -330,12 +344,13 @@ public class DbAdapter {
 	}
 
 	/// <summary>
-	/// Removes the goal directory and its file. The in-memory cache stays as it is, so the next
-	/// timed save after a change recreates the file from the cache. If the directory is already
-	/// gone, this throws.
+	/// Removes the goal directory and its file, then makes the directory again for the timed saves.
+	/// The in-memory cache stays as it is, so the next timed save after a change recreates the file
+	/// from the cache. If the directory is already gone, this throws.
 	/// </summary>
 	public void ClearGoals () {
 		Directory.Delete (Constants.GOAL_DATA_PATH, true);
+		Directory.CreateDirectory (Constants.GOAL_DATA_PATH);
 	}
 
 	#endregion
