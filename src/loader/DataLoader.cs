@@ -67,8 +67,8 @@ namespace loader
         }
 
     	/// <summary>
-    	/// Deletes only subdirectories recursively; Directory.Delete without recursion throws if a
-    	/// directory still holds files, and also if path does not exist.
+    	/// Deletes the directory with its files and subdirectories; a path that does not exist is
+    	/// left as it is.
     	/// </summary>
     	public static void  ClearDir( string  path ){
     		if(Directory.Exists(path)){
@@ -76,8 +76,8 @@ namespace loader
     			for(int i = 0; i<directoryList.Length;i++){
     				ClearDir(directoryList[i]);			
     			}
+    			Directory.Delete(path, true);
     		}
-    		Directory.Delete(path);
     	}
 
         private static void AssignScene ()
@@ -152,10 +152,10 @@ namespace loader
     				scene.QuitApplication();
     			}, GlobalScene.RestartGame,null,false);
     			HttpClientManager.getInstance().SendLog(e.StackTrace);
-               
+    			return;
             }
-            // Starts the chain with the first entry; DownloadCompleted fetches the rest. This runs
-            // even after the error dialog, and throws if nothing was queued.
+            // Starts the chain with the first entry; DownloadCompleted fetches the rest. It does not
+            // run after the error dialog, and throws if nothing was queued.
             HttpClientManager.getInstance().Download(downloadDataURL[current], downloadDataPath[current], true, DownloadCompleted);
         }
 
@@ -342,11 +342,13 @@ namespace loader
     	}
 
     	public Texture2D LoadTexture(string path){
-    		// Reads the local file synchronously through WWW; the texture is cached by path, and a
-    		// duplicate path throws in Add.
+    		// Reads the local file through WWW, waiting until it is done; the texture is cached by
+    		// path, and a duplicate path throws in Add.
     		WWW www = new WWW ("file://"+path);
-
+    		while (!www.isDone) {
+    		}
     		Texture2D tempTexture2D = www.textureNonReadable;
+    		www.Dispose ();
     		textures.Add (path, tempTexture2D);
     		return tempTexture2D;
     	}
