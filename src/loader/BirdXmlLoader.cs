@@ -26,8 +26,11 @@ namespace loader
             var doc = new XmlDocument ();
             // Null resolver keeps the parser from fetching external entities or DTDs.
             doc.XmlResolver = null;
-            doc.Load (fileStream);
-            fileStream.Close ();
+            try {
+                doc.Load (fileStream);
+            } finally {
+                fileStream.Close ();
+            }
             XmlElement rootElement = doc.DocumentElement;
             birdController.setOffset (rootElement.Attributes);
             XmlNodeList keyFrameNodeList = rootElement.GetElementsByTagName (TAG_KEYFRAME);

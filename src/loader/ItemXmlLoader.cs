@@ -29,8 +29,11 @@ namespace loader
             var doc = new XmlDocument ();
             // Null resolver keeps the parser from fetching external entities or DTDs.
             doc.XmlResolver = null;
-            doc.Load (fileStream);
-            fileStream.Close ();
+            try {
+                doc.Load (fileStream);
+            } finally {
+                fileStream.Close ();
+            }
             XmlElement rootElement = doc.DocumentElement;
             XmlNodeList itemNodeList = rootElement.GetElementsByTagName (TAG_ITEM);
             // An exception stops at the failing item; items added before it stay in itemsData.
