@@ -46,8 +46,8 @@ public class Dialog :  MonoBehaviour
 	}
 
 	/// <summary>
-	/// Scale is set near zero before the open check, so a modal dialog that is already open stays
-	/// shrunk and the tween never runs.
+	/// Scale is set near zero after the open check, so a modal dialog that is already open stays
+	/// as it is shown.
 	/// </summary>
 	public virtual void Show ()
 	{
@@ -60,8 +60,6 @@ public class Dialog :  MonoBehaviour
 		}
 
 		ClickSound ();
-		IsReady = false;
-		gameObject.transform.localScale = new Vector3 (0.001f, 0.001f, 0);
     
 		// When the dialog is already open and not modal, it is hidden and shown again so close and
 		// open events stay paired.
@@ -72,6 +70,8 @@ public class Dialog :  MonoBehaviour
 				Hide ();
 			}
 		}
+		IsReady = false;
+		gameObject.transform.localScale = new Vector3 (0.001f, 0.001f, 0);
         if (onDialogOpened != null)
         {
             onDialogOpened();
