@@ -81,7 +81,7 @@ public class ItemBuyDialog : Dialog
 					IDictionary jsonObject = (IDictionary)response;
 
 					gameScene.RunOnMainThread (() => {
-						// Themes charge SalePrice, while plain items below charge Price.
+						// Themes count SalePrice as spent, as plain items below do.
 						GoalManager.getInstance ().SpendCoin (itmData.SalePrice);
 						gameScene.SetCurentTheme (itmData);
 					});
@@ -122,7 +122,7 @@ public class ItemBuyDialog : Dialog
 					// for buy same items
 					GoalManager.getInstance ().HandleGoal ((int)GoalData.GoalTypeEnum.BuySameItem, itmData.SalePrice, int.Parse (itemData.itemId));
 					
-					GoalManager.getInstance ().SpendCoin (itmData.Price);
+					GoalManager.getInstance ().SpendCoin (itmData.SalePrice);
 					// The new item is added to the cage list before its textures are checked, so
 					// it is recorded even if the resource download fails.
 					DataManager.GetInstanse ().GetUserCurCage ().itemDataList.Add (itemData);

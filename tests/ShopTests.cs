@@ -105,6 +105,20 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void P2_AnItemOnSaleCountsItsSalePriceAsSpent()
+	{
+		var game = new GameHarness();
+		game.Server.Content["items"].AsArray().First(i => Str(i["item_id"]) == "102")["sale_price"] = 30;
+		using var _ = InTank(null, game);
+		int items = game.Data.itemObjects.Count;
+		GameHarness.Click(Card(OpenShop(game, s => s.decorButton), "Sea Shell").buyBtn);
+		Engine.Step();
+		GameHarness.Click(game.Tank.itemBuyDialogScript.buyBtn);
+		game.WaitFor(() => game.Data.itemObjects.Count == items + 1, "the shell in the tank");
+		Assert.Equal(30, GoalManager.getInstance().GetCurrentGoals(false).Single(g => g.Type == 18).CurCount); // "Spend 500 coins"
+	}
+
+	[Fact]
 	public void P2_WithoutEnoughCoinsTheCoinDialogOpens()
 	{
 		using var game = InTank(p => p["coin"] = 20);
