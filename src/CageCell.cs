@@ -164,6 +164,11 @@ public class CageCell : MonoBehaviour
     public void addCageError(string errorMessage)
     {
         Debug.Log("Erroooor : " + errorMessage);
+        gameScene.RunOnMainThread(() =>
+        {
+            manager.DialogManager.GetInstance().HideLoadingScreen();
+            util.Util.ShowToastMassage(StringsConstants.JSON_ERROR, Color.white, util.Constants.TOAST_TIME);
+        });
     }
 
     public void SwitchCageOnClick()
@@ -208,6 +213,7 @@ public class CageCell : MonoBehaviour
             manager.DialogManager.GetInstance().ShowLoadingScreen();
             manager.HttpClientManager.RequestObject requestObject = new manager.HttpClientManager.RequestObject();
             requestObject.onSuccess += SwitchCageHandle;
+            requestObject.onError += addCageError;
             manager.HttpClientManager.getInstance().ChangeParrotCage(CagesDialog.userBirdId,
                                                                      DataManager.GetInstanse().userData.cages[index].userCageId, requestObject);
         }
@@ -253,6 +259,7 @@ public class CageCell : MonoBehaviour
             manager.DialogManager.GetInstance().ShowLoadingScreen();
             manager.HttpClientManager.RequestObject requestObject = new manager.HttpClientManager.RequestObject();
             requestObject.onSuccess += SwitchItemHandle;
+            requestObject.onError += addCageError;
             manager.HttpClientManager.getInstance().ChangeItemCage(ItemPropertiesDialog.userItemId,
                                                                      DataManager.GetInstanse().userData.cages[index].userCageId, requestObject);
         }
@@ -308,6 +315,7 @@ public class CageCell : MonoBehaviour
         {
             OrderCagesSuccess(jsonObject);
         };
+        requestObject.onError += addCageError;
         manager.HttpClientManager.getInstance().ChangeCagesOrder(from, to, requestObject);
     }
 

@@ -90,6 +90,7 @@ public class ItemBuyDialog : Dialog
 				
 				requestObject.onError += (string errorMessage) => {
 					gameScene.RunOnMainThread (() => {
+						DialogManager.GetInstance ().HideLoadingScreen ();
 						DialogManager.GetInstance ().ShowAlertDialog (null, StringsConstants.JSON_ERROR, StringsConstants.quit, StringsConstants.restart, false,
 						                                             new EventDelegate.Callback (() => {
 							gameScene.QuitApplication ();
@@ -168,6 +169,12 @@ public class ItemBuyDialog : Dialog
 					}
 				});
 				
+			};
+			requestObject.onError += (string errorMessage) => {
+				gameScene.RunOnMainThread (() => {
+					DialogManager.GetInstance ().HideLoadingScreen ();
+					Util.ShowToastMassage (StringsConstants.JSON_ERROR, Color.white, Constants.TOAST_TIME);
+				});
 			};
 			
 			// New items are sent with fixed placement defaults; x and y of -1 leave the position

@@ -164,8 +164,9 @@ public class RateDialog : Dialog
         DialogManager.GetInstance().ShowLoadingScreen();
 
         HttpClientManager.RequestObject requestObj = new HttpClientManager.RequestObject();
-        // Only success is handled, so on failure the loading screen stays up.
+        // A failed report still opens the store: the rating is given there.
         requestObj.onSuccess += RateComplete;
+        requestObj.onError += delegate(string errorMessage) { RateComplete(null); };
         HttpClientManager.getInstance().CheckReviewState(Constants.APP_RATED, requestObj);
     }
 
@@ -198,6 +199,7 @@ public class RateDialog : Dialog
 
         HttpClientManager.RequestObject requestObj = new HttpClientManager.RequestObject();
         requestObj.onSuccess += NeverAskComplete;
+        requestObj.onError += delegate(string errorMessage) { NeverAskComplete(null); };
         HttpClientManager.getInstance().CheckReviewState(Constants.NEVER_SHOW_RATE, requestObj);
     }
 

@@ -217,6 +217,12 @@ public class SpecialOfferDialog : Dialog {
 				InventoryManager.GetInstance().addCreatureDataToInventory(birdData);
 			});
 		};
+		request.onError += (string errorMessage) => {
+			gameScene.RunOnMainThread(() => {
+				DialogManager.GetInstance().HideLoadingScreen();
+				Util.ShowToastMassage(StringsConstants.JSON_ERROR, Color.white, Constants.TOAST_TIME);
+			});
+		};
 		
 		HttpClientManager.getInstance().BuyBirdAsync(DataManager.GetInstanse().userData.id, birdId, birdName, creatureType, BirdData.adult, Global.sizeString, Global.animQualityString, 1, request);	
 	}
