@@ -40,10 +40,10 @@ public class ProducerItemDialog : Dialog
         float dialogHeight = (background.worldCorners[1].y - background.worldCorners[0].y);
         float arrowHegint = arrow.worldCorners[2].y - arrow.worldCorners[1].y;
 
-        // The sprite size is passed through the game and UI cameras as if it were a point, to get
-        // a height in UI space.
-        Vector2 itemRegionSize = Camera.main.WorldToScreenPoint(item.curRegion.sprite.bounds.size);
-        Vector2 itemRegionSizeToWorld = InputController.GetInstance().uiCamera.ScreenToWorldPoint(itemRegionSize);
+        // The sprite size is passed through the game and UI cameras as the distance between two
+        // points, to get a height in UI space wherever the cameras stand.
+        Vector2 itemRegionSize = Camera.main.WorldToScreenPoint(item.curRegion.sprite.bounds.size) - Camera.main.WorldToScreenPoint(Vector3.zero);
+        Vector2 itemRegionSizeToWorld = InputController.GetInstance().uiCamera.ScreenToWorldPoint(itemRegionSize) - InputController.GetInstance().uiCamera.ScreenToWorldPoint(Vector3.zero);
 
         Vector2 point = Camera.main.WorldToScreenPoint(item.transform.position);
         Vector2 worldPoint = InputController.GetInstance().uiCamera.ScreenToWorldPoint(point);
