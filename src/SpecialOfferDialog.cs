@@ -63,8 +63,8 @@ public class SpecialOfferDialog : Dialog {
 		priceDiscount.text = rewardData.DiscountPrice;
 		price.text = rewardData.Price;
 
-		float priceValue = float.Parse(rewardData.Price);
-		float dis = float.Parse(rewardData.DiscountPrice);
+		float priceValue = float.Parse(rewardData.Price, System.Globalization.CultureInfo.InvariantCulture);
+		float dis = float.Parse(rewardData.DiscountPrice, System.Globalization.CultureInfo.InvariantCulture);
 		
 		// Integer percent saved, truncated toward zero: price 10 and discount 7 give "30%\nOFF". A
 		// price of zero divides by zero in float math.
