@@ -71,9 +71,9 @@ public class AdIconScript : MonoBehaviour {
 			if (Debug.isDebugBuild) {
 				Debug.Log("PreferenceManager.getInstance().IsTutorialPassed() = " + PreferenceManager.getInstance().IsTutorialPassed());
 			}
-			// The check uses <=, so the ad auto-shows fullscreenCount + 1 times. For example, a
-			// fullscreenCount of 2 allows counts 0, 1 and 2.
-			if (count <= data.fullscreenCount) {
+			// The ad auto-shows fullscreenCount times. For example, a fullscreenCount of 2 allows
+			// counts 0 and 1.
+			if (count < data.fullscreenCount) {
 				if (Camera.main.GetComponent<GameScene>().tutorialDialogScript == null || !Camera.main.GetComponent<GameScene>().tutorialDialogScript.IsOpen) {
 					if (Camera.main.GetComponent<GameScene>().alertDialogScript == null || !Camera.main.GetComponent<GameScene>().alertDialogScript.IsOpen) {
 						// The count is incremented when the show is scheduled, not when the dialog
@@ -93,10 +93,12 @@ public class AdIconScript : MonoBehaviour {
 		// Callbacks are moved from the intake list before running, so a callback that queues
 		// another one does not change the list being iterated.
 		if (temporaryRunnable != null) {
-			for (int i = 0; i < temporaryRunnable.Count; i ++) {
-				RunnableList.Add(temporaryRunnable[i]);
+			lock (temporaryRunnable) {
+				for (int i = 0; i < temporaryRunnable.Count; i ++) {
+					RunnableList.Add(temporaryRunnable[i]);
+				}
+				temporaryRunnable.Clear();
 			}
-			temporaryRunnable.Clear();
 		}
 		if (RunnableList != null) {
 			for (int i = 0; i < RunnableList.Count; i ++) {
@@ -107,12 +109,14 @@ public class AdIconScript : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Skips a delegate that is already queued. There is no lock, so adding from another thread
-	/// while Update moves the list is not synchronized.
+	/// Skips a delegate that is already queued. The intake list is locked, so another thread may
+	/// add while Update moves the list.
 	/// </summary>
 	public void RunOnMainThread(Runnable run) {
-		if (!this.temporaryRunnable.Contains(run)) {
-			this.temporaryRunnable.Add(run);
+		lock (temporaryRunnable) {
+			if (!this.temporaryRunnable.Contains(run)) {
+				this.temporaryRunnable.Add(run);
+			}
 		}
 	}
 
