@@ -81,7 +81,7 @@ public class ItemBuyDialog : Dialog
 					IDictionary jsonObject = (IDictionary)response;
 
 					gameScene.RunOnMainThread (() => {
-						// Themes charge SalePrice, while plain items below charge Price.
+						// Themes count SalePrice as spent, as plain items below do.
 						GoalManager.getInstance ().SpendCoin (itmData.SalePrice);
 						gameScene.SetCurentTheme (itmData);
 					});
@@ -90,6 +90,7 @@ public class ItemBuyDialog : Dialog
 				
 				requestObject.onError += (string errorMessage) => {
 					gameScene.RunOnMainThread (() => {
+						DialogManager.GetInstance ().HideLoadingScreen ();
 						DialogManager.GetInstance ().ShowAlertDialog (null, StringsConstants.JSON_ERROR, StringsConstants.quit, StringsConstants.restart, false,
 						                                             new EventDelegate.Callback (() => {
 							gameScene.QuitApplication ();
@@ -122,7 +123,7 @@ public class ItemBuyDialog : Dialog
 					// for buy same items
 					GoalManager.getInstance ().HandleGoal ((int)GoalData.GoalTypeEnum.BuySameItem, itmData.SalePrice, int.Parse (itemData.itemId));
 					
-					GoalManager.getInstance ().SpendCoin (itmData.Price);
+					GoalManager.getInstance ().SpendCoin (itmData.SalePrice);
 					// The new item is added to the cage list before its textures are checked, so
 					// it is recorded even if the resource download fails.
 					DataManager.GetInstanse ().GetUserCurCage ().itemDataList.Add (itemData);
@@ -168,6 +169,12 @@ public class ItemBuyDialog : Dialog
 					}
 				});
 				
+			};
+			requestObject.onError += (string errorMessage) => {
+				gameScene.RunOnMainThread (() => {
+					DialogManager.GetInstance ().HideLoadingScreen ();
+					Util.ShowToastMassage (StringsConstants.JSON_ERROR, Color.white, Constants.TOAST_TIME);
+				});
 			};
 			
 			// New items are sent with fixed placement defaults; x and y of -1 leave the position
