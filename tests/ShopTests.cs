@@ -333,6 +333,35 @@ public class ShopTests
 		Assert.Empty(InventoryManager.GetInstance().GetInventoryItemsList());
 	}
 
+	[Fact]
+	public void P6_ASaleTheServerRefusesIsNoSale()
+	{
+		using var game = WithInventory();
+		long coins = Coin(game);
+		// Sold on another device meanwhile: the server has neither the fish nor the shell any more and refuses both sales.
+		lock (game.Server.State)
+		{
+			JsonObject me = game.Server.State["players"][game.PlayerId].AsObject();
+			me["inventory_parrots"].AsArray().RemoveAt(0);
+			me["inventory_items"].AsArray().Clear();
+		}
+		ShopDialog shop = OpenShop(game, s => s.inventory);
+		GameHarness.Click(Cards(shop).Single(c => c.title.text != "Teeny").buyBtn);
+		Engine.Step();
+		GameHarness.Click(game.Alert.okButton); // sell
+		game.WaitFor(() => !game.Tank.loadingDialog.isOpen, "the fish's sale answered");
+		shop.SetInventoryItems(); // the items toggle
+		Engine.Step();
+		GameHarness.Click(Card(shop, "Sea Shell").buyBtn);
+		Engine.Step();
+		GameHarness.Click(game.Alert.okButton); // sell
+		game.WaitFor(() => !game.Tank.loadingDialog.isOpen, "the shell's sale answered");
+		Assert.DoesNotContain(StringsConstants.SUCCESSFULLY_SOLD, ToastTexts());
+		Assert.Equal(coins.ToString(), game.Tank.coinsLabel.text);
+		Assert.Equal(2, InventoryManager.GetInstance().GetInventoryCreatureList().Count);
+		Assert.Single(InventoryManager.GetInstance().GetInventoryItemsList());
+	}
+
 	static GameObject[] Packs(BuyPacksDialog dialog) => dialog.packGrid.GetComponentsInChildren<UIButton>().Select(b => b.gameObject).Where(g => g.activeInHierarchy).ToArray();
 	static string PackAmount(GameObject pack) => pack.transform.Find("Amount").GetComponent<UILabel>().text;
 	static int Purchases(GameHarness game) { lock (game.Server.State) return game.Server.State["purchases"].AsArray().Count; }

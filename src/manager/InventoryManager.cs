@@ -177,15 +177,16 @@ namespace manager
 
 					DialogManager.GetInstance ().ShowLoadingScreen ();
 					HttpClientManager.RequestObject requestObject = new HttpClientManager.RequestObject ();
-					// This callback does not check the response status, so the sell action and
-					// removal run on any reply that reaches onSuccess.
+					// The sell action and removal run only when the server reports the sale done.
 					requestObject.onSuccess += delegate(object jsonObject) {
 						scene.RunOnMainThread (delegate {
 							DialogManager.GetInstance ().HideLoadingScreen ();
-							ActionManager.getInstanse ().DoAction (ActionManager.Actions.ACTION_SELL_BIRD, birdData, false);
-							Util.ShowToastMassage (StringsConstants.SUCCESSFULLY_SOLD, Color.white, Constants.TOAST_TIME);
-							creaturesList.Remove (birdData);
-							scene.ShopDialogScript.RemoveBird ();
+							if (((IDictionary)jsonObject) ["status"].ToString ().Equals ("ok")) {
+								ActionManager.getInstanse ().DoAction (ActionManager.Actions.ACTION_SELL_BIRD, birdData, false);
+								Util.ShowToastMassage (StringsConstants.SUCCESSFULLY_SOLD, Color.white, Constants.TOAST_TIME);
+								creaturesList.Remove (birdData);
+								scene.ShopDialogScript.RemoveBird ();
+							}
 						});
 					};
 					// The sale goes through HttpClientManager.SellBird directly, not
@@ -204,15 +205,16 @@ namespace manager
 				
 				DialogManager.GetInstance ().ShowLoadingScreen ();
 				HttpClientManager.RequestObject requestObject = new HttpClientManager.RequestObject ();
-				// As with birds, the reply status is not checked before the item is counted as
-				// sold.
+				// As with birds, the item counts as sold only when the server reports the sale done.
 				requestObject.onSuccess += delegate(object jsonObject) {
 					scene.RunOnMainThread (delegate {
 						DialogManager.GetInstance ().HideLoadingScreen ();
-						ActionManager.getInstanse ().DoAction (ActionManager.Actions.ACTION_SELL_ITEM, itemData, false);
-						Util.ShowToastMassage (StringsConstants.SUCCESSFULLY_SOLD, Color.white, Constants.TOAST_TIME);
-						itemsList.Remove (itemData);
-						scene.ShopDialogScript.RemoveItem ();							
+						if (((IDictionary)jsonObject) ["status"].ToString ().Equals ("ok")) {
+							ActionManager.getInstanse ().DoAction (ActionManager.Actions.ACTION_SELL_ITEM, itemData, false);
+							Util.ShowToastMassage (StringsConstants.SUCCESSFULLY_SOLD, Color.white, Constants.TOAST_TIME);
+							itemsList.Remove (itemData);
+							scene.ShopDialogScript.RemoveItem ();							
+						}
 					});					
 				};
 				HttpClientManager.getInstance ().SellItem (itemData.userItemId, requestObject, true);
