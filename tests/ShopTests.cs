@@ -72,7 +72,15 @@ public class ShopTests
 		InTank(null, game);
 		Assert.Contains(Cards(OpenShop(game, s => s.decorButton)), c => c.title.text == "Sea Shell");
 		game.Server.Content["config"]["client"]["shop_items_version"] = 2;
-		InTank(null, game);
+		// Started again in the same run (as after a saved game is restored): the shop button waits for the new catalogue.
+		game.StartGame();
+		game.WaitFor(() => game.Tank != null, "the tank scene");
+		lock (game.Server.State)
+		{
+			Engine.Run(5);
+			Assert.False(game.Tank.shopBtn.enabled);
+		}
+		game.WaitFor(() => game.InTank && game.Tank.shopBtn.enabled, "the tank with the shop's catalogue");
 		Assert.Contains(Cards(OpenShop(game, s => s.decorButton)), c => c.title.text == "Pearl Shell");
 		Assert.Equal(2, PreferenceManager.getInstance().GetShopItemsVersion());
 	}

@@ -214,6 +214,8 @@ namespace manager{
         public static void ClearInstance()
         {
             instance = null;
+            // The next instance loads its own lists; until then the lookups find nothing.
+            IsInitialized = false;
         }
 
         /// <summary>
@@ -324,20 +326,19 @@ namespace manager{
 
                 }
 
-                // Listeners are notified before the sort, so they see the lists in server order.
-                IsInitialized = true;
-                if (onShopDataLoadComplete != null)
-                {
-                    onShopDataLoadComplete();
-                }
-
-
 				//Sort Shop Lists
 
                 birds.Sort(birdComparator);
                 accessories.Sort(itemComparator);
                 decorations.Sort(itemComparator);
                 tempItems.Sort(featuredItemsComparator);
+
+                // Listeners are notified after the sort, so they see the lists in shop order.
+                IsInitialized = true;
+                if (onShopDataLoadComplete != null)
+                {
+                    onShopDataLoadComplete();
+                }
 
 
             });
