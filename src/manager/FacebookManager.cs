@@ -77,6 +77,11 @@ namespace manager {
         public void SignInToFbInBackend(IGraphResult response)
 		{			
 			System.Collections.IDictionary d = response.ResultDictionary as System.Collections.IDictionary;
+			// A failed Graph request (no network, for one) has no result.
+			if (d == null) {
+				Util.ShowToastMassage (StringsConstants.failure, Color.white, Constants.TOAST_TIME) ;
+				return ;
+			}
 			DataManager.GetInstanse().userData.fbId = d["id"].ToString();
 
 			HttpClientManager.RequestObject requestObj = new HttpClientManager.RequestObject();
@@ -147,25 +152,27 @@ namespace manager {
 							GlobalScene.RestartGame () ;
 						
 							return ;
-						} catch (System.Exception) {
+						} catch (System.Exception ex) {
+							// The scene is already cleared: the game starts again as the player it had.
+							Debug.Log (ex.Message + "\n" + ex.StackTrace) ;
+							GlobalScene.RestartGame () ;
 						}
 					},
 					delegate {
 						var mp = jsonObject as System.Collections.IDictionary ;
 						try {
 							HttpClientManager.RequestObject requestObj = new HttpClientManager.RequestObject () ;
-							requestObj.onSuccess += SignInToFbInBackendHandle ;
-							// Keeping current progress sends the map update with this same handler
-							// as its callback, so its reply goes through the status handling
-							// again.
+							requestObj.onSuccess += UpdateGooglePlusOrFbMapHandle ;
+							// Keeping current progress maps the Facebook account to this player;
+							// the game restarts on the reply.
 							HttpClientManager.getInstance ().UpdateGooglePlusOrFbMap (DataManager.GetInstanse ().userData.fbId, "fb", requestObj) ;
 							return ;
 						} catch (System.Exception) {
 						}
 					},
 					null) ;
-					// Runs as soon as the alert is shown, before the player chooses either button.
-					DataManager.GetInstanse ().clearUserData () ;
+					// Runs as soon as the alert is shown, before the player chooses either button;
+					// the player's data is cleared only when the saved game is restored.
 					PreferenceManager.getInstance ().SetJustConnected (true) ;
 				} else if (message.Equals ("add") || message.Equals ("done")) {
 					Util.ShowToastMassage (StringsConstants.success, Color.white, Constants.TOAST_TIME) ;
@@ -178,7 +185,8 @@ namespace manager {
 
 		public void UpdateGooglePlusOrFbMapHandle (object jsonObject)
 		{
-			GlobalScene.RestartGame () ;
+			// The HTTP reply may arrive off the main thread, where no scene can be loaded.
+			gameScene.RunOnMainThread (() => GlobalScene.RestartGame ()) ;
 		}
 	}
 }
