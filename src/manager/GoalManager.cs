@@ -100,10 +100,9 @@ namespace manager
 		}
 
 		public bool GetIsDisabled() {
-			// This overwrites isDisabled from the current goal list, replacing the value taken
-			// from the config flag.
-			isDisabled = (curGoals == null) || curGoals.Count == 0;
-			return isDisabled;
+			// Goals count as off while the config turns them off or no goal is current yet;
+			// isDisabled keeps the config's value, so the goals can still be filled later.
+			return isDisabled || (curGoals == null) || curGoals.Count == 0;
 		}
 
 		public static
@@ -188,11 +187,11 @@ namespace manager
 			for (int i = 0; i < curGoals.Count; i++) {
 				GoalData goalData = curGoals [i];
 				int goalType = goalData.Type;
-				// && binds tighter than ||, so goal types 29 and 30 enter this branch whatever
-				// their cage. A goal's Cage is 1-based against the 0-based cage index, and 0 means
-				// the goal is not tied to a cage.
-				if (cageData != null && goalData.Cage != 0 && goalData.Cage == cageData.index + 1
-				    || goalData.Type == 29 || goalData.Type == 30) {
+				// With a cage, goal types 29 and 30 enter this branch whatever their cage. A goal's
+				// Cage is 1-based against the 0-based cage index, and 0 means the goal is not tied
+				// to a cage.
+				if (cageData != null && (goalData.Cage != 0 && goalData.Cage == cageData.index + 1
+				    || goalData.Type == 29 || goalData.Type == 30)) {
 					int val;
 					int count;
 					switch (goalType) {
@@ -583,8 +582,9 @@ namespace manager
 				for (int i = 0; i < instance.curGoals.Count; i++) {
 					GoalData curGoal = instance.curGoals [i];
 					// Only goals for the current cage (Cage is index + 1) or goals with no cage
-					// (Cage 0) react to the event.
-					if ((curGoal.Cage != 0 && curGoal.Cage == DataManager.GetInstanse ().GetUserCurCage ().index + 1) || curGoal.Cage == 0) {
+					// (Cage 0) react to the event; with no current cage, only the latter.
+					CageData curCage = DataManager.GetInstanse ().GetUserCurCage ();
+					if ((curGoal.Cage != 0 && curCage != null && curGoal.Cage == curCage.index + 1) || curGoal.Cage == 0) {
 						if (goalType == curGoal.Type) {
 							switch (goalType) {
 								//just count
@@ -602,7 +602,7 @@ namespace manager
 									hasUpdate = instance.UpdateCountableGoal (curGoal, curGoal.CurCount + 1);
 									break;
 								case 29:
-									if (curGoal.goalParams != null) {
+									if (curGoal.goalParams != null && curCage != null) {
 										int specyId = curGoal.Value;
 										int birdCount = DataManager.GetInstanse ().GetUserCurCage ().
 										                          GetBirdCountByColorCntAndSpecie (specyId.ToString (),
@@ -611,7 +611,7 @@ namespace manager
 									}
 									break;
 								case 30:
-									if (curGoal.goalParams != null && curGoal.goalParams.baseColoursNames != null &&
+									if (curGoal.goalParams != null && curGoal.goalParams.baseColoursNames != null && curCage != null &&
 									    util.Global.currentViewMode != util.Global.ViewMode.viewModeFriend) {
 										int speciesId = curGoal.Value;
 										int count = DataManager.GetInstanse ().GetUserCurCage ().
