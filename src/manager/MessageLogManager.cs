@@ -93,11 +93,11 @@ namespace manager
 				if (responseData["status"].ToString().Equals("ok"))
 				{
 					IList jsonData = (List<object>) responseData["message_log"];
+					// The reply holds the whole inbox, so it replaces the messages of an earlier fetch.
+					inboxMessages.Clear();
 					for (int i = 0; i < jsonData.Count; i++)
 					{
 						MessageLogData logData = new MessageLogData((IDictionary)jsonData[i]);
-						// Messages are appended without clearing, so repeated fetches add the same
-						// messages again.
 						inboxMessages.Add(logData);
 						
 						// Only messages newer than the stored date raise the notification, and
@@ -162,15 +162,15 @@ namespace manager
 			requestObject.onSuccess += (jsonObject) => {
 				scene.RunOnMainThread(delegate {
 					DialogManager.GetInstance().HideLoadingScreen();
-					// All inbox rows are destroyed before the list is checked; if the message was
-					// already gone, the grid stays empty until the next InitInboxView.
+					// All inbox rows are destroyed and built again from the list, without the
+					// message if it was still there.
 					while (scene.clanDialog.inboxgridView.transform.childCount > 0)  {
 						NGUITools.Destroy(scene.clanDialog.inboxgridView.transform.GetChild (0).gameObject);
 					}
 					if (((List<MessageLogData>)MessageLogManager.GetInstance().inboxMessages).Contains(data)) {
 						((List<MessageLogData>)MessageLogManager.GetInstance().inboxMessages).Remove(data);
-						scene.clanDialog.InitInboxView();
 					}
+					scene.clanDialog.InitInboxView();
 				});
 			};
 			HttpClientManager.getInstance().RemoveInboxMessage(data.id, requestObject);
