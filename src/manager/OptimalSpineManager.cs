@@ -228,6 +228,9 @@ namespace manager
                     catch (Exception ex)
                     {
                         Debug.Log(ex.Message + " " + ex.StackTrace);
+                        // Without the resources the queue is dropped, so a later request for this
+                        // species starts a new download.
+                        downloadDatas.Remove(data.specie);
                     }
                 });
             };
@@ -244,6 +247,7 @@ namespace manager
             catch (Exception ex)
             {
                 Debug.Log(ex.Message + " " + ex.StackTrace);
+                Object.Destroy(optSpineBird.gameObject);
                 return false;
             }
 
