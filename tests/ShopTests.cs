@@ -358,6 +358,8 @@ public class ShopTests
 		Engine.Step();
 		GameHarness.Click(game.Alert.okButton); // sell
 		game.WaitFor(() => !game.Tank.loadingDialog.isOpen, "the fish's sale answered");
+		Assert.DoesNotContain(StringsConstants.SUCCESSFULLY_SOLD, ToastTexts());
+		Assert.Equal(2, InventoryManager.GetInstance().GetInventoryCreatureList().Count);
 		shop.SetInventoryItems(); // the items toggle
 		Engine.Step();
 		GameHarness.Click(Card(shop, "Sea Shell").buyBtn);
@@ -365,9 +367,8 @@ public class ShopTests
 		GameHarness.Click(game.Alert.okButton); // sell
 		game.WaitFor(() => !game.Tank.loadingDialog.isOpen, "the shell's sale answered");
 		Assert.DoesNotContain(StringsConstants.SUCCESSFULLY_SOLD, ToastTexts());
-		Assert.Equal(coins.ToString(), game.Tank.coinsLabel.text);
-		Assert.Equal(2, InventoryManager.GetInstance().GetInventoryCreatureList().Count);
 		Assert.Single(InventoryManager.GetInstance().GetInventoryItemsList());
+		Assert.Equal(coins.ToString(), game.Tank.coinsLabel.text);
 	}
 
 	static GameObject[] Packs(BuyPacksDialog dialog) => dialog.packGrid.GetComponentsInChildren<UIButton>().Select(b => b.gameObject).Where(g => g.activeInHierarchy).ToArray();
