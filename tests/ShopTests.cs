@@ -72,7 +72,15 @@ public class ShopTests
 		InTank(null, game);
 		Assert.Contains(Cards(OpenShop(game, s => s.decorButton)), c => c.title.text == "Sea Shell");
 		game.Server.Content["config"]["client"]["shop_items_version"] = 2;
-		InTank(null, game);
+		// Started again in the same run (as after a saved game is restored): the shop button waits for the new catalogue.
+		game.StartGame();
+		game.WaitFor(() => game.Tank != null, "the tank scene");
+		lock (game.Server.State)
+		{
+			Engine.Run(5);
+			Assert.False(game.Tank.shopBtn.enabled);
+		}
+		game.WaitFor(() => game.InTank && game.Tank.shopBtn.enabled, "the tank with the shop's catalogue");
 		Assert.Contains(Cards(OpenShop(game, s => s.decorButton)), c => c.title.text == "Pearl Shell");
 		Assert.Equal(2, PreferenceManager.getInstance().GetShopItemsVersion());
 	}
@@ -345,6 +353,36 @@ public class ShopTests
 		Assert.Equal((coins + 20).ToString(), game.Tank.coinsLabel.text);
 		Assert.Empty(game.ServerPlayer(game.PlayerId)["inventory_items"].AsArray());
 		Assert.Empty(InventoryManager.GetInstance().GetInventoryItemsList());
+	}
+
+	[Fact]
+	public void P6_ASaleTheServerRefusesIsNoSale()
+	{
+		using var game = WithInventory();
+		long coins = Coin(game);
+		// Sold on another device meanwhile: the server has neither the fish nor the shell any more and refuses both sales.
+		lock (game.Server.State)
+		{
+			JsonObject me = game.Server.State["players"][game.PlayerId].AsObject();
+			me["inventory_parrots"].AsArray().RemoveAt(0);
+			me["inventory_items"].AsArray().Clear();
+		}
+		ShopDialog shop = OpenShop(game, s => s.inventory);
+		GameHarness.Click(Cards(shop).Single(c => c.title.text != "Teeny").buyBtn);
+		Engine.Step();
+		GameHarness.Click(game.Alert.okButton); // sell
+		game.WaitFor(() => !game.Tank.loadingDialog.isOpen, "the fish's sale answered");
+		Assert.DoesNotContain(StringsConstants.SUCCESSFULLY_SOLD, ToastTexts());
+		Assert.Equal(2, InventoryManager.GetInstance().GetInventoryCreatureList().Count);
+		shop.SetInventoryItems(); // the items toggle
+		Engine.Step();
+		GameHarness.Click(Card(shop, "Sea Shell").buyBtn);
+		Engine.Step();
+		GameHarness.Click(game.Alert.okButton); // sell
+		game.WaitFor(() => !game.Tank.loadingDialog.isOpen, "the shell's sale answered");
+		Assert.DoesNotContain(StringsConstants.SUCCESSFULLY_SOLD, ToastTexts());
+		Assert.Single(InventoryManager.GetInstance().GetInventoryItemsList());
+		Assert.Equal(coins.ToString(), game.Tank.coinsLabel.text);
 	}
 
 	static GameObject[] Packs(BuyPacksDialog dialog) => dialog.packGrid.GetComponentsInChildren<UIButton>().Select(b => b.gameObject).Where(g => g.activeInHierarchy).ToArray();
