@@ -717,8 +717,8 @@ public class BreedLabDialog : Dialog
 				
 			#region ANIMATE ANIMATE BUTTON AND COINS
 
-			// The coins are taken here as soon as the roulette opens, before any spin; Breed takes
-			// the price again through its own ACTION_ADD_COIN.
+			// The coins are taken here as soon as the roulette opens, before any spin; Breed, which
+			// the roulette ends with, does not take them again.
 			ActionManager.getInstanse().DoAction(ActionManager.Actions.ACTION_ADD_COIN, -price,false);
 
 			leftContainer.GetComponent<TweenPosition> ().enabled = true;
@@ -734,6 +734,7 @@ public class BreedLabDialog : Dialog
 			spinCount = 0;
 
 			respinIndex = 0;
+			isSpinning = false;
 
             #endregion
 		}
@@ -960,20 +961,22 @@ public class BreedLabDialog : Dialog
 	void IncreaseColoredArea()
 	{
 		// More segments are opened only while enough parent segments are left to turn green and no
-		// spin is running; either way the roll below still happens.
+		// spin is running; either way the roll below still happens. The spin runs until the parent
+		// egg's move ends (RoulettEggController.OnSegmentOpeningComplete).
 		if (parentSegments.Count > configCount && !isSpinning && !stopSpinning)
 		{
+			isSpinning = true;
 			float angle = 360 / 20;
             
-			// respinIndex is never raised in the code shown, so every respin reads the same boost
-			// entry and opens the same number of segments.
+			// respinIndex is raised once the segments have opened (RoulettEggController), up to the
+			// last boost entry, which later respins keep reading.
 			configCount = respinBoostPercents[respinIndex] / 5f > respinBoostPercents[respinIndex] / 5 ? respinBoostPercents[respinIndex] / 5 + 1 : respinBoostPercents[respinIndex] / 5;
 		
 			for (int i = 1; i <= configCount; i++)                                                                                                                      
 			{     
 				// Counting from the end of parentSegments, the i-th segment from the last is
-				// cloned green one depth below and the original is rotated away; the sprites are
-				// not removed from the list, so a later respin clones the same ones again.
+				// cloned green one depth below and the original is rotated away; the originals
+				// leave the list when the parent egg's move ends.
 				GameObject newSegment = Instantiate(parentSegments[parentSegments.Count - i]);
 				newSegment.transform.parent = parentSegments[parentSegments.Count - i].transform.parent;
 
@@ -994,7 +997,7 @@ public class BreedLabDialog : Dialog
 			startTweening = false;
             
 			// The discrete probability grows by 5% for every segment opened; colorProb1 grows by
-			// the exact configured boost, but RotateRoulette reloads it from config straight away.
+			// the exact configured boost, which RotateRoulette rolls on.
 			colorProbDiscreet += configCount * 5;
 
 			colorProb1 += respinBoostPercents[respinIndex];
@@ -1073,12 +1076,15 @@ public class BreedLabDialog : Dialog
 		q.z = 0;
 		arrow.transform.rotation = q;
 			
-		// The probabilities are read fresh from config, so the club and respin boosts added
-		// earlier have no effect on the roll; only colorProbDiscreet carries them, and that value
-		// is not used in the checks below.
-		colorProb1 = DataManager.GetInstanse().userData.configData.breedProbabilities[maleLabItem.birdController.birdData.breedCategory].eggColoredProb1;
-		colorProb2 = DataManager.GetInstanse().userData.configData.breedProbabilities[maleLabItem.birdController.birdData.breedCategory].eggColoredProb2;
-		colorProb3 = DataManager.GetInstanse().userData.configData.breedProbabilities[maleLabItem.birdController.birdData.breedCategory].eggColoredProb3;
+		// A breed without the roulette rolls on the config's odds; on the roulette (isSpinMode) the
+		// odds set when it opened are kept, with the club and respin boosts added to colorProb1.
+		// colorProbDiscreet, the same share rounded to whole segments, is not used in the checks below.
+		if (!isSpinMode)
+		{
+			colorProb1 = DataManager.GetInstanse().userData.configData.breedProbabilities[maleLabItem.birdController.birdData.breedCategory].eggColoredProb1;
+			colorProb2 = DataManager.GetInstanse().userData.configData.breedProbabilities[maleLabItem.birdController.birdData.breedCategory].eggColoredProb2;
+			colorProb3 = DataManager.GetInstanse().userData.configData.breedProbabilities[maleLabItem.birdController.birdData.breedCategory].eggColoredProb3;
+		}
 			
 		// Random.Range with ints never returns its upper bound, so selected goes from 0.00 to 0.99
 		// and a chance of 100% always wins.
@@ -1220,7 +1226,8 @@ public class BreedLabDialog : Dialog
         if (femaleLabItem != null && maleLabItem != null)
         {
 			int price = (femaleLabItem.birdController.birdData.breedPriceCoins + maleLabItem.birdController.birdData.breedPriceCoins)/2;
-            if (DataManager.GetInstanse().userData.coin >= price)
+            // From the roulette (isSpinMode) the price was paid when it opened.
+            if (isSpinMode || DataManager.GetInstanse().userData.coin >= price)
             {
                 data.BirdData fbd = femaleLabItem.birdController.birdData;
                 data.BirdData mbd = maleLabItem.birdController.birdData;
@@ -1277,7 +1284,10 @@ public class BreedLabDialog : Dialog
                 manager.GoalManager.getInstance().HandleGoal(22, price);
                 manager.GoalManager.getInstance().HandleGoal(6, price, int.Parse(femaleLabItem.birdController.birdData.specie));
                 manager.GoalManager.getInstance().SpendCoin(price);
-                ActionManager.getInstanse().DoAction(ActionManager.Actions.ACTION_ADD_COIN, -price, false);
+                if (!isSpinMode)
+                {
+                    ActionManager.getInstanse().DoAction(ActionManager.Actions.ACTION_ADD_COIN, -price, false);
+                }
 
                 closeBtn.gameObject.SetActive(true);
                 birdToggle.gameObject.SetActive(true);

@@ -16,6 +16,7 @@ public class RoulettEggController : MonoBehaviour {
 	void OnSegmentOpeningComplete()
 	{
 		BreedLabDialog dialogScript = Camera.main.GetComponent<GameScene>().breedLabScript;
+		dialogScript.isSpinning = false;
 		for (var j = 0; j < dialogScript.configCount; j++)
 		{
 			// Removes configCount segments from the end of the list; fewer segments than

@@ -143,6 +143,7 @@ public class BreedTests
 		lab.AnimateRouletteContainer();
 		Assert.Equal("2", lab.spinCost.text);
 		lab.OnSpinButtonClicked();
+		lab.OnSpinButtonClicked(); // a second tap while the segments open: ignored, nothing charged
 		game.WaitFor(() => lab.respinIndex == 2, "the respin");
 		Assert.Equal(11, lab.parentSegments.Count);
 		Assert.Equal(8, lab.greenSegments.Count);
@@ -157,6 +158,35 @@ public class BreedTests
 
 		game.Tank.callSyncCage();
 		game.WaitFor(() => Str(game.ServerPlayer(game.PlayerId)["feather"]) == "4", "the seastars on the server");
+	}
+
+	[Fact]
+	public void B3_RespinsRaiseTheColouredChance()
+	{
+		// At level 3 the roll counts: the first coloured egg has 5% (one segment), the paid respin opens 90% more.
+		using var game = Start(3, c =>
+		{
+			JsonObject clownfish = c["breed_categories"][0].AsObject();
+			clownfish["egg_colored_prob1"] = 5;
+			clownfish["egg_colored_prob2"] = 0;
+			clownfish["egg_colored_prob3"] = 0;
+			clownfish["spin_prices"] = new JsonArray(0, 1);
+			clownfish["respin_expand_percents"] = new JsonArray(0, 90);
+		});
+		BreedLabDialog lab = OpenLabAndPick(game);
+		lab.AnimateLeftContainer();
+		lab.OnSpinButtonClicked();
+		game.WaitFor(() => lab.respinIndex == 1, "the first spin");
+		var rolls = new List<int>();
+		for (int i = 0; i < 10; i++) // 10 seastars, one a respin
+		{
+			lab.OnSpinButtonClicked();
+			rolls.Add(lab.breedType);
+			game.WaitFor(() => !lab.isSpinning, "the respin");
+		}
+		Assert.Equal(1, lab.parentSegments.Count);
+		Assert.Equal(0, game.Data.userData.feather);
+		Assert.True(rolls.Count(t => t == manager.BreedManager.BREED_TYPE_COLORED3) >= 6, string.Join(",", rolls)); // 95% each
 	}
 
 	// Picks the clownfish and breeds them with the red elixir chosen in the inventory (a level 2 player).
@@ -309,6 +339,7 @@ public class BreedTests
 		Assert.False(lab.breedBtn.gameObject.activeSelf);
 		lab.Breed();
 		game.WaitFor(() => game.Tank.breedCompletedScript.IsOpen, "the breed completed dialog");
+		Assert.Equal(450, game.Data.userData.coin); // the price, paid once as the roulette opened
 		data.BirdData bred = game.Data.birdObjects[2].birdData;
 		Assert.Equal(2, bred.eggType);
 		Assert.Equal(new object[] { "FF8000FF", "FFFFFFFF" }, bred.colours.Cast<object>());
