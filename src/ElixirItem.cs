@@ -100,6 +100,7 @@ public class ElixirItem : MonoBehaviour
 				gameScene.breedLabScript.CheckElixirColor(selectedElixirId, util.Util.GetElixirColor (elixirData.id));
 			} else {
 				isChecked = false;
+				bgChecked.gameObject.SetActive (false);
 				gameScene.breedLabScript.CheckElixirColor(selectedElixirId, util.Util.GetElixirColor (elixirData.id));
 			}
 		} else if(isDisabled) {

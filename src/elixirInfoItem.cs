@@ -36,16 +36,16 @@ public class ElixirInfoItem : MonoBehaviour {
 
 	}
 	public void SetStrokeBgColor (int groupId) {
-		// Group 1 gets rare color with ELIXIR_NAMES[0], group 2 epic color with ELIXIR_NAMES[1];
+		// Group 1 gets rare color with ELIXIR_NAMES[1], group 2 epic color with ELIXIR_NAMES[0];
 		// any other group falls back to common.
 		if (groupId == 1) {
 			whiteStrokeImage.color = rareColor;
 			name.color = rareColor;
-			name.text = ELIXIR_NAMES[0];
+			name.text = ELIXIR_NAMES[1];
 		} else if (groupId == 2) {
 			whiteStrokeImage.color = epicColor;
 			name.color = epicColor;
-			name.text = ELIXIR_NAMES[1];
+			name.text = ELIXIR_NAMES[0];
 		} else {
 			whiteStrokeImage.color = commonColor;
 			name.color = commonColor;

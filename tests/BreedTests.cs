@@ -108,6 +108,12 @@ public class BreedTests
 			red.OnElixirChange();
 			red.SelectElixir();
 			Assert.Equal(1, lab.selectedElixirID);
+			Assert.True(red.bgChecked.gameObject.activeSelf);
+			red.GetComponent<UIToggle>().value = false; // a second tap unpicks it
+			red.OnElixirChange();
+			red.SelectElixir();
+			Assert.Equal(-1, lab.selectedElixirID);
+			Assert.False(red.bgChecked.gameObject.activeSelf);
 
 			// With elixirs owned, the breed button opens the inventory to choose the breed's elixir.
 			GameHarness.Click(lab.breedBtn);
@@ -511,10 +517,10 @@ public class BreedTests
 		Assert.Equal("1", cell.count.text);
 		inventory.Hide();
 
-		// The crafted elixirs by group with their rarity: the golden elixir's group.
+		// The crafted elixirs by group with their rarity: the golden elixir's group (2), in the epic colour.
 		game.Tank.elixirInfoDialog.Show();
 		ElixirInfoItem group = Assert.Single(game.Tank.elixirInfoDialog.elixirInfoList);
-		Assert.Equal("Rare", group.name.text);
+		Assert.Equal("Epic", group.name.text);
 		Assert.Equal(1, group.elixirsGrid.transform.childCount);
 	}
 	[Fact]
