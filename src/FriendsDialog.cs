@@ -110,6 +110,7 @@ public class FriendsDialog : Dialog
 			currentTab.SetActive (false);
 			friendsTab.SetActive (true);
 			currentTab = friendsTab;
+			CurrentMode = FriendMode.friends;
 			friendsTabScript.UpdateView ();
 			friendsTabScript.EnableTouches ();
 		}

@@ -95,6 +95,8 @@ public class FriendsTests
 		friends.communityTabScript.SearchUser();
 		game.WaitFor(() => Rows(friends.communityTabScript.gridView).Length == 1, "the search result");
 		Assert.Equal("Finn", Rows(friends.communityTabScript.gridView)[0].nameLabel.text);
+		friends.FriendTabSelected(); // back to the friends tab
+		Assert.Equal(FriendsDialog.FriendMode.friends, friends.CurrentMode);
 	}
 
 	[Fact]
