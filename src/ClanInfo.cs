@@ -180,9 +180,8 @@ public class ClanInfo : MonoBehaviour
 					// min 100, next 200, exp 150 gives 0.5.
 					clanExpSlider.value = (clanData.clanExp - minValue) / (clanLevelDataList [i + 1].MinExp - minValue);
 					sliderLabel.text = clanData.clanExp + "/" + clanLevelDataList [i + 1].MinExp;
-					// Strictly greater: reaching exactly the next MinExp does not raise the level.
-					// It goes up by at most one per call.
-					if (clanLevelDataList [i + 1].MinExp < clanData.clanExp) {
+					// Reaching the next MinExp raises the level, by at most one per call.
+					if (clanLevelDataList [i + 1].MinExp <= clanData.clanExp) {
 						DataManager.GetInstanse ().userData.clanData.clanLevel += 1;
 						clanLevel.text = DataManager.GetInstanse ().userData.clanData.clanLevel.ToString();
 						gameScene.clubLevelLabel.text = DataManager.GetInstanse ().userData.clanData.clanLevel.ToString();
@@ -235,8 +234,8 @@ public class ClanInfo : MonoBehaviour
 
 	public void CreateClanMembersItems()
 	{
-		// Only the grid children are destroyed. membersItems is not cleared here, so old entries
-		// stay in the list.
+		// The grid children are destroyed and membersItems is emptied with them.
+		membersItems.Clear();
 		ClearMembersView();
 		for (int i = 0; i < clanMembers.Count; i++) {
 			AddMemberItem(clanMembers[i]);

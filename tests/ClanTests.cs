@@ -281,6 +281,7 @@ public class ClanTests
 		game.WaitFor(() => Member(info, "Finn") == null, "Finn kicked");
 		Assert.Equal("", PlayerClan(game, "3"));
 		Assert.Equal("1/20", info.membersCountLABEL.text);
+		Assert.Equal(Rows<ClanMemberItem>(info.membersListGrid.gameObject), info.membersItems); // each redraw's rows only
 		Assert.Equal(new[] { "promote", "demote", "ban", "kick" }, game.Tank.chatScript.GetComponentsInChildren<ChatMessageItem>().Select(m => m.getChatItemData().messageType).Where(t => t != "message"));
 	}
 
