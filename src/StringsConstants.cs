@@ -215,11 +215,11 @@ public class StringsConstants : MonoBehaviour {
 	public static readonly string CREATE_CLAN = "Create";
 	public static readonly string JOIN_CLAN = "Join";
 	public static readonly string LEAVE_CLAN = "Leave";
-	public static readonly string SEARCH_CLAN = string.Empty;
-	public static readonly string REQUIRED_FIELD = "Search";
-	public static readonly string JOIN = "*";
-	public static readonly string EDIT = "Join";
-	public static readonly string LEAVE = "Edit";
+	public static readonly string SEARCH_CLAN = "Search";
+	public static readonly string REQUIRED_FIELD = "*";
+	public static readonly string JOIN = "Join";
+	public static readonly string EDIT = "Edit";
+	public static readonly string LEAVE = "Leave";
 
 	// Chat param
 	public static readonly string PROMOTE_TO_ELDER = "Make Co-Owner";
@@ -292,7 +292,7 @@ public class StringsConstants : MonoBehaviour {
 	public static readonly string INVENTORY_SELL_OR_MOVE_DESC   = "Do you want to sell {0} for {1} coins or move to tank?";
 	public static readonly string INVENTORY_SELL_OR_MOVE_TITLE   = "Sell or Move to tank";
 	public static readonly string INSTANT_BREED_TITLE   = "Get next breed";
-	public static readonly string INSTANT_BREED   = "Do you want to move the fish to inventory or to other tank?";
+	public static readonly string INSTANT_BREED   = "Do you want to get the next breed now?";
 	public static readonly string CANT_SELL_TEEN   = "Sorry you can't sell teen fish";
 	public static readonly string CANT_SELL_EGG   = "Sorry you can't sell egg fish";
 	public static readonly string CANT_MOVE_TEEN   = "Sorry you can't move teen fish";
