@@ -222,6 +222,7 @@ public class ElixirCraftDialog : Dialog
     public void Reset()
     {
         curCraftElixirDataList.Clear();
+        selectedElixirs.Clear();
         dynamicElixirsGroupIds.Clear();
         dynamicElixirsIds.Clear();
         curCount.text = "0";

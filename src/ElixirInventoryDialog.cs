@@ -121,8 +121,7 @@ public class ElixirInventoryDialog : Dialog
 	}
 
 	/// <summary>
-	/// Orders by groupOrder, then by weight; it never returns 0, so equal weights are treated as
-	/// less.
+	/// Orders by groupOrder, then by weight; equal ones compare as equal.
 	/// </summary>
 	public class ElixirComparator : IComparer<ElixirData>
 	{
@@ -134,7 +133,9 @@ public class ElixirInventoryDialog : Dialog
 				return -1;
 			else if (obj1.weight > obj2.weight)
 				return 1;
-			return -1;
+			else if (obj1.weight < obj2.weight)
+				return -1;
+			return 0;
 		}
 	}
 }
