@@ -178,11 +178,10 @@ public class ClaimedGiftDialog : Dialog
             for (int i = 0; i < ShopDataManager.GetInstance().birds.Count; i++)
             {
                 shopBirdData = (ShopBirdData)ShopDataManager.GetInstance().birds[i];
-                // goodDesc takes the title of each bird it checks, so it ends on the matching
-                // bird, or on the last bird if none matches.
-                goodDesc = shopBirdData.Title;
+                // goodDesc takes the matching bird's title; with no match it stays empty.
                 if (string.Compare(giftBirdData.birdId, shopBirdData.BirdId) == 0)
                 {
+                    goodDesc = shopBirdData.Title;
                     OptimalSpineManager.GetInstance().LoadOptimal(giftBirdData.specie, 
 						new BirdProperties(giftBirdData.colours, null, 0), picTex, false, 1f);
                     break;
