@@ -297,9 +297,12 @@ public class InputController : MonoBehaviour{
 					{
 						if (touch.phase == TouchPhase.Began)
 						{
-							screenController.ScreenTouchDown(touch.position);
-							// Egg and elixir pickups are checked only at touch start.
-							CheckElixirOrEgg(touch.position);
+							// Egg and elixir pickups are checked only at touch start; a claimed elixir
+							// or opened egg consumes the touch, as on the mouse path.
+							if (CheckElixirOrEgg(touch.position))
+							{
+								screenController.ScreenTouchDown(touch.position);
+							}
 						}
 						else
 						{
@@ -315,9 +318,9 @@ public class InputController : MonoBehaviour{
 					}
 				}
 			}
-			// Mouse path runs alongside touch, so in the editor or on desktop clicks drive the
-			// world the same way.
-			if (Input.GetMouseButton(0))
+			// The mouse press path runs when the touch path did not, so in the editor or on desktop
+			// clicks drive the world the same way and a device's mirrored touch is not handled twice.
+			else if (Input.GetMouseButton(0))
 			{
 				if (AllowWorldTouch())
 				{
@@ -331,7 +334,8 @@ public class InputController : MonoBehaviour{
 					}
 				}
 			}
-			else if (Input.GetMouseButtonUp(0))
+			// Mouse-up always ends the touch, so clean mode stops even under an open dialog.
+			if (Input.GetMouseButtonUp(0))
 			{
 				screenController.ScreenTouchUp(Input.mousePosition);
 			}

@@ -109,6 +109,7 @@ public class TankTests
 		Assert.All(game.Data.birdObjects, b => Assert.True(b.getGameObject().GetComponent<FishAI>().hungerBubble?.activeSelf == true));
 		tank.onFeedChange();
 		Engine.Tap(new Vector2(400, 300));
+		Assert.Equal(4, tank.foodList.Count); // one pinch a tap, though the device mirrors the touch into the mouse
 		Engine.Tap(new Vector2(300, 300));
 		Assert.True(tank.foodList.Count >= 8);
 		game.WaitFor(() => game.Data.birdObjects.All(b => b.birdData.hunger == b.birdData.maxValue), "the fish fed", 3000);
@@ -398,6 +399,12 @@ public class TankTests
 		Vector2 onEgg = ScreenOf(eggBird.transform.TransformPoint(eggBird.GetComponent<BoxCollider2D>().offset));
 		Touch(onEgg);
 		Assert.True(tank.eggDialogScript.IsOpen);
+		// A finger on the egg with the food tool opens its dialog and drops no food.
+		tank.eggDialogScript.Hide();
+		tank.onFeedChange();
+		Engine.Tap(onEgg);
+		Assert.True(tank.eggDialogScript.IsOpen);
+		Assert.Empty(tank.foodList);
 		int price = int.Parse(tank.eggDialogScript.instantHatchPriceLabel.text);
 		int feathers = game.Data.userData.feather;
 
