@@ -73,6 +73,12 @@ public class TankTests
 		ItemController shell = game.Data.itemObjects.Select(o => o.GetComponent<ItemController>()).First(i => i.itemData.itemId == "102");
 		shell.isPositionChanged = true; // as a drag in the item mode marks it
 		game.WaitFor(() => Str(game.ServerPlayer(game.PlayerId)["cages"][0]["items"].AsArray().First(i => Str(i["user_item_id"]) == shell.itemData.userItemId)["position"]).Contains("x:" + (int)shell.itemData.x), "the item's position on the server", 400);
+
+		// Now and then a fish plays one of its random animations, the last one too (half a second a frame).
+		float step = Engine.FrameStep;
+		Engine.FrameStep = 0.5f;
+		try { game.WaitFor(() => game.Data.birdObjects.Any(b => (b as SpineBird)?.playerAnim.AnimationName == "random2"), "a fish playing random2", 2000); }
+		finally { Engine.FrameStep = step; }
 	}
 
 	[Fact]

@@ -145,11 +145,11 @@ namespace creature
 			}
 			spineBird.playerAnim.timeScale = refreshTimeScale(newX, newY, (float) Math.Sqrt(time));
 
-            // One in three moves plays a random animation. The int Range(1, count) never picks the
-            // last index, and a count of 1 always yields the empty range's result.
+            // One in three moves plays a random animation, random1 to random<count>; the int
+            // Range excludes its upper bound.
             if (UnityEngine.Random.Range(0, 3) == 0) {
                 if (spineBird.randomAnimCount != 0) {
-                    spineBird.gotoAndPlay(BaseAnimation.ANIM_NAME_RANDOM + UnityEngine.Random.Range(1, spineBird.randomAnimCount).ToString());
+                    spineBird.gotoAndPlay(BaseAnimation.ANIM_NAME_RANDOM + UnityEngine.Random.Range(1, spineBird.randomAnimCount + 1).ToString());
                 }
             }
             else {

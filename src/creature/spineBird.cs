@@ -213,7 +213,7 @@ namespace creature
             }
 
             // randomAnimCount counts every animation whose name contains the random marker, and
-            // gotoAndPlay(int) uses it as the range bound.
+            // gotoAndPlay(int) picks one of random1 to random<count>.
             foreach (Spine.Animation animation in playerAnim.skeleton.data.Animations)
             {
                 if (animation.name.Contains(BaseAnimation.ANIM_NAME_RANDOM))
@@ -576,8 +576,8 @@ namespace creature
         }
 
         /// <summary>
-        /// The swim or eat branch does not return, so the random or swim call below always runs
-        /// afterwards and replaces it.
+        /// The fly-start frame plays swim and the eat-start frame eat; any other frame plays a
+        /// random animation, or swim when the bird has none.
         /// </summary>
         public void gotoAndPlay(int frameIndex)
         {
@@ -589,12 +589,11 @@ namespace creature
             {
                 gotoAndPlay(BaseAnimation.ANIM_NAME_EAT);
             }
-
-            if (randomAnimCount != 0)
+            else if (randomAnimCount != 0)
             {
                 // The int overload of Random.Range excludes its upper bound, so with a count of 3
-                // the result is random1 or random2.
-                gotoAndPlay(BaseAnimation.ANIM_NAME_RANDOM + UnityEngine.Random.Range(1, randomAnimCount));
+                // the result is random1, random2 or random3.
+                gotoAndPlay(BaseAnimation.ANIM_NAME_RANDOM + UnityEngine.Random.Range(1, randomAnimCount + 1));
             }
             else
             {

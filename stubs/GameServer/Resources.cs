@@ -58,7 +58,7 @@ namespace GameServer
 			return b.ToString();
 		}
 
-		/// <summary>Spine skeleton JSON. A fish: slots color1..N on the "body" region, a "baby" bone, a "bounds" box and the animations swim, eat, random1, animation.
+		/// <summary>Spine skeleton JSON. A fish: slots color1..N on the "body" region, a "baby" bone, a "bounds" box and the animations swim, eat, random1, random2, animation.
 		/// A background: a "bg" slot, a "bounds" box over the floor and the animation "animation"; it is 1920 units wide at the runtime's
 		/// scale (0.01), as GameScene.SetBgSize sizes a spine background.</summary>
 		static string Skeleton(int colours, bool fish)
@@ -76,7 +76,7 @@ namespace GameServer
 			Slot("bounds", "bounds", new JsonObject { ["type"] = "boundingbox", ["vertexCount"] = 4,
 				["vertices"] = fish ? Box(-8, -8, 8, -8, 8, 8, -8, 8) : Box(-96000, -54000, 96000, -54000, 90000, -20000, -90000, -20000) });
 			JsonObject animations = new JsonObject();
-			foreach (string a in fish ? new[] { "swim", "eat", "random1", "animation" } : new[] { "animation" })
+			foreach (string a in fish ? new[] { "swim", "eat", "random1", "random2", "animation" } : new[] { "animation" })
 				animations[a] = new JsonObject { ["bones"] = new JsonObject { ["root"] = new JsonObject { ["rotate"] = new JsonArray(new JsonObject { ["time"] = 0, ["angle"] = 0 }, new JsonObject { ["time"] = 1, ["angle"] = 0 }) } } };
 			return new JsonObject
 			{
