@@ -1504,6 +1504,12 @@ public partial class GameScene : GlobalScene
 						}
 					}
 				}
+				// The lists close after the last elixir drawn, which need not be the config list's last.
+				if (!id.EndsWith("]"))
+				{
+					id = id.TrimEnd(',') + "]";
+					count = count.TrimEnd(',') + "]";
+				}
 				HttpClientManager.getInstance ().UpdateUserElixir (id, count, string.Empty, obj);
 			}
 		}

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
-using System.Text.RegularExpressions;
 
 namespace GameServer
 {
@@ -417,8 +416,9 @@ namespace GameServer
 		/// <summary>elixir_id "[1,2]" and count "[1,3]" are added; used_elixirs {"id": count} are taken away.</summary>
 		JsonObject UpdateElixirs(Req r)
 		{
-			var ids = Regex.Matches(r["elixir_id"], @"\d+").Select(m => long.Parse(m.Value)).ToList();
-			var counts = Regex.Matches(r["count"], @"-?\d+").Select(m => long.Parse(m.Value)).ToList();
+			// Both are JSON lists, as used_elixirs is an object: a list left open is refused.
+			var ids = JsonNode.Parse(r["elixir_id"]).AsArray().Select(Num).ToList();
+			var counts = JsonNode.Parse(r["count"]).AsArray().Select(Num).ToList();
 			for (int i = 0; i < ids.Count && i < counts.Count; i++) AddElixir(r.Me, ids[i], counts[i]);
 			if (r["used_elixirs"] != "")
 				foreach (var kv in JsonNode.Parse(r["used_elixirs"]).AsObject()) AddElixir(r.Me, long.Parse(kv.Key), -Num(kv.Value));
