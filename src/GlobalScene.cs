@@ -53,10 +53,13 @@ public class GlobalScene : MonoBehaviour
         }
 
         if(temporaryRunnable != null) {
-            for(int i = 0; i < temporaryRunnable.Count; i++) {
-                RunnableList.Add(temporaryRunnable[i]);
+            // Network callbacks add to it from their own thread (RunOnMainThread).
+            lock(temporaryRunnable) {
+                for(int i = 0; i < temporaryRunnable.Count; i++) {
+                    RunnableList.Add(temporaryRunnable[i]);
+                }
+                temporaryRunnable.Clear();
             }
-            temporaryRunnable.Clear();
         }
         if(RunnableList != null) {
             for(int i = 0; i < RunnableList.Count; i++) {
@@ -110,8 +113,10 @@ public class GlobalScene : MonoBehaviour
     }
 
     public void RunOnMainThread(Runnable run) {
-        if(!temporaryRunnable.Contains(run)) {
-            temporaryRunnable.Add(run);
+        lock(temporaryRunnable) {
+            if(!temporaryRunnable.Contains(run)) {
+                temporaryRunnable.Add(run);
+            }
         }
     }
 
