@@ -23,9 +23,9 @@ public partial class GameScene : GlobalScene
 
       			float rX = r.gameObject.transform.position.x;
     	float lX = l.gameObject.transform.position.x;
-		// Equal heights fall back to x, so two objects never compare equal.
+		// Equal heights fall back to x; only objects at the same place compare equal.
 		if (rY == lY)
-	      	return rX < lX ? 1 : -1;
+	      	return rX < lX ? 1 : (rX > lX ? -1 : 0);
 
 		// Lower objects compare greater and sort after higher ones.
 		if (rY < lY)
