@@ -273,7 +273,7 @@ namespace creature
         }
 
 		public override float getY() {
-            return transform.position.y - spriteRenderer.bounds.size.x / 2 + footOffset.x;
+            return transform.position.y - spriteRenderer.bounds.size.y / 2 + footOffset.y;
         }
 
         public override GlobalData GetData() {
