@@ -342,10 +342,8 @@ namespace creature
 			var newX = newPosition.x;
 			var newY = newPosition.y;
 
-			// Differences of absolute coordinates, so positions on opposite sides of 0 give a
-			// smaller distance than the real one.
-			var x = Math.Abs (spineBird.getX()) - Math.Abs (newPosition.x);
-			var y = Math.Abs (spineBird.getY()) - Math.Abs (newPosition.y);
+			var x = spineBird.getX() - newPosition.x;
+			var y = spineBird.getY() - newPosition.y;
 
 			if (newPosition.x < transform.position.x) {
 				spineBird.Flip (true);
@@ -418,7 +416,9 @@ namespace creature
                 {
                     case AI.Action.ACTION_FREE:
                         // Free plays the fly loop and waits for its end before choosing again.
-                        // Birds with no fly frames pick a new action immediately.
+                        // Birds with no fly frames pick a new action immediately, which then
+                        // becomes the current one.
+                        currentAction = newAction;
                         if (fishAI.spineBird.flyKeyFrameStart != null)
                         {
                             fishAI.spineBird.gotoAndPlay(fishAI.spineBird.flyKeyFrameStart.mIndex);
@@ -433,8 +433,6 @@ namespace creature
                             var action = GetRandomAction();
                             DoAction(action);
                         }
-
-                        currentAction = newAction;
                         break;
                     case AI.Action.ACTION_SWIM:
                         if (!fishAI.inFishHouse) {
@@ -488,7 +486,7 @@ namespace creature
                             var worldPos = Util.GetWorldPositionOnPlane(Camera.main.WorldToScreenPoint(fishAI.transform.position), 0);
                             var targetPos = Util.GetWorldPositionOnPlane(Camera.main.WorldToScreenPoint(house.transform.position), 0);
 
-                            var distX = Math.Abs(Math.Abs(targetPos.x) - Math.Abs(worldPos.x));
+                            var distX = Math.Abs(targetPos.x - worldPos.x);
 
                             // Enters only when the house is more than 1 unit away horizontally and
                             // capacity is below 2. Otherwise the bird falls back to a free action.
