@@ -161,7 +161,7 @@ public class OptimalSpine : MonoBehaviour
     public void flipY(bool isFlip)
     {
         Vector3 vec = gameObject.transform.localScale;
-        vec.y *= -1;
+        vec.y = isFlip ? -Mathf.Abs(vec.y) : Mathf.Abs(vec.y);
         gameObject.transform.localScale = vec;
     }
 

@@ -132,12 +132,12 @@ namespace animation
 		}
 
 		/// <summary>
-		/// Unlike Flip, the argument is ignored and every call inverts Y again.
+		/// Turns the object upside down (true) or upright (false).
 		/// </summary>
 		public void flipY(bool isFlip)
 		{
 			Vector3 scale = transform.localScale;
-			scale.y *= -1;
+			scale.y = isFlip ? -Mathf.Abs (scale.y) : Mathf.Abs (scale.y);
 			transform.localScale = scale;
 		}
 
