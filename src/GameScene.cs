@@ -286,8 +286,9 @@ public partial class GameScene : GlobalScene
 				happy += birdController.birdData.happy / birdController.birdData.maxValue;
 			}
 		}
-		setCageHunger (hunger / birdAvailableCount);
-		setCageHappyness (happy / birdAvailableCount);
+		// A tank without grown fish shows empty bars.
+		setCageHunger (hunger / Mathf.Max(1, birdAvailableCount));
+		setCageHappyness (happy / Mathf.Max(1, birdAvailableCount));
 	}
 
  	public void setCageHappyness(float persent)
@@ -2530,7 +2531,7 @@ public partial class GameScene : GlobalScene
         callSyncCage();
 	  }
       if (friendData == null || friendData.Id.Equals(DataManager.GetInstanse ().userData.id)) {
-        if(userCageId == null || userCageId.Equals(DataManager.GetInstanse ().GetUserCurCage())) {
+        if(userCageId == null || userCageId.Equals(DataManager.GetInstanse ().GetUserCurCage().userCageId)) {
           cageSetRunnableCageData = DataManager.GetInstanse ().GetUserCurCage();
 	      RunOnMainThread(new Runnable(userCageSetRunnable));
         }else{
@@ -2773,9 +2774,9 @@ public partial class GameScene : GlobalScene
     	Destroy(pItemActor);
       	if (id.isFeed) {
 			// ! compare by position
-	      	for (int j = 0; j < DataManager.GetInstanse().itemObjects.Count; j++)
+	      	for (int j = 0; j < DataManager.GetInstanse().userData.cageData.itemDataList.Count; j++)
 	      	{
-	      		ItemData itmData = pItemActor.GetComponent<ItemController>().itemData;
+	      		ItemData itmData = DataManager.GetInstanse().userData.cageData.itemDataList[j];
 		        if (itmData.userItemId.Equals(id.userItemId))
 	    	    {
 		          DataManager.GetInstanse().userData.cageData.itemDataList.Remove(itmData);
