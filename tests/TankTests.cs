@@ -73,6 +73,12 @@ public class TankTests
 		ItemController shell = game.Data.itemObjects.Select(o => o.GetComponent<ItemController>()).First(i => i.itemData.itemId == "102");
 		shell.isPositionChanged = true; // as a drag in the item mode marks it
 		game.WaitFor(() => Str(game.ServerPlayer(game.PlayerId)["cages"][0]["items"].AsArray().First(i => Str(i["user_item_id"]) == shell.itemData.userItemId)["position"]).Contains("x:" + (int)shell.itemData.x), "the item's position on the server", 400);
+
+		// Now and then a fish plays one of its random animations, the last one too (half a second a frame).
+		float step = Engine.FrameStep;
+		Engine.FrameStep = 0.5f;
+		try { game.WaitFor(() => game.Data.birdObjects.Any(b => (b as SpineBird)?.playerAnim.AnimationName == "random2"), "a fish playing random2", 2000); }
+		finally { Engine.FrameStep = step; }
 	}
 
 	[Fact]
@@ -109,6 +115,7 @@ public class TankTests
 		Assert.All(game.Data.birdObjects, b => Assert.True(b.getGameObject().GetComponent<FishAI>().hungerBubble?.activeSelf == true));
 		tank.onFeedChange();
 		Engine.Tap(new Vector2(400, 300));
+		Assert.Equal(4, tank.foodList.Count); // one pinch a tap, though the device mirrors the touch into the mouse
 		Engine.Tap(new Vector2(300, 300));
 		Assert.True(tank.foodList.Count >= 8);
 		game.WaitFor(() => game.Data.birdObjects.All(b => b.birdData.hunger == b.birdData.maxValue), "the fish fed", 3000);
@@ -398,6 +405,12 @@ public class TankTests
 		Vector2 onEgg = ScreenOf(eggBird.transform.TransformPoint(eggBird.GetComponent<BoxCollider2D>().offset));
 		Touch(onEgg);
 		Assert.True(tank.eggDialogScript.IsOpen);
+		// A finger on the egg with the food tool opens its dialog and drops no food.
+		tank.eggDialogScript.Hide();
+		tank.onFeedChange();
+		Engine.Tap(onEgg);
+		Assert.True(tank.eggDialogScript.IsOpen);
+		Assert.Empty(tank.foodList);
 		int price = int.Parse(tank.eggDialogScript.instantHatchPriceLabel.text);
 		int feathers = game.Data.userData.feather;
 
