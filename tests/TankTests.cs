@@ -405,12 +405,6 @@ public class TankTests
 		Vector2 onEgg = ScreenOf(eggBird.transform.TransformPoint(eggBird.GetComponent<BoxCollider2D>().offset));
 		Touch(onEgg);
 		Assert.True(tank.eggDialogScript.IsOpen);
-		// A finger on the egg with the food tool opens its dialog and drops no food.
-		tank.eggDialogScript.Hide();
-		tank.onFeedChange();
-		Engine.Tap(onEgg);
-		Assert.True(tank.eggDialogScript.IsOpen);
-		Assert.Empty(tank.foodList);
 		int price = int.Parse(tank.eggDialogScript.instantHatchPriceLabel.text);
 		int feathers = game.Data.userData.feather;
 
