@@ -98,20 +98,20 @@ namespace manager
                 optSpineBird.Specie = gameObj.GetComponent<OptimalSpine>().Specie;
                 optSpineBird.InitColor(DataManager.GetInstanse().birdPackPath + "/" + optSpineBird.Specie, birdProps);
                 optSpineBird.transform.parent = birdTexture.transform;
-                BoxCollider2D component = optSpineBird.GetComponent<BoxCollider2D>();
+                BoxCollider2D collider = optSpineBird.GetComponent<BoxCollider2D>();
                 // The scale fits the collider inside the texture on both axes by taking the
                 // smaller ratio; for example a 200x100 texture and a 50x50 collider give min(4, 2)
                 // = 2.
-                float num = birdTexture.width * sizeCoef / component.size.x;
-                float num2 = birdTexture.height * sizeCoef / component.size.y;
-                if (num2 < num)
+                float scale = birdTexture.width * sizeCoef / collider.size.x;
+                float heightScale = birdTexture.height * sizeCoef / collider.size.y;
+                if (heightScale < scale)
                 {
-                    num = num2;
+                    scale = heightScale;
                 }
 
                 // A female bird is mirrored with a negative x scale; isFlipped records this so
                 // UpdateObjects can rebuild the same orientation.
-                optSpineBird.transform.localScale = new Vector2(female ? (0f - num) : num, num);
+                optSpineBird.transform.localScale = new Vector2(female ? -scale : scale, scale);
                 optSpineBird.transform.localPosition = Vector3.zero;
                 optSpineBird.isFlipped = female;
                 allSpineObjectsList.Add(optSpineBird);
@@ -126,14 +126,14 @@ namespace manager
         {
             try
             {
-                string text = DataManager.GetInstanse().birdPackPath + "/" + specie;
+                string specieDir = DataManager.GetInstanse().birdPackPath + "/" + specie;
                 // A species folder that already exists is treated as cached data. If it fails to
                 // load it is deleted and the call repeats, which then falls through to a download.
-                if (Directory.Exists(text))
+                if (Directory.Exists(specieDir))
                 {
                     if (!SetOptimalSpine(specie, birdProps, birdTexture, female, sizeCoef))
                     {
-                        Directory.Delete(text, true);
+                        Directory.Delete(specieDir, true);
                         LoadOptimalSpine(specie, birdProps, birdTexture, female, sizeCoef);
                     }
 
@@ -171,13 +171,13 @@ namespace manager
                 // animate in sync.
                 spineEgg.playerAnim.state.SetAnimation(0, "animation2", loop: true).timeScale = UnityEngine.Random.Range(0.3f, 2f);
                 spineEgg.gameObject.transform.parent = texture.transform;
-                BoxCollider2D component = spineEgg.GetComponent<BoxCollider2D>();
+                BoxCollider2D collider = spineEgg.GetComponent<BoxCollider2D>();
                 // The height alone decides the scale: the egg fills 70% of the texture height.
-                float num = texture.height / component.size.y * 0.7f;
-                spineEgg.transform.localScale = new Vector2(num, num);
+                float scale = texture.height / collider.size.y * 0.7f;
+                spineEgg.transform.localScale = new Vector2(scale, scale);
                 // Moves the egg by its scaled collider offset so the collider centre sits on the
                 // texture centre.
-                spineEgg.gameObject.transform.localPosition = -new Vector3(component.offset.x, component.offset.y) * Mathf.Abs(spineEgg.transform.localScale.x);
+                spineEgg.gameObject.transform.localPosition = -new Vector3(collider.offset.x, collider.offset.y) * Mathf.Abs(spineEgg.transform.localScale.x);
                 spineEgg.gameObject.GetComponent<Renderer>().sortingOrder = 2;
             }
             catch (Exception ex)
@@ -253,12 +253,12 @@ namespace manager
 
             optSpineBird.gameObject.layer = LayerMask.NameToLayer("UI");
             optSpineBird.gameObject.transform.parent = birdTexture.transform;
-            BoxCollider2D component = optSpineBird.GetComponent<BoxCollider2D>();
-            float num = birdTexture.width * sizeCoef / component.size.x;
-            float num2 = birdTexture.height * sizeCoef / component.size.y;
-            if (num2 < num)
+            BoxCollider2D collider = optSpineBird.GetComponent<BoxCollider2D>();
+            float scale = birdTexture.width * sizeCoef / collider.size.x;
+            float heightScale = birdTexture.height * sizeCoef / collider.size.y;
+            if (heightScale < scale)
             {
-                num = num2;
+                scale = heightScale;
             }
 
             optSpineBird.Specie = specie;
@@ -274,7 +274,7 @@ namespace manager
             spineBirdObjects.Add(specie, gameObject);
 
             optSpineBird.isFlipped = female;
-            optSpineBird.transform.localScale = new Vector2(female ? (0f - num) : num, num);
+            optSpineBird.transform.localScale = new Vector2(female ? -scale : scale, scale);
             allSpineObjectsList.Add(optSpineBird);
             return true;
         }
@@ -284,7 +284,7 @@ namespace manager
             ClearSpineObjects();
             // The count is read before the loop because LoadOptimal adds new entries to the same
             // list. Each pass removes index 0, so the loop covers only the original objects.
-            for (int num = allSpineObjectsList.Count; num != 0; num--)
+            for (int left = allSpineObjectsList.Count; left != 0; left--)
             {
                 OptimalSpine optimalSpine = allSpineObjectsList[0];
                 // Templates were cleared first, so each species loads again from disk or by
