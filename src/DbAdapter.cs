@@ -257,15 +257,15 @@ public class DbAdapter {
 		List<GoalData> goalDatas = null;
 		if (goalsToWrite == null) {
 			goalsToWrite = new Dictionary<long, GoalData>();
-			IList<string> status = Util.ReadLinesFromFile(Constants.GOAL_DATA_FILE_PATH);
-			for (int i = 0; i < status.Count; i++) {
+			IList<string> lines = Util.ReadLinesFromFile(Constants.GOAL_DATA_FILE_PATH);
+			for (int i = 0; i < lines.Count; i++) {
 				if (goalDatas == null)
 					goalDatas = new List<GoalData> ();
 
 				// Level is read per goal. Goals the player has not reached yet and claimed goals
 				// are left out of the result but still kept in the cache.
 				int level = DataManager.GetInstanse ().userData.level;
-				GoalData data = new GoalData(status[i], GOAL_DATA_SEPARATOR);
+				GoalData data = new GoalData(lines[i], GOAL_DATA_SEPARATOR);
 				// A duplicate id in the file makes Add throw here, which aborts the load partway.
 				goalsToWrite.Add(data.Id, data);
 				if (data.MinLevel <= level && !data.Status.Equals(GoalData.STATUS_CLAIMED))
@@ -293,12 +293,12 @@ public class DbAdapter {
 		List<GoalData> goalDatas = null;
 		if (goalsToWrite == null) {
 			goalsToWrite = new Dictionary<long, GoalData>();
-			IList<string> status = Util.ReadLinesFromFile(Constants.GOAL_DATA_FILE_PATH);
-			for (int i = 0; i < status.Count; i++) {
+			IList<string> lines = Util.ReadLinesFromFile(Constants.GOAL_DATA_FILE_PATH);
+			for (int i = 0; i < lines.Count; i++) {
 				if (goalDatas == null)
 					goalDatas = new List<GoalData> ();
 
-				GoalData data = new GoalData(status[i], GOAL_DATA_SEPARATOR);
+				GoalData data = new GoalData(lines[i], GOAL_DATA_SEPARATOR);
 				goalsToWrite.Add(data.Id, data);
 				if (data.Status.Equals(GoalData.STATUS_CLAIMED) && data.Synced == 0)
 					goalDatas.Add (data);
@@ -324,11 +324,11 @@ public class DbAdapter {
 		List<GoalData> goalDatas = null;
 		if (goalsToWrite == null) {
 			goalsToWrite = new Dictionary<long, GoalData>();
-			IList<string> status = Util.ReadLinesFromFile(Constants.GOAL_DATA_FILE_PATH);
-			for (int i = 0; i < status.Count; i++) {
+			IList<string> lines = Util.ReadLinesFromFile(Constants.GOAL_DATA_FILE_PATH);
+			for (int i = 0; i < lines.Count; i++) {
 				if (goalDatas == null)
 					goalDatas = new List<GoalData> ();
-				GoalData data = new GoalData(status[i], GOAL_DATA_SEPARATOR);
+				GoalData data = new GoalData(lines[i], GOAL_DATA_SEPARATOR);
 				goalsToWrite.Add(data.Id, data);
 				goalDatas.Add (data);
 			}
