@@ -90,34 +90,34 @@ namespace manager
 		public T GetLayoutByName<T>(string layoutName) where T : Component
 		{
 			// GameObject.Find returns only active objects, so an inactive dialog root gives null.
-			GameObject mediumGO = GameObject.Find(layoutName);
-			if (mediumGO == null) {
+			GameObject layoutRoot = GameObject.Find(layoutName);
+			if (layoutRoot == null) {
 				return null;
 			}
 
 			// On a large screen Medium wins only when both Medium and Small exist; otherwise
 			// Large, then Small.
 			if (Global.SCREEN_DIAGONAL > Constants.TABLET_DIAGONAL) {
-				if (mediumGO.transform.Find("Medium") != null && mediumGO.transform.Find("Small") != null) {
-					return mediumGO.transform.Find("Medium").gameObject.GetComponent<T>();
+				if (layoutRoot.transform.Find("Medium") != null && layoutRoot.transform.Find("Small") != null) {
+					return layoutRoot.transform.Find("Medium").gameObject.GetComponent<T>();
 				}
-				if (mediumGO.transform.Find("Large") != null) {
-					return mediumGO.transform.Find("Large").gameObject.GetComponent<T>();
+				if (layoutRoot.transform.Find("Large") != null) {
+					return layoutRoot.transform.Find("Large").gameObject.GetComponent<T>();
 				}
 				// Every fallback assumes a "Small" child exists; without one, Find returns null
 				// and .gameObject throws.
-				return mediumGO.transform.Find("Small").gameObject.GetComponent<T>();
+				return layoutRoot.transform.Find("Small").gameObject.GetComponent<T>();
 			} else if (Global.SCREEN_DIAGONAL > Constants.MINI_TABLET_DIAGONAL && Global.SCREEN_DIAGONAL < Constants.TABLET_DIAGONAL) {
-				if (mediumGO.transform.Find("Medium") != null) {
-					return mediumGO.transform.Find("Medium").gameObject.GetComponent<T>();
+				if (layoutRoot.transform.Find("Medium") != null) {
+					return layoutRoot.transform.Find("Medium").gameObject.GetComponent<T>();
 				}
 				// In the mid range Large is used only when a Small child also exists.
-				if (mediumGO.transform.Find("Large") != null && mediumGO.transform.Find("Small") != null) {
-					return mediumGO.transform.Find("Large").gameObject.GetComponent<T>();
+				if (layoutRoot.transform.Find("Large") != null && layoutRoot.transform.Find("Small") != null) {
+					return layoutRoot.transform.Find("Large").gameObject.GetComponent<T>();
 				}
-				return mediumGO.transform.Find("Small").gameObject.GetComponent<T>();
+				return layoutRoot.transform.Find("Small").gameObject.GetComponent<T>();
 			}
-			return mediumGO.transform.Find("Small").gameObject.GetComponent<T>();
+			return layoutRoot.transform.Find("Small").gameObject.GetComponent<T>();
 		}
 	}
 }
