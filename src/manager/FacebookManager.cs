@@ -114,12 +114,12 @@ namespace manager {
 				if (message.Equals ("replace")) {
 					string restoringUserLvl = dict ["restoringUserLvl"].ToString () ;
 					string currentUserLvl = DataManager.GetInstanse ().userData.level.ToString () ;
-					string restoringAsNewUserName = string.Format (StringsConstants.gameRestartBtnText, restoringUserLvl) ;
-					string cancelAddictionTutorial = string.Format (StringsConstants.gameRestartBtnText, currentUserLvl) ;
+					string restoreBtnText = string.Format (StringsConstants.gameRestartBtnText, restoringUserLvl) ;
+					string keepBtnText = string.Format (StringsConstants.gameRestartBtnText, currentUserLvl) ;
 
 					logger.Logger.GetInstance ().DebugLog ("show alert in fbmanager") ;
 
-					DialogManager.GetInstance ().ShowAlertDialog (StringsConstants.gameExists, StringsConstants.gameExistsDecs, restoringAsNewUserName, cancelAddictionTutorial, false,
+					DialogManager.GetInstance ().ShowAlertDialog (StringsConstants.gameExists, StringsConstants.gameExistsDecs, restoreBtnText, keepBtnText, false,
 					delegate {
 						var mp = jsonObject as System.Collections.IDictionary ;
 						try {
