@@ -382,7 +382,7 @@ namespace manager
 			int countItems = 0;
 
 			if (itemId_userItemId_map.ContainsKey (itemId)) {
-				countItems = ((List<ItemData>)itemId_userItemId_map [itemId]).Count;
+				countItems = itemId_userItemId_map [itemId].Count;
 			}
 			return countItems;
 		}
@@ -395,8 +395,8 @@ namespace manager
 			// The last entry for an item id removes the key itself, so a key always maps to a
 			// non-empty list and GetFirstItemDataByItemId can index [0].
 			if (itemId_userItemId_map.ContainsKey (data.itemId)) {
-				if (((List<ItemData>)itemId_userItemId_map [data.itemId]).Count > 1) {
-					((List<ItemData>)itemId_userItemId_map [data.itemId]).Remove (data);
+				if (itemId_userItemId_map [data.itemId].Count > 1) {
+					itemId_userItemId_map [data.itemId].Remove (data);
 				} else {
 					itemId_userItemId_map.Remove (data.itemId);
 				}
@@ -409,7 +409,7 @@ namespace manager
 		public ItemData GetFirstItemDataByItemId (string itemId)
 		{
 				if (itemId_userItemId_map.ContainsKey (itemId)) {
-					return ((List<ItemData>)itemId_userItemId_map [itemId]) [0];
+					return itemId_userItemId_map [itemId] [0];
 				}
 				return null;
 		}

@@ -167,8 +167,8 @@ namespace manager
 					while (scene.clanDialog.inboxgridView.transform.childCount > 0)  {
 						NGUITools.Destroy(scene.clanDialog.inboxgridView.transform.GetChild (0).gameObject);
 					}
-					if (((List<MessageLogData>)MessageLogManager.GetInstance().inboxMessages).Contains(data)) {
-						((List<MessageLogData>)MessageLogManager.GetInstance().inboxMessages).Remove(data);
+					if (MessageLogManager.GetInstance().inboxMessages.Contains(data)) {
+						MessageLogManager.GetInstance().inboxMessages.Remove(data);
 					}
 					scene.clanDialog.InitInboxView();
 				});
