@@ -693,7 +693,7 @@ namespace manager {
 			SendRequestAsync (requestObject, paramsBuilder.ToString ());
 		}
 
-		public void SellGift (string birdId, int claim_early, RequestObject request) {
+		public void SellGift (string giftId, int claim_early, RequestObject request) {
 			StringBuilder paramsBuilder = new StringBuilder();
 			if (claim_early == 1) {
 				paramsBuilder.Append ("&")
@@ -705,7 +705,7 @@ namespace manager {
 				.Append ("&")				
 				.Append ("gift_id")
 				.Append ("=")
-				.Append (birdId);
+				.Append (giftId);
 			request.command = SELL_GIFT;
 			
 			SendRequestAsync (request, paramsBuilder.ToString ());
@@ -1491,16 +1491,16 @@ namespace manager {
 				if (response.StatusCode == HttpStatusCode.OK || response.StatusCode == HttpStatusCode.Moved || response.StatusCode == HttpStatusCode.Redirect) {
 					Stream dataStream = response.GetResponseStream();
 					StreamReader reader = new StreamReader (dataStream);
-					string responseStringDebug =  reader.ReadToEnd();
-					requestObject.OnGetStringResponse(responseStringDebug);
-					logger.Logger.GetInstance ().DebugLog ("response: " +responseStringDebug);
+					string responseString =  reader.ReadToEnd();
+					requestObject.OnGetStringResponse(responseString);
+					logger.Logger.GetInstance ().DebugLog ("response: " +responseString);
 					
 					
-					object obj = Json.Deserialize (responseStringDebug);
+					object obj = Json.Deserialize (responseString);
 					logger.Logger.GetInstance ().DebugLog ("response "+obj.ToString ());
 					if (obj is IDictionary) {
 						logger.Logger.GetInstance ().DebugLog ("response status: "+requestObject.requestString);
-						logger.Logger.GetInstance().DebugLog("responseString : " + responseStringDebug);
+						logger.Logger.GetInstance().DebugLog("responseString : " + responseString);
   
 						IDictionary jsonObject = (IDictionary)obj;						
 						requestObject.OnRequestOnSuccess(jsonObject);
@@ -1605,20 +1605,20 @@ namespace manager {
 			try {
 				logger.Logger.GetInstance().DebugLog("IN SENDLOG: ");
 				long timeInplay = Util.GetUnixTimestamp (DateTime.Now) - Global.playStartTime;
-				LogData requestObject = (LogData)asynchronousResult.AsyncState;
-				HttpWebRequest request = requestObject.request;
+				LogData logData = (LogData)asynchronousResult.AsyncState;
+				HttpWebRequest request = logData.request;
 				StringBuilder params_string = new StringBuilder ();
 				params_string.Append ("SECURITY_TOKEN=YOUR_SECURITY_TOKEN&")
 					.Append ("APPLICATION_VERSION=").Append (Constants.APP_VERSION).Append ("&")
 					.Append ("APPLICATION_PACKAGE=fishadventureseasons&")
 					.Append ("PHONE_MODEL=").Append (Global.deviceModel).Append ("&")
 					.Append ("ANDROID_VERSION=").Append (Global.osVersion).Append ("&")
-					.Append ("APPLICATION_STACKTRACE=").Append (Util.UrlEncode(requestObject.logStr)).Append ("&")
+					.Append ("APPLICATION_STACKTRACE=").Append (Util.UrlEncode(logData.logStr)).Append ("&")
 					.Append ("ADDITIONAL_DATA=")
 					.Append ("belvorix_id:").Append (getInstance().userId).Append (", ")
 					.Append ("play_time_minutes:").Append (timeInplay / 60000.0f).Append ("&")
 					.Append ("handled=1");
-				logger.Logger.GetInstance().DebugLog("======SENDLOG: " + requestObject.logStr);
+				logger.Logger.GetInstance().DebugLog("======SENDLOG: " + logData.logStr);
 				byte[] params_bytes = System.Text.Encoding.UTF8.GetBytes (params_string.ToString ());
 				request.ContentType = "application/x-www-form-urlencoded";
 	
