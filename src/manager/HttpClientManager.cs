@@ -1781,9 +1781,7 @@ namespace manager {
 		
 		public IEnumerator Download()
 		{
-			bool t = true;
-			
-			while (t) 
+			while (true) 
 			{			
 				if (downloadDataList.Count == 0)
 				{
