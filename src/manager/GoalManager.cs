@@ -504,7 +504,6 @@ namespace manager
 			});
 		}
 
-		static private GlobalScene.Runnable xt; 
 		public void SpendCoin (int coin)
 		{
 				for (int i = 0; i < instance.curGoals.Count; i++) {
