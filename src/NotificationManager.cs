@@ -50,7 +50,7 @@ public class NotificationManager
 	{
 		Dictionary<string, string> dictionary = new Dictionary<string, string>();
 		dictionary.Add("user", "data");
-		UTNotifications.Manager.Instance.PostLocalNotification(title, text, 1, dictionary, null);
+		UTNotifications.Manager.Instance.PostLocalNotification(title, text, LocalNotificationId, dictionary, null);
 	}
 
 	public void CreateScheduledNotification(int seconds, string title, string text, int id)
