@@ -286,7 +286,7 @@ namespace manager
 			IList<GoalData> dbGoalsList = DbAdapter.GetInstance ().GetAllGoals ();
 			for (int i = 0; i < goalsJsonList.Count; i++) {
 				GoalData goalData = new GoalData ((IDictionary)goalsJsonList [i]);
-				bool check = false;
+				bool known = false;
 				if (dbGoalsList != null && dbGoalsList.Count > 0) {
 					for (int j = 0; j < dbGoalsList.Count; j++) {
 						GoalData curGoal = dbGoalsList [j];
@@ -302,12 +302,12 @@ namespace manager
 							} else if (isJustConnected && curGoal.Status != GoalData.STATUS_CLAIMED) {
 								allGoals.Add (curGoal);
 							}
-							check = true;
+							known = true;
 							break;
 						}
 					}
 				}
-				if (goalData.MaxLevel > curLevel && !check) {
+				if (goalData.MaxLevel > curLevel && !known) {
 					DbAdapter.GetInstance ().CreateOrUpdateGoal (goalData);
 					allGoals.Add (goalData);
 				}
@@ -459,7 +459,7 @@ namespace manager
 			}
 		}
 
-		public void HandleGoal (int goalType, int coin, int someValue)
+		public void HandleGoal (int goalType, int coin, int goalValue)
 		{
 			logger.Logger.GetInstance ()
 				.DebugLog ("handleGoal cur type : " + goalType + 
@@ -481,7 +481,7 @@ namespace manager
 			// last use.
 			goalHandleRunnable.coin = coin;
 			goalHandleRunnable.goalType = goalType;
-			goalHandleRunnable.someValue = someValue;
+			goalHandleRunnable.goalValue = goalValue;
 			goalHandleRunnable.Run ();
 		}
 
@@ -569,7 +569,7 @@ namespace manager
 		{
 			public int goalType;
 			public int coin;
-			public int someValue;
+			public int goalValue;
 
 			public GoalHandleRunnable ()
 			{
@@ -626,7 +626,7 @@ namespace manager
 								case 10:
 									// These types advance only when the event's value matches the
 									// goal's Value.
-									if (curGoal.Value == someValue) {
+									if (curGoal.Value == goalValue) {
 										hasUpdate = instance.UpdateCountableGoal (curGoal, curGoal.CurCount + 1);
 									}
 									break;
