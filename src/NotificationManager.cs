@@ -37,10 +37,10 @@ public class NotificationManager
 	{
 		// The handlers are attached before Initialize so an id or notification delivered during
 		// initialization is not missed.
-		UTNotifications.Manager instance = UTNotifications.Manager.Instance;
-		instance.OnSendRegistrationId += SendRegistrationId;
-		instance.OnNotificationsReceived += OnNotificationsReceived;
-		instance.Initialize(false, 0, false);
+		UTNotifications.Manager manager = UTNotifications.Manager.Instance;
+		manager.OnSendRegistrationId += SendRegistrationId;
+		manager.OnNotificationsReceived += OnNotificationsReceived;
+		manager.Initialize(false, 0, false);
 		// Notifications start disabled after init; a caller must call
 		// SetNotificationsEnabled(true) to turn them on.
 		SetNotificationsEnabled(false);
