@@ -179,20 +179,20 @@ namespace manager{
             }
             else
             {
-                HttpClientManager.RequestObject channel = new HttpClientManager.RequestObject();
+                HttpClientManager.RequestObject requestObject = new HttpClientManager.RequestObject();
                 // Init runs before the version is stored, and the raw response is written to the
                 // cache file through onGetStringResponse.
-                channel.onSuccess += this.Init;
+                requestObject.onSuccess += this.Init;
                 //cache shop data on this version
-                channel.onSuccess += (object jsonObject) =>
+                requestObject.onSuccess += (object jsonObject) =>
                 {
                             scene.RunOnMainThread(delegate {
 					//Ignore return value
 					PreferenceManager.getInstance().SetShopItemsVersion(DataManager.GetInstanse().userData.configData.shopItemsVersion);
                     });
 				};
-                channel.onGetStringResponse += GetStringResponse;
-                HttpClientManager.getInstance().getShopItems(channel);
+                requestObject.onGetStringResponse += GetStringResponse;
+                HttpClientManager.getInstance().getShopItems(requestObject);
 
                 // The featured indicators are shown only on a fresh fetch, not on a cache hit, and
                 // only at or above FEATURED_BUTTON_LEVEL.
@@ -229,8 +229,8 @@ namespace manager{
                 Directory.CreateDirectory(PATH_JSON_CACHE_DIR);
             }
 
-            FileStream sWriter = File.Create(PATH_JSON_CACHE);
-            StreamWriter writer = new StreamWriter(sWriter);
+            FileStream fileStream = File.Create(PATH_JSON_CACHE);
+            StreamWriter writer = new StreamWriter(fileStream);
             writer.Write(response);
             writer.Close();
         }
@@ -556,8 +556,8 @@ namespace manager{
 	    /// Assumes the cache directory already exists, and that json is a string.
 	    /// </summary>
 	    public void SaveCacheJson(object json) {
-	        FileStream sWriter = File.Create(PATH_JSON_CACHE);
-	        StreamWriter writer = new StreamWriter(sWriter);
+	        FileStream fileStream = File.Create(PATH_JSON_CACHE);
+	        StreamWriter writer = new StreamWriter(fileStream);
 	        writer.Write((string)json);
 	        writer.Close();
 	    }
