@@ -1377,14 +1377,14 @@ namespace manager {
 			requestRunnable.addRequest (requestObject);
 		}
 
-		private void OnErrorHandle (System.Object jsonObject) {
+		private void OnErrorHandle (System.Object errorMessage) {
 			globalScene.RunOnMainThread (delegate() {
-				ShowErrorDialog(jsonObject);
+				ShowErrorDialog(errorMessage);
 			});
 			
 		}
 		
-		private void ShowErrorDialog(System.Object jsonObject) {
+		private void ShowErrorDialog(System.Object errorMessage) {
 			GameScene gameScene = Camera.main.GetComponent<GameScene> ();
 
 			if (CheckForInternetConnection ()) {
