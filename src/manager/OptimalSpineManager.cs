@@ -194,10 +194,10 @@ namespace manager
             {
                 gameScene.RunOnMainThread(delegate
                 {
-                    IDictionary dictionary = (IDictionary)jsonObject;
+                    IDictionary reply = (IDictionary)jsonObject;
                     try
                     {
-                        DataLoader.getInstance().DownloadBirdResources((IDictionary)dictionary["resources"], delegate
+                        DataLoader.getInstance().DownloadBirdResources((IDictionary)reply["resources"], delegate
                         {
                             // The first queued request builds the real bird and the species
                             // template. The others are cloned from that template, or all show no
@@ -300,11 +300,11 @@ namespace manager
             ICollection<string> keys = spineBirdObjects.Keys;
             // The keys are copied to an array first so the dictionary is not read through a live
             // key view while its objects are destroyed.
-            string[] array = new string[keys.Count];
-            keys.CopyTo(array, 0);
-            for (int i = 0; i < array.Length; i++)
+            string[] species = new string[keys.Count];
+            keys.CopyTo(species, 0);
+            for (int i = 0; i < species.Length; i++)
             {
-                Object.Destroy(spineBirdObjects[array[i]]);
+                Object.Destroy(spineBirdObjects[species[i]]);
             }
 
             spineBirdObjects.Clear();
