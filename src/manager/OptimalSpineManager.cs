@@ -87,15 +87,15 @@ namespace manager
             }
         }
 
-        private void CloneOptimalSpine(GameObject gameObj, BirdProperties birdProps, UITexture birdTexture, bool female, float sizeCoef)
+        private void CloneOptimalSpine(GameObject template, BirdProperties birdProps, UITexture birdTexture, bool female, float sizeCoef)
         {
             try
             {
-                GameObject gameObject = Object.Instantiate(gameObj);
-                gameObject.SetActive(true);
+                GameObject clone = Object.Instantiate(template);
+                clone.SetActive(true);
 
-                optSpineBird = gameObject.GetComponent<OptimalSpine>();
-                optSpineBird.Specie = gameObj.GetComponent<OptimalSpine>().Specie;
+                optSpineBird = clone.GetComponent<OptimalSpine>();
+                optSpineBird.Specie = template.GetComponent<OptimalSpine>().Specie;
                 optSpineBird.InitColor(DataManager.GetInstanse().birdPackPath + "/" + optSpineBird.Specie, birdProps);
                 optSpineBird.transform.parent = birdTexture.transform;
                 BoxCollider2D collider = optSpineBird.GetComponent<BoxCollider2D>();
@@ -266,12 +266,12 @@ namespace manager
             optSpineBird.transform.localScale = Vector2.one;
             // The template copy is taken while the scale is still one, so each clone can apply its
             // own fitted scale and flip.
-            GameObject gameObject = Object.Instantiate(optSpineBird.gameObject);
-            gameObject.GetComponent<OptimalSpine>().Specie = specie;
-            gameObject.SetActive(false);
+            GameObject template = Object.Instantiate(optSpineBird.gameObject);
+            template.GetComponent<OptimalSpine>().Specie = specie;
+            template.SetActive(false);
             // Add throws if the species already has a template. Callers reach here only through
             // the lookup or the download queue, which prevent duplicates.
-            spineBirdObjects.Add(specie, gameObject);
+            spineBirdObjects.Add(specie, template);
 
             optSpineBird.isFlipped = female;
             optSpineBird.transform.localScale = new Vector2(female ? -scale : scale, scale);
