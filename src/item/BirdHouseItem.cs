@@ -123,7 +123,7 @@ namespace item
         public override bool OnMouseDown()
         {
             // Reset before the base check so a rejected touch still clears it.
-            b = false;
+            isDragging = false;
             cursorPosition = Util.GetWorldPositionOnPlane(Input.mousePosition, 0);
 
             if (!base.OnMouseDown())

@@ -44,7 +44,7 @@ namespace item
 		/// <summary>
 		/// The current touch has become a drag.
 		/// </summary>
-		protected bool b;
+		protected bool isDragging;
 		protected Vector3 cursorPosition;
 		protected float longTouchTimer;
 		protected bool isTouchStarted;
@@ -194,7 +194,7 @@ namespace item
 			if (!InputController.GetInstance ().AllowWorldTouch ()) {
 				return false;
 			}
-			b = false;
+			isDragging = false;
 			cursorPosition = Util.GetWorldPositionOnPlane (Input.mousePosition, 0);
 			longTouchTimer = 0;
 			isTouchStarted = true;
@@ -206,7 +206,7 @@ namespace item
 		/// </summary>
 		public virtual void OnMouseUp ()
 		{
-			if (isTouchStarted && !b && GameScene.gameMode == GameScene.GameMode.game_mode_interaction) {
+			if (isTouchStarted && !isDragging && GameScene.gameMode == GameScene.GameMode.game_mode_interaction) {
 				Interact ();
 			}
 			isTouchStarted = false;
@@ -263,8 +263,8 @@ namespace item
 			longTouchTimer += Time.deltaTime;
 			Vector3 touch = Util.GetWorldPositionOnPlane (Input.mousePosition, 0);
 			Vector3 moved = touch - cursorPosition;
-			if (b || Mathf.Sqrt (moved.x * moved.x + moved.y * moved.y) > DRAG_DISTANCE) {
-				b = true;
+			if (isDragging || Mathf.Sqrt (moved.x * moved.x + moved.y * moved.y) > DRAG_DISTANCE) {
+				isDragging = true;
 				Vector2 basePoint = Util.GetWorldPositionOnPlane (new Vector3 (itemData.x, itemData.y, 0f), 0f);
 				SetBasePoint (basePoint + (Vector2)moved);
 				cursorPosition = touch;
