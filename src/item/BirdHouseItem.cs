@@ -152,20 +152,20 @@ namespace item
           
             // Needs at least birdsMaxCount textures under Resources/Eyes, or textures[i] throws.
             Texture2D [] textures = Resources.LoadAll<Texture2D>("Eyes");
-            GameObject _tobj = null;
-            BirdHouseItemEyes _sprObj = null;
+            GameObject eyesObject = null;
+            BirdHouseItemEyes eyes = null;
             for (int i = 0; i < birdsMaxCount; i++)
             {
-                _tobj = new GameObject();
-                _sprObj = _tobj.AddComponent<BirdHouseItemEyes>();
-                _sprObj.InitEyes(textures[i], (GameScene)gameScene);                
-                _sprObj.transform.parent = this.gameObject.transform;
-                _sprObj.gameObject.transform.localScale = new Vector3(1.0f, 1.0f, 1); ;
+                eyesObject = new GameObject();
+                eyes = eyesObject.AddComponent<BirdHouseItemEyes>();
+                eyes.InitEyes(textures[i], gameScene);                
+                eyes.transform.parent = this.gameObject.transform;
+                eyes.gameObject.transform.localScale = new Vector3(1.0f, 1.0f, 1); ;
                 // Matches the house's sorting order so the eyes draw at its layer; the -0.2 z set
                 // later puts them in front.
-                _sprObj.GetComponent<BirdHouseItemEyes>().sRenderer.sortingOrder = spriteRenderer.sortingOrder;
-                birdHouseEyes.Add(_tobj);
-                _tobj.SetActive(false);
+                eyes.sRenderer.sortingOrder = spriteRenderer.sortingOrder;
+                birdHouseEyes.Add(eyesObject);
+                eyesObject.SetActive(false);
             }
 
             UpdateEyesPosition();

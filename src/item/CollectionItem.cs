@@ -126,14 +126,12 @@ namespace item
 	                bool canSendGift = true;
 	                long passedSec = 0;
 
-	                // Despite its name, this holds milliseconds since the Unix epoch; it is
-	                // divided by 1000 below.
-	                long seconds = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
+	                long nowMillis = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
 
 	                // -1 means no gift was sent to this friend yet, so sending is allowed.
 	                if (sentGiftDate != -1)
 	                {
-	                    long now = (seconds / 1000);
+	                    long now = (nowMillis / 1000);
 	                    passedSec = now - sentGiftDate;
 	                    // The delay setting is in minutes; 30 gives a 1800 second wait.
 	                    canSendGift = passedSec >= DataManager.GetInstanse().userData.configData.easterGiftDelayForFriend * 60;
