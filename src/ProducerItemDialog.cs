@@ -69,12 +69,12 @@ public class ProducerItemDialog : Dialog
     public string SecondsToFormattedTime(int time)
     {
         string result;
-        int totalSec = (int)time;
-        int hours = Convert.ToInt32(totalSec / 3600);
+        int totalSec = time;
+        int hours = totalSec / 3600;
         int remainHours = totalSec - hours * 3600;
-        int minute = Convert.ToInt32(remainHours / 60);
+        int minute = remainHours / 60;
         remainHours = remainHours - minute * 60;
-        int second = Convert.ToInt32(remainHours);
+        int second = remainHours;
 
         result = hours + "h " + minute + "m " + second + "s";
         if (hours == 0)
