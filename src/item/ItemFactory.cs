@@ -71,8 +71,7 @@ namespace item
     		}
 
             // Every region named after itemId becomes an animation frame of this item.
-            IList<AtlasRegion> cloneSprites = textureAtlas.findRegions (itemData.itemId);
-            controller.spriteRegions = cloneSprites;
+            controller.spriteRegions = textureAtlas.findRegions (itemData.itemId);
             // Runs only after spriteRegions is assigned, since initialisation reads the regions.
             controller.initItemSettings ();
             return controllerObject;
