@@ -243,7 +243,7 @@ public class SpecialOfferDialog : Dialog {
 						if (item.ItemId.Equals(themeId))
 						{
 							item.HasItem = true;
-							ShopDataManager.GetInstance().themes[i] = (FlingerItemData)item;
+							ShopDataManager.GetInstance().themes[i] = item;
 						}
 					}
 				}
