@@ -150,8 +150,7 @@ public class RateDialog : Dialog
 
     public int GetRateDialogShowedCount()
     {
-        int value = PreferenceManager.getInstance().GetRateDialogShowedCount();
-        return value;
+        return PreferenceManager.getInstance().GetRateDialogShowedCount();
     }
 
     /// <summary>
