@@ -962,9 +962,7 @@ public class ShopDialog : Dialog {
             emptyItemsLabel.text = StringsConstants.NO_ITEMS_SHOP;
         }
 
-        var fData = currentInventoryItem.flingerItemData;
-        var selectedItem = (ItemData)fData;
-        InventoryManager.GetInstance().RemoveItemFromMap(selectedItem);
+        InventoryManager.GetInstance().RemoveItemFromMap((ItemData)currentInventoryItem.flingerItemData);
     }
 
     public void RemoveBird() {
