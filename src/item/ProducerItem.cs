@@ -31,7 +31,7 @@ namespace item
         /// <summary>
         /// Frame duration in seconds, about 18 frames per second.
         /// </summary>
-        private const float PASSIVE_BREATH_RATE = 1.0f / 18;
+        private const float FRAME_SECONDS = 1.0f / 18;
 
         protected IDictionary<string, int> keyFramesAttributes = new Dictionary<string, int>();
 
@@ -72,7 +72,7 @@ namespace item
             addBasicKeyframe (produceKeyFrameStart, produceKeyFrameEnd, produceKeyFrameLoop, "produce");
             addBasicKeyframe (openKeyFrameStart, openKeyFrameEnd, openKeyFrameLoop, "open");
             addBasicKeyframe (closeKeyFrameStart, closeKeyFrameEnd, null, "close");
-            SetAnimationRateInSeconds(PASSIVE_BREATH_RATE);
+            SetAnimationRateInSeconds(FRAME_SECONDS);
             // expireTime 0 means expired, so the animation stops; a running box with nothing to
             // claim opens immediately.
             if (itemData.expireTime > 0) {
