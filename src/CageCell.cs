@@ -138,11 +138,11 @@ public class CageCell : MonoBehaviour
     {
         gameScene.RunOnMainThread(() =>
                                   {
-            System.Collections.IDictionary jsonArray = (System.Collections.IDictionary)jsonObject;
+            System.Collections.IDictionary json = (System.Collections.IDictionary)jsonObject;
             // Without "user_cage" nothing is added and the loading screen stays up.
-            if (jsonArray.Contains("user_cage"))
+            if (json.Contains("user_cage"))
             {
-                cageData = new data.CageData((System.Collections.IDictionary)jsonArray["user_cage"], index);
+                cageData = new data.CageData((System.Collections.IDictionary)json["user_cage"], index);
                 DataManager.GetInstanse().userData.cages.Add(cageData);
                 manager.DialogManager.GetInstance().HideLoadingScreen();
 				util.Util.ShowToastMassage(StringsConstants.SUCCESSFULLY_BOUGHT, Color.white, util.Constants.TOAST_TIME);
@@ -324,8 +324,8 @@ public class CageCell : MonoBehaviour
         gameScene.RunOnMainThread(() =>
         {
             manager.DialogManager.GetInstance().HideLoadingScreen();
-            System.Collections.IDictionary jsonArray = (System.Collections.IDictionary)jsonObject;
-            if (jsonArray["status"].ToString().Equals("ok"))
+            System.Collections.IDictionary json = (System.Collections.IDictionary)jsonObject;
+            if (json["status"].ToString().Equals("ok"))
             {
                 int prevCageIndex = DataManager.GetInstanse().userData.curCage;
                 // Mirrors the server swap locally: this cage gets order 0 and the previous first
@@ -346,8 +346,8 @@ public class CageCell : MonoBehaviour
                 }
                 else if (prevCageIndex == index)
                 {
-                    if(jsonArray.Contains("gift_box")){
-                        data.ItemData itemData = new data.ItemData((System.Collections.IDictionary)jsonArray["gift_box"]);
+                    if(json.Contains("gift_box")){
+                        data.ItemData itemData = new data.ItemData((System.Collections.IDictionary)json["gift_box"]);
                         DataManager.GetInstanse().GetUserCurCage().itemDataList.Add(itemData);
                         // Item textures already cached are added at once; otherwise resources
                         // download first and the item is added in the callback.
@@ -362,7 +362,7 @@ public class CageCell : MonoBehaviour
                             try
                             {
                                 manager.DialogManager.GetInstance().ShowLoadingScreen();
-                                loader.DataLoader.getInstance().DownloadItemsResources((System.Collections.IDictionary)jsonArray["resources"],delegate {
+                                loader.DataLoader.getInstance().DownloadItemsResources((System.Collections.IDictionary)json["resources"],delegate {
                                     gameScene.AddItem(itemData);
                                     manager.DialogManager.GetInstance().HideLoadingScreen();
                                     SotrCagesShowDialog();
