@@ -29,10 +29,10 @@ public class ScreenController : MonoBehaviour {
 			// Looping is off until a drag frame in ScreenTouch, so a single tap plays the clean
 			// sound at most once.
 			cleanSound.loop = false;
-		}else if ((int)GameScene.gameMode==(int)GameScene.GameMode.game_mode_feeding)
+		}else if (GameScene.gameMode==GameScene.GameMode.game_mode_feeding)
 		{
 			gameScene.AddFood(touchPosition);
-		}else if ((int)GameScene.gameMode==(int)GameScene.GameMode.game_mode_main_menu)
+		}else if (GameScene.gameMode==GameScene.GameMode.game_mode_main_menu)
 		{
 			if (util.Util.GetWorldPositionOnPlane(touchPosition, 0f).y < topY)
 			{
