@@ -232,24 +232,24 @@ public class LoadingScene : GlobalScene
         RunOnMainThread(() =>
         {
             IDictionary returnObject = (IDictionary)jsonObject;
-            IList<object> parrots = (List<object>)returnObject[(object)"parrots"];
+            IList<object> parrots = (List<object>)returnObject["parrots"];
             for (int i = 0; i < parrots.Count; i++)
             {
                 BirdData birdData = new BirdData((IDictionary)parrots[i]);
                 InventoryManager.GetInstance().setCreaturesList(birdData);
             }
 
-            IDictionary tmpDictionary = (IDictionary)returnObject["resources"];
+            IDictionary resources = (IDictionary)returnObject["resources"];
 
-            if (tmpDictionary != null)
+            if (resources != null)
             {
-                processBirdResources((IDictionary)returnObject["resources"]);
-                processItemResources((IDictionary)returnObject["resources"]);
+                processBirdResources(resources);
+                processItemResources(resources);
             }
             Debug.Log("===================== GetInventorySuccess");
             HttpClientManager.getInstance().Download(downloadDataURL[current], downloadDataPath[current], true, DownloadCompleted);
 
-            IList<object> items = (List<object>)returnObject[(object)"items"];
+            IList<object> items = (List<object>)returnObject["items"];
             for (int i = 0; i < items.Count; i++)
             {
                 ItemData itemData = new ItemData((IDictionary)items[i]);
@@ -459,8 +459,7 @@ public class LoadingScene : GlobalScene
         {
             Social.localUser.Authenticate((bool success) =>
             {
-                bool trueBool = true;
-                Debug.Log("Success = " + (success == trueBool));
+                Debug.Log("Success = " + success);
                 if (success)
                 {
                     PreferenceManager.getInstance().SetGooglePlusConnectDialogViewed(true);
