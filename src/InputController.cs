@@ -273,7 +273,7 @@ public class InputController : MonoBehaviour{
 				}
 				else
 				{
-					bool worldTouch = false;
+					bool uiTouched = false;
 					// Mouse position is used here, not the touch position; on touch devices Unity
 					// mirrors the first touch into it.
 					Vector2 p = uiCamera.ScreenToWorldPoint(Input.mousePosition);
@@ -287,13 +287,13 @@ public class InputController : MonoBehaviour{
 						Collider2D col = touchedColliders[i];
 						if (col.gameObject.tag.Equals("Chat Dialog") || col.gameObject.tag.Equals("UI"))
 						{
-							// Despite the name, true means a chat or UI collider was hit and the
-							// world should not get the touch.
-							worldTouch = true;
+							// A chat or UI collider was hit: the world should not get the
+							// touch.
+							uiTouched = true;
 							break;
 						}
 					}
-					if (!worldTouch)
+					if (!uiTouched)
 					{
 						if (touch.phase == TouchPhase.Began)
 						{
