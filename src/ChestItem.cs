@@ -85,9 +85,9 @@ public class ChestItem : item.ItemController
                 float chestX2 = chestX / 2;
                 float chestY2 = chestY / 2;
                 float chestX3 = chestX / 1.5f;
-                // Despite its name, endY is taken from the x of the converted button position,
+                // endX is taken from the x of the converted button position,
                 // plus 4.
-                float endY = v.x + 4f;
+                float endX = v.x + 4f;
                 float endX2 = gameScene.breedLabBtn.gameObject.transform.position.x / 10;
                 float positionY = gameScene.breedLabBtn.gameObject.transform.position.y;
                 float positionZ = gameScene.breedLabBtn.gameObject.transform.position.z;
@@ -105,7 +105,7 @@ public class ChestItem : item.ItemController
                 {
                     itweenOptions.Add("time", 1);
                     randomPoint = new Vector2(chestX3, UnityEngine.Random.Range(chestY2 - 0.2f, chestY2 + 0.2f));
-                    endPoint = new Vector2(endY, chestY + UnityEngine.Random.Range(-0.3f, 0.3f));
+                    endPoint = new Vector2(endX, chestY + UnityEngine.Random.Range(-0.3f, 0.3f));
                 }
                 else
                 {
