@@ -2548,7 +2548,7 @@ public partial class GameScene : GlobalScene
 	  	if(friendData.Cages == null) {
 		      DialogManager.GetInstance().ShowLoadingBlackScreen();
 	  		HttpClientManager.RequestObject request = new HttpClientManager.RequestObject();
-	  		request.onSuccess += getFriendCageInfoSuccess1;
+	  		request.onSuccess += getFriendCagesSuccess;
 			HttpClientManager.getInstance().cageOwnerId = friendData.Id;
 	  		HttpClientManager.getInstance().syncUserCageId = userCageId;
 	  		HttpClientManager.getInstance().getCageInfo(request);
@@ -2564,7 +2564,7 @@ public partial class GameScene : GlobalScene
 			} else {
 			    DialogManager.GetInstance().ShowLoadingBlackScreen();
 			    HttpClientManager.RequestObject request = new HttpClientManager.RequestObject();
-			    request.onSuccess += getFriendCageInfoSuccess2;
+			    request.onSuccess += getFriendCageInfoSuccess;
 				HttpClientManager.getInstance().cageOwnerId = friendData.Id;
 				HttpClientManager.getInstance().syncUserCageId = userCageId;
 	          	HttpClientManager.getInstance().getCageInfo(request);
@@ -2573,7 +2573,7 @@ public partial class GameScene : GlobalScene
       }
   }
 
-  public void getFriendCageInfoSuccess1(object jsonObject)
+  public void getFriendCagesSuccess(object jsonObject)
   {
     cageSetRunnableFriendData.SetCages((IDictionary)jsonObject);
       if(userCageId == null) {
@@ -2584,7 +2584,7 @@ public partial class GameScene : GlobalScene
     RunOnMainThread(new Runnable(friendCagesSetRunnable));
   }
 
-  public void getFriendCageInfoSuccess2(object jsonObject)
+  public void getFriendCageInfoSuccess(object jsonObject)
   {
     cageSetRunnableCageData.init((IDictionary)jsonObject);
     RunOnMainThread(new Runnable(friendCagesSetRunnable));
