@@ -1279,9 +1279,8 @@ public partial class GameScene : GlobalScene
 	public int GetRandomElixir()
 	{
 		IList<ElixirData> elDataList = ShuffleList(DataManager.GetInstanse().userData.configData.elixirDataList);
-		ElixirData eD = null;
 		float rnd;
-		float rand = (rnd = 1f);
+		float rand;
 		float iSum = 0;
 		int id = 0;
 		for (int i = 0; i < elDataList.Count; i++)
@@ -1459,15 +1458,14 @@ public partial class GameScene : GlobalScene
 				string count = "[";
 				HttpClientManager.RequestObject obj = new HttpClientManager.RequestObject();
 				obj.onSuccess += new HttpClientManager.RequestOnSuccess(AddElixirSuccess);
-				IList<ElixirData> elixirData2 = DataManager.GetInstanse().userData.configData.elixirDataList;
-				for (int i = 0; i < elixirData2.Count; i++)
+				for (int i = 0; i < elixirDataList.Count; i++)
 				{
 					elixirProb = UnityEngine.Random.Range(0, 100);
 					exists = false;
 					cnt = 0;
-					if (elixirData2[i].isCraft && (elixirData2[i].chestProbability >= elixirProb))
+					if (elixirDataList[i].isCraft && (elixirDataList[i].chestProbability >= elixirProb))
 					{
-						elixirData = elixirData2[i];
+						elixirData = elixirDataList[i];
 						for (int j = 0; j < DataManager.GetInstanse().userData.elixirDataList.Count; j++)
 						{
 							if (DataManager.GetInstanse().userData.elixirDataList[j].id == elixirData.id)
@@ -1649,7 +1647,7 @@ public partial class GameScene : GlobalScene
   {
     expValueLabel.text = curVal + "/" + maxVal;
 	if(minVal <= maxVal) {
-    		expProgressBar.value = (float)(curVal - minVal) / (maxVal - minVal) / 1.0f;
+    		expProgressBar.value = (float)(curVal - minVal) / (maxVal - minVal);
 	}
     userLevelLabel.text = userLevel.ToString();
   }
@@ -1724,7 +1722,6 @@ public partial class GameScene : GlobalScene
 	      string curUserLvl = DataManager.GetInstanse().userData.level.ToString();
 		      DialogManager.GetInstance().ShowAlertDialog(StringsConstants.gameExists, StringsConstants.gameExistsDecs, "Level " + restoringUserLvl, "Level " + curUserLvl, false, delegate()
 		      {
-			      IDictionary jo = (IDictionary)jsonObject;
 			      try {
 				      for (int i = 0; i < InputController.GetInstance().dialogList.Length; i++) {
 				  	      Dialog d = InputController.GetInstance().dialogList[i];
@@ -1749,7 +1746,6 @@ public partial class GameScene : GlobalScene
 			      }
 		      }, delegate()
 		      {
-			      IDictionary jo = (IDictionary)jsonObject;
 			      try {
 				      HttpClientManager.RequestObject request = new HttpClientManager.RequestObject();
 				      request.onSuccess += GooglePlusMapHandle;
@@ -2259,11 +2255,9 @@ public partial class GameScene : GlobalScene
   public void flyFromItem(ItemController itemController)
   {
 	  IList<BirdController> birdObjects = DataManager.GetInstanse().birdObjects;
-	  IList<BirdController> temp = new List<BirdController>();
 	  for (int i = 0; i < birdObjects.Count; i++)
 	  {
-		  temp.Add(birdObjects[i]);
-		  if (temp[i].interactingItem == itemController) {
+		  if (birdObjects[i].interactingItem == itemController) {
 		  		var fishController = birdObjects[i].getGameObject().GetComponent<FishAI>();
 			  	fishController.ChangePosition();
 			}
@@ -2826,10 +2820,6 @@ public partial class GameScene : GlobalScene
     BirdData bd = (BirdData)data;
     	GameObject bird = null;
       BirdController birdComp;
-      BirdXmlLoader xmlLoader = new BirdXmlLoader();
-      IList<BirdData> bDataList = DataManager.GetInstanse().userData.cageData.birdDataList;
-      TextureAtlas atlas = null;
-      IList<AtlasRegion> spriteRegions = null;
 	    bird = new GameObject("BirdObject" + bd.birdId);
 	    birdComp = bird.AddComponent<SpineBird>();
 	    birdComp.birdData = bd;
