@@ -807,16 +807,16 @@ public partial class GameScene : GlobalScene
 		float minRange = 0.5f;
 	  for (int i = 0; i < DataManager.GetInstanse().birdObjects.Count; i++)
 	  {
-		  GameObject temp = DataManager.GetInstanse().birdObjects[i].birdObject;
+		  GameObject birdObject = DataManager.GetInstanse().birdObjects[i].birdObject;
 
 		  Vector2 wPos = Util.GetWorldPositionOnPlane(touchPosition, 0); // Find position in the virtual world where we clicked
-		  Vector2 ObjectPosition = Util.GetWorldPositionOnPlane(Camera.main.WorldToScreenPoint(temp.transform.position), 0);
+		  Vector2 ObjectPosition = Util.GetWorldPositionOnPlane(Camera.main.WorldToScreenPoint(birdObject.transform.position), 0);
 
 			float distance = (float)Math.Sqrt((ObjectPosition.x - wPos.x) * (ObjectPosition.x - wPos.x) + (ObjectPosition.y - wPos.y) * (ObjectPosition.y - wPos.y));
 
 			if (distance > minRange && distance < maxRange) {
-				if (temp.GetComponent<FishAI>() != null)
-					temp.GetComponent<FishAI>().MakePanic(touchPosition);
+				if (birdObject.GetComponent<FishAI>() != null)
+					birdObject.GetComponent<FishAI>().MakePanic(touchPosition);
 	        }
         
     }
@@ -825,17 +825,17 @@ public partial class GameScene : GlobalScene
   public void AddFood(Vector2 touchPosition)
   {
 	Vector2 feedPosition = Util.GetWorldPositionOnPlane(touchPosition, 0);
-    GameObject ai;
+    GameObject food;
     float k = 0.1f;
 	ActionManager.getInstanse().DoAction(ActionManager.Actions.ACTION_FEED, null, false);
     for (int l = 0; l < 4; l++)
     {
-	  ai = ((GameObject) Instantiate(Resources.Load("Prefabs/food")));
-	  ai.GetComponent<Renderer>().sortingOrder = 2;
-	  ai.transform.position = feedPosition;
+	  food = ((GameObject) Instantiate(Resources.Load("Prefabs/food")));
+	  food.GetComponent<Renderer>().sortingOrder = 2;
+	  food.transform.position = feedPosition;
 	  feedPosition.Set(feedPosition.x + k, feedPosition.y);
       k += 0.1f;
-      foodList.Add(ai);
+      foodList.Add(food);
     }
   }
 
@@ -1936,8 +1936,8 @@ public partial class GameScene : GlobalScene
       try {
         it = ItemFactory.getInstance().Create(iDataLst[i]);
 	      DataManager.GetInstanse().itemObjects.Add(it);
-        allObjects.Add((BaseAnimation)it.GetComponent<AnimationController>());
-        allItemsCheckY.Add((BaseAnimation)it.GetComponent<AnimationController>());
+        allObjects.Add(it.GetComponent<AnimationController>());
+        allItemsCheckY.Add(it.GetComponent<AnimationController>());
       } catch (System.Exception e) {
 	    Debug.LogException(e);
 	    HttpClientManager.getInstance().SendLog(e);
@@ -1953,8 +1953,8 @@ public partial class GameScene : GlobalScene
     	}
     	it = ItemFactory.getInstance().CreateChestItem(chestEmpty);
         DataManager.GetInstanse().itemObjects.Add(it);
-        allObjects.Add((BaseAnimation)it.GetComponent<AnimationController>());
-        allItemsCheckY.Add((BaseAnimation)it.GetComponent<AnimationController>());
+        allObjects.Add(it.GetComponent<AnimationController>());
+        allItemsCheckY.Add(it.GetComponent<AnimationController>());
     }
   }
 		
@@ -2762,8 +2762,8 @@ public partial class GameScene : GlobalScene
   	{
 		ItemData id = pItemActor.GetComponent<ItemController>().itemData;
       	DataManager.GetInstanse().itemObjects.Remove(pItemActor);
-		allObjects.Remove((BaseAnimation)pItemActor.GetComponent<AnimationController>());
-		allItemsCheckY.Remove((BaseAnimation)pItemActor.GetComponent<AnimationController>());
+		allObjects.Remove(pItemActor.GetComponent<AnimationController>());
+		allItemsCheckY.Remove(pItemActor.GetComponent<AnimationController>());
 		
     	Destroy(pItemActor);
       	if (id.isFeed) {
@@ -2864,11 +2864,11 @@ public partial class GameScene : GlobalScene
 
   public GameObject AddItem(ItemData itemData)
   {
-    GameObject ai = ItemFactory.getInstance().Create(itemData);
-    DataManager.GetInstanse().itemObjects.Add(ai);
-    allObjects.Add((BaseAnimation)ai.GetComponent<AnimationController>());
-    allItemsCheckY.Add((BaseAnimation)ai.GetComponent<AnimationController>());
-    return ai;
+    GameObject itemObject = ItemFactory.getInstance().Create(itemData);
+    DataManager.GetInstanse().itemObjects.Add(itemObject);
+    allObjects.Add(itemObject.GetComponent<AnimationController>());
+    allItemsCheckY.Add(itemObject.GetComponent<AnimationController>());
+    return itemObject;
   }
 
   public void UpdateStats() {
@@ -2920,15 +2920,15 @@ public partial class GameScene : GlobalScene
         bc.birdData.updateBreedTimeMillis -= elapsedMillis;
 	      if (!breedLabScript.IsOpen) {
 		      for (int j = 0; j < DataManager.GetInstanse().birdObjects.Count; j++) {
-			      BirdController de = DataManager.GetInstanse().birdObjects[j];
-			      if (de.birdData.gender == BirdData.male && CheckCanShow(de.birdData)) {
+			      BirdController mate = DataManager.GetInstanse().birdObjects[j];
+			      if (mate.birdData.gender == BirdData.male && CheckCanShow(mate.birdData)) {
 				      if (bc.birdData.gender == BirdData.female && CheckCanShow(bc.birdData)) {
-						  ShowBreedNotification(bc.birdData, de.birdData);
+						  ShowBreedNotification(bc.birdData, mate.birdData);
 						  return;
 				      }
-			      } else if (de.birdData.gender == BirdData.female && CheckCanShow(de.birdData)) {
+			      } else if (mate.birdData.gender == BirdData.female && CheckCanShow(mate.birdData)) {
 				      if (bc.birdData.gender == BirdData.male && CheckCanShow(bc.birdData)) {
-						  ShowBreedNotification(bc.birdData, de.birdData);
+						  ShowBreedNotification(bc.birdData, mate.birdData);
 						  return;
 				      }
 			      }
