@@ -74,7 +74,7 @@ public class OptimalSpine : MonoBehaviour
 	/// <summary>
 	/// This is seconds per frame, not frames per second: 0.04 s equals 25 fps.
 	/// </summary>
-	protected float framesPerSecond = 0.04f; // we use 25 frames per second
+	protected float secondsPerFrame = 0.04f; // we use 25 frames per second
 
     protected float frameTimeCounter = 0;
 
@@ -167,7 +167,7 @@ public class OptimalSpine : MonoBehaviour
 
     public void SetAnimationRateInSeconds(float animationRateInSeconds)
     {
-        framesPerSecond = animationRateInSeconds;
+        secondsPerFrame = animationRateInSeconds;
     }
 
     public void Update()

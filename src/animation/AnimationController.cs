@@ -56,7 +56,7 @@ namespace animation
 		/// <summary>
 		/// Seconds each frame stays on screen.
 		/// </summary>
-		protected float framesPerSecond = 0.04F;
+		protected float secondsPerFrame = 0.04F;
 		protected float frameTimeCounter = 0.0F;
 		protected bool isLogSent;
 
@@ -120,7 +120,7 @@ namespace animation
 			}
 			pauseSeconds = 0;
 			frameTimeCounter += Time.deltaTime;
-			if (frameTimeCounter < framesPerSecond) {
+			if (frameTimeCounter < secondsPerFrame) {
 				return;
 			}
 			frameTimeCounter = 0;
@@ -170,7 +170,7 @@ namespace animation
 
 		public void SetAnimationRateInSeconds (float animationRateInSeconds)
 		{
-			framesPerSecond = animationRateInSeconds;
+			secondsPerFrame = animationRateInSeconds;
 		}
 
 		/// <summary>

@@ -21,11 +21,10 @@ namespace animation
 		public AtlasAsset atlasData;
 		public SkeletonDataAsset playerData;
 		public SkeletonAnimation playerAnim;
-		protected float framesPerSecond = 0.04F;
+		protected float secondsPerFrame = 0.04F;
 		protected float frameTimeCounter = 0.0F;
 		protected bool isLogSent;
 		public BirdData birdData;
-		private float timee;
 
 		public bool isAnimPlay { get; set; }
 
@@ -110,7 +109,7 @@ namespace animation
 					pauseSeconds = 0;
 				}
 				frameTimeCounter += Time.deltaTime;
-				if (frameTimeCounter > framesPerSecond)
+				if (frameTimeCounter > secondsPerFrame)
 				{
 					frameTimeCounter = 0;
 				}
@@ -179,7 +178,7 @@ namespace animation
 
 		public void SetAnimationRateInSeconds(float animationRateInSeconds)
 		{
-			framesPerSecond = animationRateInSeconds;
+			secondsPerFrame = animationRateInSeconds;
 		}
 
 		public virtual void Init(string path)
