@@ -152,12 +152,12 @@ namespace animation
 			isAnimPlay = true;
 		}
 
-		public void gotoAndPlay(string animName, float delay)
+		public void gotoAndPlay(string animName, float timeScale)
 		{
 			TrackEntry entry = playerAnim.state.SetAnimation(0, animName, true);
 			// The second argument is used as Spine's speed multiplier, not a wait: 2 plays twice
 			// as fast.
-			entry.timeScale = delay;
+			entry.timeScale = timeScale;
 			isAnimPlay = true;
 		}
 

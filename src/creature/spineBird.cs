@@ -616,9 +616,9 @@ namespace creature
             }
         }
 
-        public void gotoAndPlay(string anim, float delay)
+        public void gotoAndPlay(string anim, float timeScale)
         {
-            base.gotoAndPlay(anim, delay);
+            base.gotoAndPlay(anim, timeScale);
         }
 
         /// <summary>
