@@ -132,16 +132,16 @@ namespace creature
             var time = speed * speed / spineBird.swimSpeed * spineBird.swimSpeed / (specieSpeed * UnityEngine.Random.Range(0.7f, 1f));
 
             playerAnimTimeScale = time * animation.SpineAnimationController.FRAMES_PER_SECOND;
-            float localScaleZ = 0f;
+            float newZ = 0f;
 
             if (!sweemFast){
                 // A random depth is used only for normal moves; fast moves go to z 0.
-                localScaleZ = UnityEngine.Random.Range(gameScene.fishZMin, gameScene.fishZMax);
+                newZ = UnityEngine.Random.Range(gameScene.fishZMin, gameScene.fishZMax);
             }
 
 			if (spineBird.interactingItem != null && spineBird.interactingItem.itemData.isBirdHouse) {
 				// Puts the bird just in front of the house's z so it is drawn at the entrance.
-				localScaleZ = spineBird.interactingItem.transform.position.z - 0.3f;
+				newZ = spineBird.interactingItem.transform.position.z - 0.3f;
 			}
 			spineBird.playerAnim.timeScale = refreshTimeScale(newX, newY, (float) Math.Sqrt(time));
 
@@ -162,7 +162,7 @@ namespace creature
 
             CancelInvoke();
 
-			transform.DOMove(new Vector3(newX, newY, localScaleZ), (float) Math.Sqrt(time), false).SetEase(Ease.Linear).OnComplete(delegate {
+			transform.DOMove(new Vector3(newX, newY, newZ), (float) Math.Sqrt(time), false).SetEase(Ease.Linear).OnComplete(delegate {
 				// actionCompleted must name a method on this object, because SendMessage
 				// dispatches by name.
 				gameObject.SendMessage(actionCompleted);
@@ -371,7 +371,7 @@ namespace creature
 			if(timeEx > 1)
 				timeEx = 1;
 
-			float localScaleZ = transform.position.z;
+			float newZ = transform.position.z;
 
 			playerAnimTimeScale = time / 5;
 
@@ -385,7 +385,7 @@ namespace creature
 			DOTween.Kill(transform);
 
 			CancelInvoke();
-			transform.DOMove(new Vector3(newX, newY, localScaleZ), (float) timeEx, false).SetEase(Ease.Linear).OnComplete(delegate {
+			transform.DOMove(new Vector3(newX, newY, newZ), timeEx, false).SetEase(Ease.Linear).OnComplete(delegate {
 				gameObject.SendMessage(actionCompleted);
 			});
 		}
