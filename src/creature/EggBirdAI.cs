@@ -27,13 +27,13 @@ namespace creature
             // unit.
             var eggTexture = Resources.Load<Texture2D>("egg/Egg");
 
-			System.Collections.Generic.IList<AtlasRegion> tmpIL = new System.Collections.Generic.List<AtlasRegion>();
+			System.Collections.Generic.IList<AtlasRegion> eggRegions = new System.Collections.Generic.List<AtlasRegion>();
 
 			var region = new AtlasRegion (eggTexture, 0, 0, eggTexture.width, eggTexture.height);
 
             region.sprite = Sprite.Create(eggTexture, new Rect(0f, 0f, eggTexture.width, eggTexture.height), new Vector2(0.5f, 0.5f), 100f);
 
-			tmpIL.Add (region);
+			eggRegions.Add (region);
 			gameScene = Camera.main.GetComponent<GameScene> ();
 
             // Prefers AnimatedBird and otherwise uses SpineBird. One of the two must be present.
@@ -42,7 +42,7 @@ namespace creature
             else
                 birdController = gameObject.GetComponent<SpineBird>();
 
-            birdController.spriteRegions = tmpIL;
+            birdController.spriteRegions = eggRegions;
             birdController.initSettings ();
         }
 

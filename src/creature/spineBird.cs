@@ -155,7 +155,7 @@ namespace creature
             gameObject.transform.localScale = new Vector3(birdData.scale, birdData.scale, birdData.scale);
 
             playerAnim.AnimationName = "swim";
-            List<SlotData> tempPlayerList = new List<SlotData>();
+            List<SlotData> colorSlots = new List<SlotData>();
             bool pl = false;
             if (birdData.colours != null)
             {
@@ -187,13 +187,13 @@ namespace creature
                         // colour 10.
                         if (slot.Data.Name.Contains("color" + (i + 1)))
                         {
-                            tempPlayerList.Add(slot.Data);
+                            colorSlots.Add(slot.Data);
                         }
                     }
 
-                    for (int j = 0; j < tempPlayerList.Count; ++j)
+                    for (int j = 0; j < colorSlots.Count; ++j)
                     {
-                        SlotData slotData = tempPlayerList[j];
+                        SlotData slotData = colorSlots[j];
                         // The tint is written to SlotData, the setup-pose data, and
                         // SetSlotsToSetupPose later copies it onto the live slots.
                         slotData.R = c.r / 255f;
@@ -208,7 +208,7 @@ namespace creature
                             glowDataList.Add(new GlowData(slotData, new HSBColor(c)));
                         }
                     }
-                    tempPlayerList.Clear();
+                    colorSlots.Clear();
                 }
             }
 
@@ -262,8 +262,8 @@ namespace creature
 							int vertexCount = vertices.Length;
 							// Spine stores vertices as flat x,y pairs, so a 16-float array gives 8
 							// points.
-							int vertexCount2 = vertexCount / 2;
-							boundingBoxVertices = new Vector2[vertexCount2];
+							int pointCount = vertexCount / 2;
+							boundingBoxVertices = new Vector2[pointCount];
 
 							int j = 0;
 							for (int i = 0; i < vertexCount; i = i + 2)

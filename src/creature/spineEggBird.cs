@@ -159,22 +159,22 @@ namespace creature
             {
                 if (colors != null)
                 {
-                    List<SlotData> tempPlayerList = new List<SlotData>();
+                    List<SlotData> colorSlots = new List<SlotData>();
 
                     foreach (Slot slot in playerAnim.skeleton.Slots)
                     {
                         if (slot.Data.Name.Contains("color"))
                         {
-                            tempPlayerList.Add(slot.Data);
+                            colorSlots.Add(slot.Data);
                         }
                     }
 
-                    List<Color32> tempList = new List<Color32>(tempPlayerList.Count);
+                    List<Color32> slotColors = new List<Color32>(colorSlots.Count);
 
                     // Slots are shared out evenly and the first colours take one extra slot each.
                     // For example, 7 slots and 3 colours give 3, 2 and 2 slots.
-                    int colorBirdCount = tempPlayerList.Count / colors.Count;
-                    int colorBirdCountDif = tempPlayerList.Count % colors.Count;
+                    int colorBirdCount = colorSlots.Count / colors.Count;
+                    int colorBirdCountDif = colorSlots.Count % colors.Count;
 
                     IList<bool> plplList = new List<bool>();
                     for (int i = 0; i < colors.Count; ++i)
@@ -196,14 +196,14 @@ namespace creature
 
                         for (int j = 0; j < colorBirdCount; ++j)
                         {
-                            tempList.Add(c);
+                            slotColors.Add(c);
 
                             plplList.Add(pl);
                         }
 
                         if (colorBirdCountDif > 0)
                         {
-                            tempList.Add(c);
+                            slotColors.Add(c);
 
                             plplList.Add(pl);
 
@@ -211,10 +211,10 @@ namespace creature
                         }
                     }
 
-                    for (int i = 0; i < tempPlayerList.Count; ++i)
+                    for (int i = 0; i < colorSlots.Count; ++i)
                     {
-                        SlotData slotData = tempPlayerList[i];
-                        Color32 c = tempList[i];
+                        SlotData slotData = colorSlots[i];
+                        Color32 c = slotColors[i];
                         slotData.R = c.r / 255f;
                         slotData.G = c.g / 255f;
                         slotData.B = c.b / 255f;
