@@ -173,11 +173,11 @@ namespace creature
                         // Shimmering colours are pushed to full saturation and brightness so the
                         // hue shift is visible.
                         hsb.s = hsb.b = 1;
-                        c = (Color32)hsb.ToColor();
+                        c = hsb.ToColor();
                     }
                     else
                     {
-                        c = (Color32)Util.HexToColor(birdData.colours[i].ToString());
+                        c = Util.HexToColor(birdData.colours[i].ToString());
                     }
 
                     foreach (Slot slot in playerAnim.skeleton.Slots)
@@ -404,7 +404,7 @@ namespace creature
 
                 glowData.AddHue();
 
-                Color32 nextColor = (Color32)glowData.color.ToColor();
+                Color32 nextColor = glowData.color.ToColor();
 
                 glowDataList[i] = glowData;
 

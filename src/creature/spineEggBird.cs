@@ -187,11 +187,11 @@ namespace creature
                         {
                             HSBColor hsb = new HSBColor(Util.HexToColor(colors[i].ToString()));
                             hsb.s = hsb.b = 1;
-                            c = (Color32)hsb.ToColor();
+                            c = hsb.ToColor();
                         }
                         else
                         {
-                            c = (Color32)Util.HexToColor(colors[i].ToString());
+                            c = Util.HexToColor(colors[i].ToString());
                         }
 
                         for (int j = 0; j < colorBirdCount; ++j)
@@ -256,7 +256,7 @@ namespace creature
 
                 glowData.AddHue();
 
-                Color32 nextColor = (Color32)glowData.color.ToColor();
+                Color32 nextColor = glowData.color.ToColor();
 
                 glowDataList[i] = glowData;
 
