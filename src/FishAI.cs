@@ -151,14 +151,14 @@ public abstract class FishAI : MonoBehaviour
 	           {
 	               int iArg = (int)args[i + 1];
 	               float f = iArg;
-	               hashTable.Add(args[i].ToString().ToLower(), (float)f);
+	               hashTable.Add(args[i].ToString().ToLower(), f);
 	               
 	           }
 	           else if(args[i + 1].GetType() == typeof(double))
    	           {
 	               double dArg = (double)args[i + 1];
 	               float f = (float)dArg;
-	               hashTable.Add(args[i].ToString().ToLower(), (float)f);
+	               hashTable.Add(args[i].ToString().ToLower(), f);
 	               
 	           }
                else
