@@ -2961,10 +2961,10 @@ public partial class GameScene : GlobalScene
 	private void ChangeSceneBubblesPosition()
 	{
 		sceneBubblePos = new Vector2(UnityEngine.Random.Range(sceneBubbleMinMaxXPosition.x, sceneBubbleMinMaxXPosition.y), UnityEngine.Random.Range(sceneBubbleMinMaxYPosition.x, sceneBubbleMinMaxYPosition.y));
-		float temp = GetBubbleZByY(sceneBubblePos.y, sceneBubbleMinMaxZPosition.y, sceneBubbleMinMaxZPosition.x);
+		float z = GetBubbleZByY(sceneBubblePos.y, sceneBubbleMinMaxZPosition.y, sceneBubbleMinMaxZPosition.x);
 		sceneBubblePos = Camera.main.WorldToScreenPoint(sceneBubblePos);
-		sceneBubblePos = Util.GetWorldPositionOnPlane(sceneBubblePos, temp);
-		sceneBubblePos.z = temp;
+		sceneBubblePos = Util.GetWorldPositionOnPlane(sceneBubblePos, z);
+		sceneBubblePos.z = z;
 		sceneBubblePos.y = bottomItemsY + 0.15f;
 		sceneBubbleParticles.transform.position = sceneBubblePos;
 		nextBubblePosChangeTime = UnityEngine.Random.Range(1f, 2f);
@@ -2973,8 +2973,8 @@ public partial class GameScene : GlobalScene
 
 	public float GetBubbleZByY(float y, float maxLimit, float minLimit)
 	{
-		float temp = UnityEngine.Mathf.Abs(Camera.main.transform.position.z) * (y - (bottomItemsY + 0.15f)) / UnityEngine.Mathf.Abs(y);
-		return (temp > maxLimit) ? maxLimit : ((temp < minLimit) ? minLimit : temp);
+		float z = UnityEngine.Mathf.Abs(Camera.main.transform.position.z) * (y - (bottomItemsY + 0.15f)) / UnityEngine.Mathf.Abs(y);
+		return (z > maxLimit) ? maxLimit : ((z < minLimit) ? minLimit : z);
 	}
 
 	private bool CheckCanShow(BirdData curData)
@@ -3065,21 +3065,21 @@ public partial class GameScene : GlobalScene
 
   public void AddDirts()
   {
-    Texture2D[] tmp = Resources.LoadAll<Texture2D>("dirt");
+    Texture2D[] dirtTextures = Resources.LoadAll<Texture2D>("dirt");
     GameObject go = new GameObject();
     DirtItem di = go.AddComponent<DirtItem>();
-    di.InitDirt(tmp[tmp.Length - 1]);
+    di.InitDirt(dirtTextures[dirtTextures.Length - 1]);
     Vector2 pos = new Vector2(di.texture.width, Screen.height - di.texture.height - di.texture.height / 2);
     pos = Util.GetWorldPositionOnPlane(pos, 0);
     di.gameObject.transform.position = pos;
 
     DataManager.GetInstanse().dirts.Add(go);
-    int dc = 40;
-    for (int i = 0; i < dc; i++)
+    int dirtCount = 40;
+    for (int i = 0; i < dirtCount; i++)
     {
       GameObject dirtItem = new GameObject();
       DirtItem d = dirtItem.AddComponent<DirtItem>();
-      d.InitDirt((UnityEngine.Random.Range(0, 4) == 0) ? tmp[0] : tmp[4]);
+      d.InitDirt((UnityEngine.Random.Range(0, 4) == 0) ? dirtTextures[0] : dirtTextures[4]);
       pos = new Vector2(UnityEngine.Random.Range(-3.3f, 3.3f), UnityEngine.Random.Range(-2f, 2f));
       d.transform.position = pos;
       DataManager.GetInstanse().dirts.Add(dirtItem);
