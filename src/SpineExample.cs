@@ -19,8 +19,8 @@ public class SpineExample : MonoBehaviour
         atlasdata = ScriptableObject.CreateInstance<AtlasAsset>();
         playerData = ScriptableObject.CreateInstance<SkeletonDataAsset>();
 
-        TextAsset tt = (TextAsset)Resources.Load("Skeletons/skeleton.atlas", typeof(TextAsset));
-        atlasdata.atlasFile = new MyTextAsset(tt);
+        TextAsset atlasText = (TextAsset)Resources.Load("Skeletons/skeleton.atlas", typeof(TextAsset));
+        atlasdata.atlasFile = new MyTextAsset(atlasText);
         Material[] material = new Material[1];
         material[0] = new Material(Shader.Find("Sprites/Default"));
         Texture t = (Texture)Resources.Load("Skeletons/skeleton", typeof(Texture));
@@ -30,8 +30,8 @@ public class SpineExample : MonoBehaviour
         playerData.atlasAssets[0] = atlasdata;
 
 
-        TextAsset dd = (TextAsset)Resources.Load("Skeletons/skeleton", typeof(TextAsset));
-        playerData.skeletonJSON = new MyTextAsset(dd);
+        TextAsset skeletonText = (TextAsset)Resources.Load("Skeletons/skeleton", typeof(TextAsset));
+        playerData.skeletonJSON = new MyTextAsset(skeletonText);
 
         gameObject = new GameObject();
         gameObject.transform.localPosition = new Vector3(0f, 0f, 0f);
