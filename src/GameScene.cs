@@ -807,16 +807,16 @@ public partial class GameScene : GlobalScene
 		float minRange = 0.5f;
 	  for (int i = 0; i < DataManager.GetInstanse().birdObjects.Count; i++)
 	  {
-		  GameObject temp = DataManager.GetInstanse().birdObjects[i].birdObject;
+		  GameObject birdObject = DataManager.GetInstanse().birdObjects[i].birdObject;
 
 		  Vector2 wPos = Util.GetWorldPositionOnPlane(touchPosition, 0); // Find position in the virtual world where we clicked
-		  Vector2 ObjectPosition = Util.GetWorldPositionOnPlane(Camera.main.WorldToScreenPoint(temp.transform.position), 0);
+		  Vector2 ObjectPosition = Util.GetWorldPositionOnPlane(Camera.main.WorldToScreenPoint(birdObject.transform.position), 0);
 
 			float distance = (float)Math.Sqrt((ObjectPosition.x - wPos.x) * (ObjectPosition.x - wPos.x) + (ObjectPosition.y - wPos.y) * (ObjectPosition.y - wPos.y));
 
 			if (distance > minRange && distance < maxRange) {
-				if (temp.GetComponent<FishAI>() != null)
-					temp.GetComponent<FishAI>().MakePanic(touchPosition);
+				if (birdObject.GetComponent<FishAI>() != null)
+					birdObject.GetComponent<FishAI>().MakePanic(touchPosition);
 	        }
         
     }
@@ -825,17 +825,17 @@ public partial class GameScene : GlobalScene
   public void AddFood(Vector2 touchPosition)
   {
 	Vector2 feedPosition = Util.GetWorldPositionOnPlane(touchPosition, 0);
-    GameObject ai;
+    GameObject food;
     float k = 0.1f;
 	ActionManager.getInstanse().DoAction(ActionManager.Actions.ACTION_FEED, null, false);
     for (int l = 0; l < 4; l++)
     {
-	  ai = ((GameObject) Instantiate(Resources.Load("Prefabs/food")));
-	  ai.GetComponent<Renderer>().sortingOrder = 2;
-	  ai.transform.position = feedPosition;
+	  food = ((GameObject) Instantiate(Resources.Load("Prefabs/food")));
+	  food.GetComponent<Renderer>().sortingOrder = 2;
+	  food.transform.position = feedPosition;
 	  feedPosition.Set(feedPosition.x + k, feedPosition.y);
       k += 0.1f;
-      foodList.Add(ai);
+      foodList.Add(food);
     }
   }
 
@@ -1279,9 +1279,8 @@ public partial class GameScene : GlobalScene
 	public int GetRandomElixir()
 	{
 		IList<ElixirData> elDataList = ShuffleList(DataManager.GetInstanse().userData.configData.elixirDataList);
-		ElixirData eD = null;
 		float rnd;
-		float rand = (rnd = 1f);
+		float rand;
 		float iSum = 0;
 		int id = 0;
 		for (int i = 0; i < elDataList.Count; i++)
@@ -1459,15 +1458,14 @@ public partial class GameScene : GlobalScene
 				string count = "[";
 				HttpClientManager.RequestObject obj = new HttpClientManager.RequestObject();
 				obj.onSuccess += new HttpClientManager.RequestOnSuccess(AddElixirSuccess);
-				IList<ElixirData> elixirData2 = DataManager.GetInstanse().userData.configData.elixirDataList;
-				for (int i = 0; i < elixirData2.Count; i++)
+				for (int i = 0; i < elixirDataList.Count; i++)
 				{
 					elixirProb = UnityEngine.Random.Range(0, 100);
 					exists = false;
 					cnt = 0;
-					if (elixirData2[i].isCraft && (elixirData2[i].chestProbability >= elixirProb))
+					if (elixirDataList[i].isCraft && (elixirDataList[i].chestProbability >= elixirProb))
 					{
-						elixirData = elixirData2[i];
+						elixirData = elixirDataList[i];
 						for (int j = 0; j < DataManager.GetInstanse().userData.elixirDataList.Count; j++)
 						{
 							if (DataManager.GetInstanse().userData.elixirDataList[j].id == elixirData.id)
@@ -1649,7 +1647,7 @@ public partial class GameScene : GlobalScene
   {
     expValueLabel.text = curVal + "/" + maxVal;
 	if(minVal <= maxVal) {
-    		expProgressBar.value = (float)(curVal - minVal) / (maxVal - minVal) / 1.0f;
+    		expProgressBar.value = (float)(curVal - minVal) / (maxVal - minVal);
 	}
     userLevelLabel.text = userLevel.ToString();
   }
@@ -1724,7 +1722,6 @@ public partial class GameScene : GlobalScene
 	      string curUserLvl = DataManager.GetInstanse().userData.level.ToString();
 		      DialogManager.GetInstance().ShowAlertDialog(StringsConstants.gameExists, StringsConstants.gameExistsDecs, "Level " + restoringUserLvl, "Level " + curUserLvl, false, delegate()
 		      {
-			      IDictionary jo = (IDictionary)jsonObject;
 			      try {
 				      for (int i = 0; i < InputController.GetInstance().dialogList.Length; i++) {
 				  	      Dialog d = InputController.GetInstance().dialogList[i];
@@ -1749,7 +1746,6 @@ public partial class GameScene : GlobalScene
 			      }
 		      }, delegate()
 		      {
-			      IDictionary jo = (IDictionary)jsonObject;
 			      try {
 				      HttpClientManager.RequestObject request = new HttpClientManager.RequestObject();
 				      request.onSuccess += GooglePlusMapHandle;
@@ -1940,8 +1936,8 @@ public partial class GameScene : GlobalScene
       try {
         it = ItemFactory.getInstance().Create(iDataLst[i]);
 	      DataManager.GetInstanse().itemObjects.Add(it);
-        allObjects.Add((BaseAnimation)it.GetComponent<AnimationController>());
-        allItemsCheckY.Add((BaseAnimation)it.GetComponent<AnimationController>());
+        allObjects.Add(it.GetComponent<AnimationController>());
+        allItemsCheckY.Add(it.GetComponent<AnimationController>());
       } catch (System.Exception e) {
 	    Debug.LogException(e);
 	    HttpClientManager.getInstance().SendLog(e);
@@ -1957,8 +1953,8 @@ public partial class GameScene : GlobalScene
     	}
     	it = ItemFactory.getInstance().CreateChestItem(chestEmpty);
         DataManager.GetInstanse().itemObjects.Add(it);
-        allObjects.Add((BaseAnimation)it.GetComponent<AnimationController>());
-        allItemsCheckY.Add((BaseAnimation)it.GetComponent<AnimationController>());
+        allObjects.Add(it.GetComponent<AnimationController>());
+        allItemsCheckY.Add(it.GetComponent<AnimationController>());
     }
   }
 		
@@ -2259,11 +2255,9 @@ public partial class GameScene : GlobalScene
   public void flyFromItem(ItemController itemController)
   {
 	  IList<BirdController> birdObjects = DataManager.GetInstanse().birdObjects;
-	  IList<BirdController> temp = new List<BirdController>();
 	  for (int i = 0; i < birdObjects.Count; i++)
 	  {
-		  temp.Add(birdObjects[i]);
-		  if (temp[i].interactingItem == itemController) {
+		  if (birdObjects[i].interactingItem == itemController) {
 		  		var fishController = birdObjects[i].getGameObject().GetComponent<FishAI>();
 			  	fishController.ChangePosition();
 			}
@@ -2548,7 +2542,7 @@ public partial class GameScene : GlobalScene
 	  	if(friendData.Cages == null) {
 		      DialogManager.GetInstance().ShowLoadingBlackScreen();
 	  		HttpClientManager.RequestObject request = new HttpClientManager.RequestObject();
-	  		request.onSuccess += getFriendCageInfoSuccess1;
+	  		request.onSuccess += getFriendCagesSuccess;
 			HttpClientManager.getInstance().cageOwnerId = friendData.Id;
 	  		HttpClientManager.getInstance().syncUserCageId = userCageId;
 	  		HttpClientManager.getInstance().getCageInfo(request);
@@ -2564,7 +2558,7 @@ public partial class GameScene : GlobalScene
 			} else {
 			    DialogManager.GetInstance().ShowLoadingBlackScreen();
 			    HttpClientManager.RequestObject request = new HttpClientManager.RequestObject();
-			    request.onSuccess += getFriendCageInfoSuccess2;
+			    request.onSuccess += getFriendCageInfoSuccess;
 				HttpClientManager.getInstance().cageOwnerId = friendData.Id;
 				HttpClientManager.getInstance().syncUserCageId = userCageId;
 	          	HttpClientManager.getInstance().getCageInfo(request);
@@ -2573,7 +2567,7 @@ public partial class GameScene : GlobalScene
       }
   }
 
-  public void getFriendCageInfoSuccess1(object jsonObject)
+  public void getFriendCagesSuccess(object jsonObject)
   {
     cageSetRunnableFriendData.SetCages((IDictionary)jsonObject);
       if(userCageId == null) {
@@ -2584,7 +2578,7 @@ public partial class GameScene : GlobalScene
     RunOnMainThread(new Runnable(friendCagesSetRunnable));
   }
 
-  public void getFriendCageInfoSuccess2(object jsonObject)
+  public void getFriendCageInfoSuccess(object jsonObject)
   {
     cageSetRunnableCageData.init((IDictionary)jsonObject);
     RunOnMainThread(new Runnable(friendCagesSetRunnable));
@@ -2768,8 +2762,8 @@ public partial class GameScene : GlobalScene
   	{
 		ItemData id = pItemActor.GetComponent<ItemController>().itemData;
       	DataManager.GetInstanse().itemObjects.Remove(pItemActor);
-		allObjects.Remove((BaseAnimation)pItemActor.GetComponent<AnimationController>());
-		allItemsCheckY.Remove((BaseAnimation)pItemActor.GetComponent<AnimationController>());
+		allObjects.Remove(pItemActor.GetComponent<AnimationController>());
+		allItemsCheckY.Remove(pItemActor.GetComponent<AnimationController>());
 		
     	Destroy(pItemActor);
       	if (id.isFeed) {
@@ -2826,10 +2820,6 @@ public partial class GameScene : GlobalScene
     BirdData bd = (BirdData)data;
     	GameObject bird = null;
       BirdController birdComp;
-      BirdXmlLoader xmlLoader = new BirdXmlLoader();
-      IList<BirdData> bDataList = DataManager.GetInstanse().userData.cageData.birdDataList;
-      TextureAtlas atlas = null;
-      IList<AtlasRegion> spriteRegions = null;
 	    bird = new GameObject("BirdObject" + bd.birdId);
 	    birdComp = bird.AddComponent<SpineBird>();
 	    birdComp.birdData = bd;
@@ -2874,11 +2864,11 @@ public partial class GameScene : GlobalScene
 
   public GameObject AddItem(ItemData itemData)
   {
-    GameObject ai = ItemFactory.getInstance().Create(itemData);
-    DataManager.GetInstanse().itemObjects.Add(ai);
-    allObjects.Add((BaseAnimation)ai.GetComponent<AnimationController>());
-    allItemsCheckY.Add((BaseAnimation)ai.GetComponent<AnimationController>());
-    return ai;
+    GameObject itemObject = ItemFactory.getInstance().Create(itemData);
+    DataManager.GetInstanse().itemObjects.Add(itemObject);
+    allObjects.Add(itemObject.GetComponent<AnimationController>());
+    allItemsCheckY.Add(itemObject.GetComponent<AnimationController>());
+    return itemObject;
   }
 
   public void UpdateStats() {
@@ -2930,15 +2920,15 @@ public partial class GameScene : GlobalScene
         bc.birdData.updateBreedTimeMillis -= elapsedMillis;
 	      if (!breedLabScript.IsOpen) {
 		      for (int j = 0; j < DataManager.GetInstanse().birdObjects.Count; j++) {
-			      BirdController de = DataManager.GetInstanse().birdObjects[j];
-			      if (de.birdData.gender == BirdData.male && CheckCanShow(de.birdData)) {
+			      BirdController mate = DataManager.GetInstanse().birdObjects[j];
+			      if (mate.birdData.gender == BirdData.male && CheckCanShow(mate.birdData)) {
 				      if (bc.birdData.gender == BirdData.female && CheckCanShow(bc.birdData)) {
-						  ShowBreedNotification(bc.birdData, de.birdData);
+						  ShowBreedNotification(bc.birdData, mate.birdData);
 						  return;
 				      }
-			      } else if (de.birdData.gender == BirdData.female && CheckCanShow(de.birdData)) {
+			      } else if (mate.birdData.gender == BirdData.female && CheckCanShow(mate.birdData)) {
 				      if (bc.birdData.gender == BirdData.male && CheckCanShow(bc.birdData)) {
-						  ShowBreedNotification(bc.birdData, de.birdData);
+						  ShowBreedNotification(bc.birdData, mate.birdData);
 						  return;
 				      }
 			      }
@@ -2971,10 +2961,10 @@ public partial class GameScene : GlobalScene
 	private void ChangeSceneBubblesPosition()
 	{
 		sceneBubblePos = new Vector2(UnityEngine.Random.Range(sceneBubbleMinMaxXPosition.x, sceneBubbleMinMaxXPosition.y), UnityEngine.Random.Range(sceneBubbleMinMaxYPosition.x, sceneBubbleMinMaxYPosition.y));
-		float temp = GetBubbleZByY(sceneBubblePos.y, sceneBubbleMinMaxZPosition.y, sceneBubbleMinMaxZPosition.x);
+		float z = GetBubbleZByY(sceneBubblePos.y, sceneBubbleMinMaxZPosition.y, sceneBubbleMinMaxZPosition.x);
 		sceneBubblePos = Camera.main.WorldToScreenPoint(sceneBubblePos);
-		sceneBubblePos = Util.GetWorldPositionOnPlane(sceneBubblePos, temp);
-		sceneBubblePos.z = temp;
+		sceneBubblePos = Util.GetWorldPositionOnPlane(sceneBubblePos, z);
+		sceneBubblePos.z = z;
 		sceneBubblePos.y = bottomItemsY + 0.15f;
 		sceneBubbleParticles.transform.position = sceneBubblePos;
 		nextBubblePosChangeTime = UnityEngine.Random.Range(1f, 2f);
@@ -2983,8 +2973,8 @@ public partial class GameScene : GlobalScene
 
 	public float GetBubbleZByY(float y, float maxLimit, float minLimit)
 	{
-		float temp = UnityEngine.Mathf.Abs(Camera.main.transform.position.z) * (y - (bottomItemsY + 0.15f)) / UnityEngine.Mathf.Abs(y);
-		return (temp > maxLimit) ? maxLimit : ((temp < minLimit) ? minLimit : temp);
+		float z = UnityEngine.Mathf.Abs(Camera.main.transform.position.z) * (y - (bottomItemsY + 0.15f)) / UnityEngine.Mathf.Abs(y);
+		return (z > maxLimit) ? maxLimit : ((z < minLimit) ? minLimit : z);
 	}
 
 	private bool CheckCanShow(BirdData curData)
@@ -3075,21 +3065,21 @@ public partial class GameScene : GlobalScene
 
   public void AddDirts()
   {
-    Texture2D[] tmp = Resources.LoadAll<Texture2D>("dirt");
+    Texture2D[] dirtTextures = Resources.LoadAll<Texture2D>("dirt");
     GameObject go = new GameObject();
     DirtItem di = go.AddComponent<DirtItem>();
-    di.InitDirt(tmp[tmp.Length - 1]);
+    di.InitDirt(dirtTextures[dirtTextures.Length - 1]);
     Vector2 pos = new Vector2(di.texture.width, Screen.height - di.texture.height - di.texture.height / 2);
     pos = Util.GetWorldPositionOnPlane(pos, 0);
     di.gameObject.transform.position = pos;
 
     DataManager.GetInstanse().dirts.Add(go);
-    int dc = 40;
-    for (int i = 0; i < dc; i++)
+    int dirtCount = 40;
+    for (int i = 0; i < dirtCount; i++)
     {
       GameObject dirtItem = new GameObject();
       DirtItem d = dirtItem.AddComponent<DirtItem>();
-      d.InitDirt((UnityEngine.Random.Range(0, 4) == 0) ? tmp[0] : tmp[4]);
+      d.InitDirt((UnityEngine.Random.Range(0, 4) == 0) ? dirtTextures[0] : dirtTextures[4]);
       pos = new Vector2(UnityEngine.Random.Range(-3.3f, 3.3f), UnityEngine.Random.Range(-2f, 2f));
       d.transform.position = pos;
       DataManager.GetInstanse().dirts.Add(dirtItem);

@@ -21,11 +21,10 @@ namespace animation
 		public AtlasAsset atlasData;
 		public SkeletonDataAsset playerData;
 		public SkeletonAnimation playerAnim;
-		protected float framesPerSecond = 0.04F;
+		protected float secondsPerFrame = 0.04F;
 		protected float frameTimeCounter = 0.0F;
 		protected bool isLogSent;
 		public BirdData birdData;
-		private float timee;
 
 		public bool isAnimPlay { get; set; }
 
@@ -110,7 +109,7 @@ namespace animation
 					pauseSeconds = 0;
 				}
 				frameTimeCounter += Time.deltaTime;
-				if (frameTimeCounter > framesPerSecond)
+				if (frameTimeCounter > secondsPerFrame)
 				{
 					frameTimeCounter = 0;
 				}
@@ -153,12 +152,12 @@ namespace animation
 			isAnimPlay = true;
 		}
 
-		public void gotoAndPlay(string animName, float delay)
+		public void gotoAndPlay(string animName, float timeScale)
 		{
 			TrackEntry entry = playerAnim.state.SetAnimation(0, animName, true);
 			// The second argument is used as Spine's speed multiplier, not a wait: 2 plays twice
 			// as fast.
-			entry.timeScale = delay;
+			entry.timeScale = timeScale;
 			isAnimPlay = true;
 		}
 
@@ -179,7 +178,7 @@ namespace animation
 
 		public void SetAnimationRateInSeconds(float animationRateInSeconds)
 		{
-			framesPerSecond = animationRateInSeconds;
+			secondsPerFrame = animationRateInSeconds;
 		}
 
 		public virtual void Init(string path)
