@@ -564,9 +564,9 @@ public class ElixirCraftDialog : Dialog
         // The step size is weight / limit, so adding every elixir maxCountPerElixir times fills
         // the bar to exactly 1.
         if (isAdd)
-            elixirProgressBar.value += (float)weight / (float)limit;
+            elixirProgressBar.value += (float)weight / limit;
         else
-            elixirProgressBar.value -= (float)weight / (float)limit;
+            elixirProgressBar.value -= (float)weight / limit;
 
         // Every change in progress rebuilds the prize grid so its odds follow the bar.
         InitCraftedExlixirView(false);
@@ -774,7 +774,7 @@ public class ElixirCraftDialog : Dialog
         gameScene = Camera.main.GetComponent<GameScene>();
 
         Vector3 scale;
-        GameObject claimBottleGameObj = (GameObject)NGUITools.AddChild(InputController.GetInstance().uiCamera.gameObject, Resources.Load("Prefabs/ClaimBottle") as GameObject);
+        GameObject claimBottleGameObj = NGUITools.AddChild(InputController.GetInstance().uiCamera.gameObject, Resources.Load("Prefabs/ClaimBottle") as GameObject);
         ClaimBottle claimBottleObj = claimBottleGameObj.GetComponent<ClaimBottle>();
 
         if (gameScene.elixirClaimDialog != null)
@@ -819,7 +819,7 @@ public class ElixirCraftDialog : Dialog
         gameScene = Camera.main.GetComponent<GameScene>();
         GameObject curElixirObj = null;
 
-        GameObject curAddItem = (GameObject)NGUITools.AddChild(InputController.GetInstance().uiCamera.gameObject, Resources.Load("Prefabs/Popup Added Elixir Prefab") as GameObject);
+        GameObject curAddItem = NGUITools.AddChild(InputController.GetInstance().uiCamera.gameObject, Resources.Load("Prefabs/Popup Added Elixir Prefab") as GameObject);
         AddedElixirPrefabScript addedElixirPrefabScript = curAddItem.GetComponent<AddedElixirPrefabScript>();
         addedElixirPrefabScript.Init(data, true);
 
@@ -849,7 +849,7 @@ public class ElixirCraftDialog : Dialog
         gameScene = Camera.main.GetComponent<GameScene>();
         GameObject curElixirObj = null;
 
-        GameObject curAddItem = (GameObject)NGUITools.AddChild(InputController.GetInstance().uiCamera.gameObject, Resources.Load("Prefabs/Popup Added Elixir Prefab") as GameObject);
+        GameObject curAddItem = NGUITools.AddChild(InputController.GetInstance().uiCamera.gameObject, Resources.Load("Prefabs/Popup Added Elixir Prefab") as GameObject);
         AddedElixirPrefabScript addedElixirPrefabScript = curAddItem.GetComponent<AddedElixirPrefabScript>();
         addedElixirPrefabScript.Init(data, true);
 
