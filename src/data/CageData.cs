@@ -209,8 +209,7 @@ namespace data
         /// </summary>
         public int GetBirdCountByColorCntAndSpecie(string specie, int colorCnt)
         {
-            var result = 0;
-            return result;
+            return 0;
         }
 
         /// <summary>
@@ -610,7 +609,6 @@ namespace data
         public void SetTimerForClaimables()
         {
             claimTimer = new Timer(1f, true, true);
-            var tempTime = 0;
             claimTimer.completeTimerHandler += () =>
             {
                 for (var i = 0; i < itemDataList.Count; i++)
@@ -619,7 +617,6 @@ namespace data
                     if (temp.claimTime > 0)
                         temp.claimTime--;
                 }
-                return;
             };
         }
 
