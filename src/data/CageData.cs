@@ -460,23 +460,23 @@ namespace data
         /// </summary>
         public int getGenderComparison()
         {
-            int FEMALE = 0;
-            int MALE = 0;
+            int femaleCount = 0;
+            int maleCount = 0;
             for (int i = 0; i < birdDataList.Count; i++)
             {
-                if (birdDataList[i].gender == this.MALE)
+                if (birdDataList[i].gender == MALE)
                 {
-                    MALE++;
+                    maleCount++;
                 }
                 else
                 {
-                    FEMALE++;
+                    femaleCount++;
                 }
             }
 
-            if (MALE > FEMALE)
+            if (maleCount > femaleCount)
                 return 0;
-            if (FEMALE > MALE)
+            if (femaleCount > maleCount)
                 return 1;
             return -1;
         }
