@@ -8,14 +8,14 @@ namespace data {
     public class ClubBoostData {
         public static readonly string BOOST_TYPE_SPIN_UPGRADE = "spin_upgrade";
         public static readonly string BOOST_TYPE_CLUB_EXP = "add_club_exp";
-        public ClubBoostData(IDictionary giftsJson) {
+        public ClubBoostData(IDictionary boostJson) {
             // Failures are logged and swallowed, so a boost may keep default values, including a
             // null type.
             try {
-                Id = Util.OptInt(giftsJson, "clan_boost_id", 0);
-                ClubBoostValue = Util.OptInt(giftsJson, "boost_value", 0);
-                ClubBoostType = Util.OptString(giftsJson, "boost_type", null);
-                BoostName = Util.OptString(giftsJson, "boost_name", null);
+                Id = Util.OptInt(boostJson, "clan_boost_id", 0);
+                ClubBoostValue = Util.OptInt(boostJson, "boost_value", 0);
+                ClubBoostType = Util.OptString(boostJson, "boost_type", null);
+                BoostName = Util.OptString(boostJson, "boost_name", null);
             }
             catch(Exception e) {
                 Debug.Log(e.Message + " " + e.StackTrace);
