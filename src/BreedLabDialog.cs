@@ -342,9 +342,9 @@ public class BreedLabDialog : Dialog
     {
         try
         {
-            ElixirItem goo = NGUITools.AddChildOriginalPosition(elixirGridView,elxirPrefab).GetComponent<ElixirItem>();
-            goo.Init(data,index);
-            elixirItemList.Add(goo);
+            ElixirItem item = NGUITools.AddChildOriginalPosition(elixirGridView,elxirPrefab).GetComponent<ElixirItem>();
+            item.Init(data,index);
+            elixirItemList.Add(item);
         }
         catch (Exception e)
         {
