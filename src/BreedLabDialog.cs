@@ -49,7 +49,7 @@ public class BreedLabDialog : Dialog
 	private IList<BreedLabItem> breedFemaleItemList = new List<BreedLabItem>();
 	private IList<BreedLabItem> breedMaleItemList = new List<BreedLabItem>();
 	private IList<BreedLogItem> logItemList = new List<BreedLogItem>();
-	private IList<BreedLabItem> dataList = new List<BreedLabItem>();
+	private IList<BreedLabItem> hiddenItemList = new List<BreedLabItem>();
 	public IList<BreedLogData> logsDataList = new List<BreedLogData>();
 	public BreedLabItem femaleLabItem;
 	public BreedLabItem maleLabItem;
@@ -252,9 +252,9 @@ public class BreedLabDialog : Dialog
 		eggStick.gameObject.SetActive(false);
 		breedPriceContainer.gameObject.SetActive(false);
 		
-		for (int i = 0; i < dataList.Count; i++)
+		for (int i = 0; i < hiddenItemList.Count; i++)
 		{
-			dataList[i].gameObject.SetActive(true);
+			hiddenItemList[i].gameObject.SetActive(true);
 		}
 
 		UpdateBreedLabItems(breedFemaleItemList);
@@ -843,7 +843,7 @@ public class BreedLabDialog : Dialog
 
 	private void InitItems()
 	{
-		dataList.Clear();
+		hiddenItemList.Clear();
 
 		ClearView(breedFemaleItemList, femaleGrid);
 		ClearView(breedMaleItemList, maleGrid);
@@ -920,9 +920,9 @@ public class BreedLabDialog : Dialog
 			if (breedItem.birdController.birdData.userBirdId.Equals(bc.birdData.userBirdId))
 			{
 				list.Remove(breedItem);
-				if (dataList.Contains(breedItem)) 
+				if (hiddenItemList.Contains(breedItem)) 
 				{
-					dataList.Remove (breedItem);
+					hiddenItemList.Remove (breedItem);
 				}
 				
 				NGUITools.Destroy(breedItem.gameObject);
@@ -1486,20 +1486,20 @@ public class BreedLabDialog : Dialog
             ResetToQuestionTexture(maleBird);
 
             selectedMaleName.text = string.Empty;
-            for (int i = 0; i < dataList.Count; i++)
+            for (int i = 0; i < hiddenItemList.Count; i++)
             {
-                dataList[i].gameObject.SetActive(true);
+                hiddenItemList[i].gameObject.SetActive(true);
             }
    
-            // dataList holds only the items that were hidden by the species filter, so they can be
+            // hiddenItemList holds only the items that were hidden by the species filter, so they can be
             // shown again on the next pick or in Show.
-            dataList.Clear();
+            hiddenItemList.Clear();
             for (int i = 0; i < breedMaleItemList.Count; i++)
             {
                 if (breedMaleItemList[i].birdController.birdData.specie != labItem.birdController.birdData.specie)
                 {
                     breedMaleItemList[i].gameObject.SetActive(false);
-	                dataList.Add(breedMaleItemList[i]);
+	                hiddenItemList.Add(breedMaleItemList[i]);
                 }
             }
             
@@ -1549,18 +1549,18 @@ public class BreedLabDialog : Dialog
 	        ResetToQuestionTexture(femaleBird);
 
 	        selectedFemaleName.text = string.Empty;
-	        for (int i = 0; i < dataList.Count; i++)
+	        for (int i = 0; i < hiddenItemList.Count; i++)
             {
-                dataList[i].gameObject.SetActive(true);
+                hiddenItemList[i].gameObject.SetActive(true);
             }
    
-            dataList.Clear();
+            hiddenItemList.Clear();
             for (int i = 0; i < breedFemaleItemList.Count; i++)
             {
                 if (breedFemaleItemList[i].birdController.birdData.specie != labItem.birdController.birdData.specie)
                 {
                     breedFemaleItemList[i].gameObject.SetActive(false);
-	                dataList.Add(breedFemaleItemList[i]);
+	                hiddenItemList.Add(breedFemaleItemList[i]);
                 }
             }
             femaleGrid.Reposition();
