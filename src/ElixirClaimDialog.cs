@@ -87,9 +87,9 @@ public class ElixirClaimDialog : Dialog
 		float y = gameScene.craftButton.gameObject.transform.position.y / 2f;
 		float z = gameScene.craftButton.gameObject.transform.position.z;
 		
-		Vector2 targetBtnVector3 = InputController.GetInstance ().uiCamera.WorldToScreenPoint (new Vector3 (x, y, z));
+		Vector2 targetBtnPosition = InputController.GetInstance ().uiCamera.WorldToScreenPoint (new Vector3 (x, y, z));
 		
-		targetBtnVector3 = Util.GetWorldPositionOnPlane (targetBtnVector3, 0);
+		targetBtnPosition = Util.GetWorldPositionOnPlane (targetBtnPosition, 0);
 		
 		Vector2 oldPositionPoint = Camera.main.WorldToScreenPoint (curClaimBottle.transform.position);
 		
@@ -104,8 +104,8 @@ public class ElixirClaimDialog : Dialog
 		tweenHash.Add ("easetype", iTween.EaseType.easeOutSine);
 		tweenHash.Add ("onCompleteTarget", curClaimBottle.gameObject);
 		tweenHash.Add ("time", 1);
-		tweenHash.Add ("x", targetBtnVector3.x);
-		tweenHash.Add ("y", targetBtnVector3.y);
+		tweenHash.Add ("x", targetBtnPosition.x);
+		tweenHash.Add ("y", targetBtnPosition.y);
 		
 		iTween.ScaleTo (curClaimBottle.gameObject, iTween.Hash ("scale", oldScale / 3, "time", 1, "oncomplete", "OnFirstTweenComplete"));
 		iTween.MoveTo (curClaimBottle.gameObject, tweenHash); 
