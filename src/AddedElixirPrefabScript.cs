@@ -81,12 +81,12 @@ public class AddedElixirPrefabScript : MonoBehaviour
     /// The label updates only while cnt is under the cap, and cnt is never assigned here, so it
     /// stays 0; reaching the cap turns the badge red with white text.
     /// </summary>
-    public void UpdateCount(bool isCountUp, int co)
+    public void UpdateCount(bool isCountUp, int selectedCount)
     {
         if (this.cnt < ElixirCraftDialog.maxCountPerElixir) {
-            count.text = (co).ToString ();
+            count.text = selectedCount.ToString ();
         }
-        if (co == ElixirCraftDialog.maxCountPerElixir) {
+        if (selectedCount == ElixirCraftDialog.maxCountPerElixir) {
             bgCount.color = bgRedColor;
             count.color = bgWhiteColor;
         } else {
