@@ -26,8 +26,7 @@ public class ElixirPopupPrefab : MonoBehaviour {
 		elixirBg.spriteName = StringsConstants.elixir_bg_name + elixirData.groupId;
 		elixirFg.spriteName = StringsConstants.elixir_fg_name + elixirData.groupId;
 		elixirColor.spriteName = StringsConstants.elixir_color_name + elixirData.groupId;
-		Color color = Util.GetElixirColor (elixirData.id);
-		elixirColor.color = color;
+		elixirColor.color = Util.GetElixirColor (elixirData.id);
 
     }
 	public void ClaimElixir()
