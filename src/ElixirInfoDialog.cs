@@ -49,7 +49,7 @@ public class ElixirInfoDialog : Dialog
 
 	public void CreateSelectedElixirList(){
 		// Sorted by group id so items appear in ascending group order.
-		List<int> sortedGroups = new List<int> (groupsList.Keys.ToList ());
+		List<int> sortedGroups = groupsList.Keys.ToList ();
 		sortedGroups.Sort ();
 
 		for (int i = 1; i <= sortedGroups.Count; i++) {
