@@ -100,19 +100,19 @@ public class ElixirCraftDialog : Dialog
     }
 
     /// <summary>
-    /// One group's share of the prize grid: count is a fractional number of cells, id is the group
-    /// key and ElixirId is the elixir it shows.
+    /// One group's share of the prize grid: count is a fractional number of cells, groupId is the
+    /// group key and ElixirId is the elixir it shows.
     /// </summary>
     public class ElixirPriorty
     {
         public float count;
-        public int id;
+        public int groupId;
         public int ElixirId;
 
-        public ElixirPriorty(float count, int id, int ElixirId)
+        public ElixirPriorty(float count, int groupId, int ElixirId)
         {
             this.count = count;
-            this.id = id;
+            this.groupId = groupId;
             this.ElixirId = ElixirId;
         }
     }
@@ -643,7 +643,7 @@ public class ElixirCraftDialog : Dialog
                 totalCount = totalCount + count;
                 for (int j = 0; j < count; j++)
                 {
-                    dynamicElixirsGroupIds.Add(elixirsPriorsList[i].id);
+                    dynamicElixirsGroupIds.Add(elixirsPriorsList[i].groupId);
                 }
                 for (int k = 0; k < count; k++)
                 {
@@ -656,7 +656,7 @@ public class ElixirCraftDialog : Dialog
 
             for (int j = 0; j < count; j++)
             {
-                dynamicElixirsGroupIds.Add(elixirsPriorsList[elixirsPriorsList.Count - 1].id);
+                dynamicElixirsGroupIds.Add(elixirsPriorsList[elixirsPriorsList.Count - 1].groupId);
             }
             for (int k = 0; k < count; k++)
             {
