@@ -503,15 +503,15 @@ public class BreedLabDialog : Dialog
 			breedMaleItemList[i].boxCollider.enabled = false;
 		}
 		
-		foreach (GameObject i in greenSegments)
+		foreach (GameObject segment in greenSegments)
 		{
-			Destroy(i);
+			Destroy(segment);
 		}
 		greenSegments.Clear();
 
-		foreach (GameObject i in parentSegments)
+		foreach (GameObject segment in parentSegments)
 		{
-			Destroy(i);
+			Destroy(segment);
 		}
 		parentSegments.Clear();
 	}
