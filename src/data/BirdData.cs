@@ -142,17 +142,17 @@ namespace data
                 coloursOriginalList = (IList)properties["colours"];
                 // Each colour entry is an 8-character colour code followed by an optional integer
                 // suffix. For example, "AABBCCDD12" gives the code "AABBCCDD" and the suffix 12.
-                var index = 8;
+                var colourCodeLength = 8;
                 for (var i = 0; i < coloursOriginalList.Count; i++)
                 {
                     // Entries of 8 characters or fewer are kept whole, and their suffix is
                     // recorded as 0. coloursList and coloursPlpl therefore always stay the same
                     // length and share indices.
-                    if (coloursOriginalList[i].ToString().Length > index)
+                    if (coloursOriginalList[i].ToString().Length > colourCodeLength)
                     {
-                        coloursList.Add(coloursOriginalList[i].ToString().Substring(0, index));
+                        coloursList.Add(coloursOriginalList[i].ToString().Substring(0, colourCodeLength));
                         coloursPlpl.Add(int.Parse(coloursOriginalList[i].ToString()
-                            .Substring(index, coloursOriginalList[i].ToString().Length - index)));
+                            .Substring(colourCodeLength, coloursOriginalList[i].ToString().Length - colourCodeLength)));
                     }
                     else
                     {
