@@ -316,7 +316,7 @@ namespace data
         {
             var result = 0;
             var isAllRangeCheck = false;
-            var colorCheckCnt = false;
+            var hasUnmatchedColour = false;
             var uniqColours = new List<object>();
             var tableRange = DataManager.GetInstanse().userData.configData.hsvRangeTable;
             for (var i = 0; i < birdDataList.Count; i++)
@@ -331,7 +331,7 @@ namespace data
                         continue;
                     if (colours.Count == uniqColours.Count)
                     {
-                        colorCheckCnt = false;
+                        hasUnmatchedColour = false;
                         for (var j = 0; j < colours.Count; j++)
                         {
                             isAllRangeCheck = false;
@@ -365,12 +365,12 @@ namespace data
 
                             if (!isAllRangeCheck)
                             {
-                                colorCheckCnt = true;
+                                hasUnmatchedColour = true;
                                 break;
                             }
                         }
 
-                        if(!colorCheckCnt)
+                        if(!hasUnmatchedColour)
                             result++;
                     }
                 }
