@@ -37,15 +37,15 @@ public class EggDialog : Dialog
 		InitEggBirdDialog (eggBirdAI);
 	}
 
-	public void Show (SpineEggBird eggBirdAI)
+	public void Show (SpineEggBird spineEgg)
 	{
 		base.Show ();
 		
-		birdController = eggBirdAI.birdController;
+		birdController = spineEgg.birdController;
 		
 		gameScene = Camera.main.GetComponent<GameScene> ();
 		
-		InitEggBirdDialog (eggBirdAI);
+		InitEggBirdDialog (spineEgg);
 	}
 	
 	/// <summary>
@@ -67,9 +67,9 @@ public class EggDialog : Dialog
 		UpdateTimer ();
 	}
 
-	public void InitEggBirdDialog (SpineEggBird eggBirdAI)
+	public void InitEggBirdDialog (SpineEggBird spineEgg)
 	{
-		Vector3 point = Camera.main.WorldToScreenPoint (new Vector3 (eggBirdAI.transform.position.x, eggBirdAI.transform.position.y + 1f, eggBirdAI.transform.position.z));
+		Vector3 point = Camera.main.WorldToScreenPoint (new Vector3 (spineEgg.transform.position.x, spineEgg.transform.position.y + 1f, spineEgg.transform.position.z));
 		
 		point = Util.GetWorldPositionOnPlane (point, 0);
 		
