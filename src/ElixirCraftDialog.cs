@@ -589,11 +589,11 @@ public class ElixirCraftDialog : Dialog
         dynamicElixirsIds.Clear();
         elixirsPriorsList.Clear();
 
-        Dictionary<int, ElixirData> craftedElixirGroupId = DataManager.GetInstanse().userData.configData.craftedElixirGroupId;
+        Dictionary<int, ElixirData> craftedElixirByGroupId = DataManager.GetInstanse().userData.configData.craftedElixirByGroupId;
 
         ElixirData elixirData;
 
-        foreach (KeyValuePair<int, ElixirData> craftedElixir in craftedElixirGroupId)
+        foreach (KeyValuePair<int, ElixirData> craftedElixir in craftedElixirByGroupId)
         {
             elixirData = craftedElixir.Value;
             if (firstShow)

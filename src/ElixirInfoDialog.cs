@@ -20,7 +20,7 @@ public class ElixirInfoDialog : Dialog
 	private void Start()
 	{
 		// Read in Start, so Show must not run before Start has populated it.
-		groupsList = DataManager.GetInstanse().userData.configData.craftedElixirGroupId;
+		groupsList = DataManager.GetInstanse().userData.configData.craftedElixirByGroupId;
 	}
 
 	public void CreateElixirInfoItem(ElixirData data)

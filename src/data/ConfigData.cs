@@ -53,7 +53,7 @@ namespace data
         /// <summary>
         /// The first crafted elixir of each group, by group id.
         /// </summary>
-        public Dictionary<int, ElixirData> craftedElixirGroupId = new Dictionary<int, ElixirData>();
+        public Dictionary<int, ElixirData> craftedElixirByGroupId = new Dictionary<int, ElixirData>();
         public Dictionary<int, BreedProbability> breedProbabilities = new Dictionary<int, BreedProbability>();
         public Dictionary<int, int[]> breedSpinPrices = new Dictionary<int, int[]>();
         public Dictionary<int, int[]> respinExpandPercents = new Dictionary<int, int[]>();
@@ -116,8 +116,8 @@ namespace data
                     continue;
                 }
                 craftedElixirDataList.Add(elixir);
-                if (!craftedElixirGroupId.ContainsKey(elixir.groupId))
-                    craftedElixirGroupId.Add(elixir.groupId, elixir);
+                if (!craftedElixirByGroupId.ContainsKey(elixir.groupId))
+                    craftedElixirByGroupId.Add(elixir.groupId, elixir);
             }
             foreach (var o in List(json, "breed_categories"))
             {
