@@ -613,9 +613,9 @@ namespace data
             {
                 for (var i = 0; i < itemDataList.Count; i++)
                 {
-                    var temp = itemDataList[i];
-                    if (temp.claimTime > 0)
-                        temp.claimTime--;
+                    var item = itemDataList[i];
+                    if (item.claimTime > 0)
+                        item.claimTime--;
                 }
             };
         }
