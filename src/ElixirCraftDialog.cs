@@ -100,19 +100,19 @@ public class ElixirCraftDialog : Dialog
     }
 
     /// <summary>
-    /// One group's share of the prize grid: count is a fractional number of cells, id is the group
-    /// key and ElixirId is the elixir it shows.
+    /// One group's share of the prize grid: count is a fractional number of cells, groupId is the
+    /// group key and ElixirId is the elixir it shows.
     /// </summary>
     public class ElixirPriorty
     {
         public float count;
-        public int id;
+        public int groupId;
         public int ElixirId;
 
-        public ElixirPriorty(float count, int id, int ElixirId)
+        public ElixirPriorty(float count, int groupId, int ElixirId)
         {
             this.count = count;
-            this.id = id;
+            this.groupId = groupId;
             this.ElixirId = ElixirId;
         }
     }
@@ -564,9 +564,9 @@ public class ElixirCraftDialog : Dialog
         // The step size is weight / limit, so adding every elixir maxCountPerElixir times fills
         // the bar to exactly 1.
         if (isAdd)
-            elixirProgressBar.value += (float)weight / (float)limit;
+            elixirProgressBar.value += (float)weight / limit;
         else
-            elixirProgressBar.value -= (float)weight / (float)limit;
+            elixirProgressBar.value -= (float)weight / limit;
 
         // Every change in progress rebuilds the prize grid so its odds follow the bar.
         InitCraftedExlixirView(false);
@@ -589,11 +589,11 @@ public class ElixirCraftDialog : Dialog
         dynamicElixirsIds.Clear();
         elixirsPriorsList.Clear();
 
-        Dictionary<int, ElixirData> craftedElixirGroupId = DataManager.GetInstanse().userData.configData.craftedElixirGroupId;
+        Dictionary<int, ElixirData> craftedElixirByGroupId = DataManager.GetInstanse().userData.configData.craftedElixirByGroupId;
 
         ElixirData elixirData;
 
-        foreach (KeyValuePair<int, ElixirData> craftedElixir in craftedElixirGroupId)
+        foreach (KeyValuePair<int, ElixirData> craftedElixir in craftedElixirByGroupId)
         {
             elixirData = craftedElixir.Value;
             if (firstShow)
@@ -643,7 +643,7 @@ public class ElixirCraftDialog : Dialog
                 totalCount = totalCount + count;
                 for (int j = 0; j < count; j++)
                 {
-                    dynamicElixirsGroupIds.Add(elixirsPriorsList[i].id);
+                    dynamicElixirsGroupIds.Add(elixirsPriorsList[i].groupId);
                 }
                 for (int k = 0; k < count; k++)
                 {
@@ -656,7 +656,7 @@ public class ElixirCraftDialog : Dialog
 
             for (int j = 0; j < count; j++)
             {
-                dynamicElixirsGroupIds.Add(elixirsPriorsList[elixirsPriorsList.Count - 1].id);
+                dynamicElixirsGroupIds.Add(elixirsPriorsList[elixirsPriorsList.Count - 1].groupId);
             }
             for (int k = 0; k < count; k++)
             {
@@ -774,7 +774,7 @@ public class ElixirCraftDialog : Dialog
         gameScene = Camera.main.GetComponent<GameScene>();
 
         Vector3 scale;
-        GameObject claimBottleGameObj = (GameObject)NGUITools.AddChild(InputController.GetInstance().uiCamera.gameObject, Resources.Load("Prefabs/ClaimBottle") as GameObject);
+        GameObject claimBottleGameObj = NGUITools.AddChild(InputController.GetInstance().uiCamera.gameObject, Resources.Load("Prefabs/ClaimBottle") as GameObject);
         ClaimBottle claimBottleObj = claimBottleGameObj.GetComponent<ClaimBottle>();
 
         if (gameScene.elixirClaimDialog != null)
@@ -819,7 +819,7 @@ public class ElixirCraftDialog : Dialog
         gameScene = Camera.main.GetComponent<GameScene>();
         GameObject curElixirObj = null;
 
-        GameObject curAddItem = (GameObject)NGUITools.AddChild(InputController.GetInstance().uiCamera.gameObject, Resources.Load("Prefabs/Popup Added Elixir Prefab") as GameObject);
+        GameObject curAddItem = NGUITools.AddChild(InputController.GetInstance().uiCamera.gameObject, Resources.Load("Prefabs/Popup Added Elixir Prefab") as GameObject);
         AddedElixirPrefabScript addedElixirPrefabScript = curAddItem.GetComponent<AddedElixirPrefabScript>();
         addedElixirPrefabScript.Init(data, true);
 
@@ -849,7 +849,7 @@ public class ElixirCraftDialog : Dialog
         gameScene = Camera.main.GetComponent<GameScene>();
         GameObject curElixirObj = null;
 
-        GameObject curAddItem = (GameObject)NGUITools.AddChild(InputController.GetInstance().uiCamera.gameObject, Resources.Load("Prefabs/Popup Added Elixir Prefab") as GameObject);
+        GameObject curAddItem = NGUITools.AddChild(InputController.GetInstance().uiCamera.gameObject, Resources.Load("Prefabs/Popup Added Elixir Prefab") as GameObject);
         AddedElixirPrefabScript addedElixirPrefabScript = curAddItem.GetComponent<AddedElixirPrefabScript>();
         addedElixirPrefabScript.Init(data, true);
 

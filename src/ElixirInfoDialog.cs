@@ -20,7 +20,7 @@ public class ElixirInfoDialog : Dialog
 	private void Start()
 	{
 		// Read in Start, so Show must not run before Start has populated it.
-		groupsList = DataManager.GetInstanse().userData.configData.craftedElixirGroupId;
+		groupsList = DataManager.GetInstanse().userData.configData.craftedElixirByGroupId;
 	}
 
 	public void CreateElixirInfoItem(ElixirData data)
@@ -49,7 +49,7 @@ public class ElixirInfoDialog : Dialog
 
 	public void CreateSelectedElixirList(){
 		// Sorted by group id so items appear in ascending group order.
-		List<int> sortedGroups = new List<int> (groupsList.Keys.ToList ());
+		List<int> sortedGroups = groupsList.Keys.ToList ();
 		sortedGroups.Sort ();
 
 		for (int i = 1; i <= sortedGroups.Count; i++) {

@@ -209,8 +209,7 @@ namespace data
         /// </summary>
         public int GetBirdCountByColorCntAndSpecie(string specie, int colorCnt)
         {
-            var result = 0;
-            return result;
+            return 0;
         }
 
         /// <summary>
@@ -317,7 +316,7 @@ namespace data
         {
             var result = 0;
             var isAllRangeCheck = false;
-            var colorCheckCnt = false;
+            var hasUnmatchedColour = false;
             var uniqColours = new List<object>();
             var tableRange = DataManager.GetInstanse().userData.configData.hsvRangeTable;
             for (var i = 0; i < birdDataList.Count; i++)
@@ -332,7 +331,7 @@ namespace data
                         continue;
                     if (colours.Count == uniqColours.Count)
                     {
-                        colorCheckCnt = false;
+                        hasUnmatchedColour = false;
                         for (var j = 0; j < colours.Count; j++)
                         {
                             isAllRangeCheck = false;
@@ -366,12 +365,12 @@ namespace data
 
                             if (!isAllRangeCheck)
                             {
-                                colorCheckCnt = true;
+                                hasUnmatchedColour = true;
                                 break;
                             }
                         }
 
-                        if(!colorCheckCnt)
+                        if(!hasUnmatchedColour)
                             result++;
                     }
                 }
@@ -461,23 +460,23 @@ namespace data
         /// </summary>
         public int getGenderComparison()
         {
-            int FEMALE = 0;
-            int MALE = 0;
+            int femaleCount = 0;
+            int maleCount = 0;
             for (int i = 0; i < birdDataList.Count; i++)
             {
-                if (birdDataList[i].gender == this.MALE)
+                if (birdDataList[i].gender == MALE)
                 {
-                    MALE++;
+                    maleCount++;
                 }
                 else
                 {
-                    FEMALE++;
+                    femaleCount++;
                 }
             }
 
-            if (MALE > FEMALE)
+            if (maleCount > femaleCount)
                 return 0;
-            if (FEMALE > MALE)
+            if (femaleCount > maleCount)
                 return 1;
             return -1;
         }
@@ -610,16 +609,14 @@ namespace data
         public void SetTimerForClaimables()
         {
             claimTimer = new Timer(1f, true, true);
-            var tempTime = 0;
             claimTimer.completeTimerHandler += () =>
             {
                 for (var i = 0; i < itemDataList.Count; i++)
                 {
-                    var temp = itemDataList[i];
-                    if (temp.claimTime > 0)
-                        temp.claimTime--;
+                    var item = itemDataList[i];
+                    if (item.claimTime > 0)
+                        item.claimTime--;
                 }
-                return;
             };
         }
 
