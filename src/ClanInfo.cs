@@ -91,7 +91,7 @@ public class ClanInfo : MonoBehaviour
 		}
 
 		// Type 1 shows join first; the membership checks below can still hide it.
-		if (clanData.clanTypeId == 1) {
+		if (clanData.clanTypeId == ClanData.CLAN_TYPE_OPEN) {
 			joinButton.gameObject.SetActive(true);
 		}
 
@@ -115,7 +115,7 @@ public class ClanInfo : MonoBehaviour
 		}
 
 		// Type 2 hides join last, whatever membership says.
-		if (clanData.clanTypeId == 2) {
+		if (clanData.clanTypeId == ClanData.CLAN_TYPE_CAN_INVITE) {
 			joinButton.gameObject.SetActive(false);
 		}
 
