@@ -163,13 +163,8 @@ public class ClaimedGiftDialog : Dialog
                 shopItemData = null;
             }
 
-			FlingerItemData fid = null;
-			if (shopItemData != null) {
-				fid = shopItemData;
-			}
-
             type = -1;
-			LoadImage(fid);
+			LoadImage(shopItemData);
         }
 
         else if (string.Compare(giftData.Type, "bird", StringComparison.OrdinalIgnoreCase) == 0)
@@ -238,10 +233,9 @@ public class ClaimedGiftDialog : Dialog
             // For elixirs the amount is the count stored on the scene's dialog, not the gift's
             // Good_id. For coins and seastars, Good_id is the amount.
             int goldToAdd = type == 4 ? gameScene.claimedGiftDialogScript.addedElixirCnt : giftData.Good_id;
-            int goodId = giftData.Good_id;
             Util.AnimateMoney(
                 goldToAdd,
-                gameScene, false, Vector2.zero, false, type, goodId);
+                gameScene, false, Vector2.zero, false, type, giftData.Good_id);
         }
     }
 }
