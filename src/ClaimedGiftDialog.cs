@@ -232,9 +232,9 @@ public class ClaimedGiftDialog : Dialog
         {
             // For elixirs the amount is the count stored on the scene's dialog, not the gift's
             // Good_id. For coins and seastars, Good_id is the amount.
-            int goldToAdd = type == 4 ? gameScene.claimedGiftDialogScript.addedElixirCnt : giftData.Good_id;
+            int amount = type == 4 ? gameScene.claimedGiftDialogScript.addedElixirCnt : giftData.Good_id;
             Util.AnimateMoney(
-                goldToAdd,
+                amount,
                 gameScene, false, Vector2.zero, false, type, giftData.Good_id);
         }
     }
