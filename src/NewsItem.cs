@@ -53,32 +53,32 @@ public class NewsItem : MonoBehaviour
 
     private void LoadImages(NewsData curData)
     {
-        string url = Constants.NEWS_PATH;
+        string folder = Constants.NEWS_PATH;
         try
         {
             // The folder has to exist before the download writes into it.
-            if (!Directory.Exists(url))
+            if (!Directory.Exists(folder))
             {
-                Directory.CreateDirectory(url);
+                Directory.CreateDirectory(folder);
             }
-            HttpClientManager.getInstance().Download(curData.imgUrl, url, false, ImgDownloadComplete);
+            HttpClientManager.getInstance().Download(curData.imgUrl, folder, false, ImgDownloadComplete);
             if(curData.tutorialCards == 0)
             {
                 return;
             }
             // Tutorial cards go into a subfolder per news id and are fetched as 1.png..N.png,
             // numbered from 1.
-            url = url + "/" + curData.id;
-            string imgPath;
+            folder = folder + "/" + curData.id;
+            string imgUrl;
 
-            if (!Directory.Exists(url))
+            if (!Directory.Exists(folder))
             {
-                Directory.CreateDirectory(url);
+                Directory.CreateDirectory(folder);
             }
             for (int i = 0; i < newsData.tutorialCards; i++)
             {
-                imgPath = Constants.NEWS_URL + newsData.id + "/" + (i + 1) + ".png";
-                HttpClientManager.getInstance().Download(imgPath, url, false, null);
+                imgUrl = Constants.NEWS_URL + newsData.id + "/" + (i + 1) + ".png";
+                HttpClientManager.getInstance().Download(imgUrl, folder, false, null);
             }
         }
         catch (Exception e)
