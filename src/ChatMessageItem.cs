@@ -71,11 +71,11 @@ public class ChatMessageItem : MonoBehaviour {
 		grade.text = chatItemData.role;
 
 		// Age in seconds from server time; a timestamp ahead of server time shows as "just now".
-		long timestamp = DataManager.GetInstanse ().userData.serverTime - (long)(double.Parse(chatItemData.timestamp));
-		if (timestamp <= 0) {
+		long secondsAgo = DataManager.GetInstanse ().userData.serverTime - (long)(double.Parse(chatItemData.timestamp));
+		if (secondsAgo <= 0) {
 			time.text = StringsConstants.JUST_NOW;
 		} else {
-			time.text = util.Util.convertTimeInSecondsToString (timestamp)+StringsConstants.AGO;
+			time.text = util.Util.convertTimeInSecondsToString (secondsAgo)+StringsConstants.AGO;
 		}
 		if(chatItemData.messageType.Equals(data.ChatItemData.TYPE_MESSAGE)){
 			message.color = messageColor;
