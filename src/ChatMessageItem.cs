@@ -158,7 +158,7 @@ public class ChatMessageItem : MonoBehaviour {
 		// toward FRIENDS_LIMIT.
 		if (DataManager.GetInstanse().userData.friendsDataList.Count - 1 >= util.Constants.FRIENDS_LIMIT)
 		{
-            util.Util.ShowToastMassage(string.Format(StringsConstants.friendsLimit), Color.white, util.Constants.TOAST_TIME);
+            util.Util.ShowToastMassage(StringsConstants.friendsLimit, Color.white, util.Constants.TOAST_TIME);
 		}
 		else
 		{
