@@ -50,8 +50,8 @@ public class CommunityTab : MonoBehaviour
 	{
 		for (int i = 0; i < CommunityItemsCount; i++) {
 
-			GameObject coll = NGUITools.AddChild (gridView, friendItemPrefab);
-			friendItemList.Add (coll);
+			GameObject item = NGUITools.AddChild (gridView, friendItemPrefab);
+			friendItemList.Add (item);
 		}
 	}
 
