@@ -54,7 +54,6 @@ public class FriendsBirdDialog : Dialog
 			birdPosition = new Vector2 (birdPosition.x - 1.5f, birdPosition.y);
 			leftArrow.enabled = false;
 		}
-		birdPosition = new Vector2 (birdPosition.x, birdPosition.y);
 
 		// Compares world y with the pixel height of the background and Screen.height, which are
 		// different units.
