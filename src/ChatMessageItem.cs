@@ -71,11 +71,11 @@ public class ChatMessageItem : MonoBehaviour {
 		grade.text = chatItemData.role;
 
 		// Age in seconds from server time; a timestamp ahead of server time shows as "just now".
-		long timestamp = DataManager.GetInstanse ().userData.serverTime - (long)(double.Parse(chatItemData.timestamp));
-		if (timestamp <= 0) {
+		long secondsAgo = DataManager.GetInstanse ().userData.serverTime - (long)(double.Parse(chatItemData.timestamp));
+		if (secondsAgo <= 0) {
 			time.text = StringsConstants.JUST_NOW;
 		} else {
-			time.text = util.Util.convertTimeInSecondsToString (timestamp)+StringsConstants.AGO;
+			time.text = util.Util.convertTimeInSecondsToString (secondsAgo)+StringsConstants.AGO;
 		}
 		if(chatItemData.messageType.Equals(data.ChatItemData.TYPE_MESSAGE)){
 			message.color = messageColor;
@@ -158,7 +158,7 @@ public class ChatMessageItem : MonoBehaviour {
 		// toward FRIENDS_LIMIT.
 		if (DataManager.GetInstanse().userData.friendsDataList.Count - 1 >= util.Constants.FRIENDS_LIMIT)
 		{
-            util.Util.ShowToastMassage(string.Format(StringsConstants.friendsLimit), Color.white, util.Constants.TOAST_TIME);
+            util.Util.ShowToastMassage(StringsConstants.friendsLimit, Color.white, util.Constants.TOAST_TIME);
 		}
 		else
 		{
