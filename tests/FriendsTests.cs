@@ -317,7 +317,8 @@ public class FriendsTests
 
 		GameHarness.Click(box.openBtn);
 		ClaimedGiftDialog claimed = game.Tank.claimedGiftDialogScript;
-		game.WaitFor(() => claimed.IsOpen, "the coins claimed");
+		// The reply's events (the coins) reach the main thread's queue after the dialog's handler, a frame later at most.
+		game.WaitFor(() => claimed.IsOpen && game.Data.userData.coin != coins, "the coins claimed");
 		Assert.Equal(string.Format(StringsConstants.claimGift, "50 coins"), claimed.description.text);
 		Assert.Equal(coins + 50, game.Data.userData.coin);
 		Assert.Equal(2, ServerGifts(game).Count);
