@@ -303,12 +303,12 @@ public class PlayerTests
 		Assert.Equal("GooglePlay", Str(game.ServerPlayer(game.PlayerId)["registration"]["provider_name"]));
 
 		// One of the fish is an egg again at the next start: its hatch reminder is scheduled.
-		lock (game.Server.State)
+		game.ChangePlayer(me =>
 		{
-			JsonObject fish = game.Server.State["players"][game.PlayerId]["cages"][0]["parrots"][0].AsObject();
+			JsonObject fish = me["cages"][0]["parrots"][0].AsObject();
 			fish["stage"] = "egg";
 			fish["stage_at"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-		}
+		});
 		game.Server.Content["config"]["client"]["min_period_to_set_notification"] = 60;
 		UTNotifications.Manager.Instance.CancelAllNotifications();
 		InTank(game);
