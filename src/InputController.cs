@@ -207,8 +207,8 @@ public class InputController : MonoBehaviour{
 					}						
 					Vector2 p = uiCamera.ScreenToWorldPoint(touch.position);
 
-					int num = Physics2D.OverlapPointNonAlloc(p, touchedColliders);
-					for (int i = 0; i < num; i++)
+					int hitCount = Physics2D.OverlapPointNonAlloc(p, touchedColliders);
+					for (int i = 0; i < hitCount; i++)
 					{
 						Collider2D col = touchedColliders[i];
 						if (col.gameObject.GetComponent<Dialog>() != null)
@@ -246,7 +246,7 @@ public class InputController : MonoBehaviour{
 					}
 					else if (gameScene.friendsDialogScript.IsOpen)
 					{
-						for (int k = 0; k < num; k++)
+						for (int k = 0; k < hitCount; k++)
 						{
 							Collider2D col = touchedColliders[k];
 							if (touch.phase == TouchPhase.Stationary)
@@ -281,8 +281,8 @@ public class InputController : MonoBehaviour{
 					{
 						touchedColliders = new Collider2D[dialogList.Length];
 					}
-					int num = Physics2D.OverlapPointNonAlloc(p, touchedColliders);
-					for (int i = 0; i < num; i++)
+					int hitCount = Physics2D.OverlapPointNonAlloc(p, touchedColliders);
+					for (int i = 0; i < hitCount; i++)
 					{
 						Collider2D col = touchedColliders[i];
 						if (col.gameObject.tag.Equals("Chat Dialog") || col.gameObject.tag.Equals("UI"))
@@ -373,8 +373,8 @@ public class InputController : MonoBehaviour{
 		{
 			touchedColliders = new Collider2D[dialogList.Length];
 		}
-		int num = Physics2D.OverlapPointNonAlloc(p, touchedColliders);
-		for (int i = 0; i < num; i++)
+		int hitCount = Physics2D.OverlapPointNonAlloc(p, touchedColliders);
+		for (int i = 0; i < hitCount; i++)
 		{
 			Collider2D col = touchedColliders[i];
 			if (col.gameObject.tag.Equals("Chat Dialog") ||
