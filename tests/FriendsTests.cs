@@ -369,7 +369,7 @@ public class FriendsTests
 		Assert.Equal(string.Format(StringsConstants.instantClaimGift, 6), game.Alert.descriptionLabel.text);
 		GameHarness.Click(game.Alert.okButton);
 		GiftClaimDialog keepOrSell = game.Tank.giftClaimDialog;
-		game.WaitFor(() => keepOrSell.IsOpen, "the fish out of the gift");
+		game.WaitFor(() => keepOrSell.IsOpen && game.Data.userData.feather != feathers, "the fish out of the gift"); // and the reply's events
 		Assert.Equal(feathers - 6, long.Parse(Str(game.ServerPlayer(game.PlayerId)["feather"])));
 		Assert.Equal(feathers - 6, game.Data.userData.feather);
 		long price = long.Parse(keepOrSell.sellPriceLabel.text);
@@ -396,7 +396,7 @@ public class FriendsTests
 		Assert.Equal("2", box.openPriceLabel.text);
 		GameHarness.Click(box.openBtn);
 		GameHarness.Click(game.Alert.okButton);
-		game.WaitFor(() => game.Tank.claimedGiftDialogScript.IsOpen, "the coins claimed");
+		game.WaitFor(() => game.Tank.claimedGiftDialogScript.IsOpen && game.Data.userData.feather != feathers - 6, "the coins claimed");
 		Assert.Equal(feathers - 8, game.Data.userData.feather);
 		Assert.Equal(coins + price + 40, game.Data.userData.coin);
 		Assert.Equal(feathers - 8, long.Parse(Str(game.ServerPlayer(game.PlayerId)["feather"])));
